@@ -3,8 +3,8 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using Converter;
-using LvConstants;
-using LvObjects;
+using static LvConverter.LvConstants;
+using static LvConverter.LvObjects;
 using Barcode = Converter.Barcode;
 using HumanReadable = Converter.HumanReadable;
 
@@ -311,13 +311,13 @@ namespace LvConverter
         {
             if (UldTwoDimSymb.Code2D.Properties == null)
             {
-                UldTwoDimSymb.Code2D.Properties = new List<Converter.Property>();
+                UldTwoDimSymb.Code2D.Properties = new List<global::Converter.Property>();
             }
         }
 
         private void Code2DPropertiesUpdate(string propName, string propValue)
         {
-            Converter.Property item = new Converter.Property
+            global::Converter.Property item = new global::Converter.Property
             {
                 Name = propName,
                 Value = propValue
@@ -561,19 +561,19 @@ namespace LvConverter
             {
                 case 0:
                     UldTwoDimSymb.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(3);
-                    UldTwoDimSymb.Location.AnchorPoint = Converter.Location.EnumAnchor.TopRight;
+                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopRight;
                     break;
                 case 1:
                     UldTwoDimSymb.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(2);
-                    UldTwoDimSymb.Location.AnchorPoint = Converter.Location.EnumAnchor.BottomRight;
+                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomRight;
                     break;
                 case 2:
                     UldTwoDimSymb.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(1);
-                    UldTwoDimSymb.Location.AnchorPoint = Converter.Location.EnumAnchor.BottomLeft;
+                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomLeft;
                     break;
                 case 3:
                     UldTwoDimSymb.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(0);
-                    UldTwoDimSymb.Location.AnchorPoint = Converter.Location.EnumAnchor.TopLeft;
+                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopLeft;
                     break;
             }
         }
@@ -775,7 +775,6 @@ namespace LvConverter
                     }
                     break;
                 case SymbologyCodes.MaxiCode:
-                case SymbologyCodes.GS1DataMatrix:
                     UldTwoDimSymb.Code2D.ECC = "Default";
                     break;
             }
@@ -823,7 +822,7 @@ namespace LvConverter
 
         private void ConvertHumanReadable(HumanReadable humanReadable)
         {
-            humanReadable.Font = new Converter.Font();
+            humanReadable.Font = new global::Converter.Font();
             // The legacy orientation field plus one is used as the alignment when it names a
             // defined member, otherwise the text is centred; the position falls back to Below the
             // same way.
@@ -975,7 +974,7 @@ namespace LvConverter
             return false;
         }
 
-        private double GetCorrectedHumanReadableSize(Converter.Font font)
+        private double GetCorrectedHumanReadableSize(global::Converter.Font font)
         {
             double result = 0.0;
             double height = 0.0;
@@ -1056,7 +1055,7 @@ namespace LvConverter
             }
         }
 
-        private void ConvertFont(Converter.Font font)
+        private void ConvertFont(global::Converter.Font font)
         {
             LOGFONT lf = LvTwoDimSymb.lf;
             font.FaceName = lf.lfFaceName;
@@ -1107,7 +1106,7 @@ namespace LvConverter
 
         private string CreateFormulaForDatafromFile(string dataValue)
         {
-            FormulaVariable formulaVariable = new FormulaVariable(Context, ObjectName, forMainObjectVariable: true);
+            FormulaVariable formulaVariable = new FormulaVariable(Context, ObjectName, bConcatNameWithType: true);
             // The output length is raised to at least MaxDataLength, so a long default value is
             // never cut by the variable's default limit.
             formulaVariable.VariableSettings.Output.MaxLength = System.Math.Max(formulaVariable.VariableSettings.Output.MaxLength, MaxDataLength);
@@ -1187,14 +1186,14 @@ namespace LvConverter
             }
         }
 
-        private Converter.Output OutputSettingsOfVariable(string variableName)
+        private global::Converter.Output OutputSettingsOfVariable(string variableName)
         {
             if (!Context.DocumentConverter.IsNameOfVariable(variableName))
             {
                 return null;
             }
-            Converter.Variables variables = Context.Document.Variables;
-            if (variables.Formulas[variableName] is Converter.Formula formula)
+            global::Converter.Variables variables = Context.Document.Variables;
+            if (variables.Formulas[variableName] is global::Converter.Formula formula)
             {
                 return formula.Output;
             }
@@ -1249,8 +1248,8 @@ namespace LvConverter
                     lengthList = lengthList + ";" + length;
                 }
             }
-            FormulaVariable formulaVariable = new FormulaVariable(Context, ObjectName + "_Data", forMainObjectVariable: false);
-            Converter.Output output = OutputSettingsOfVariable(variableName);
+            FormulaVariable formulaVariable = new FormulaVariable(Context, ObjectName + "_Data", bConcatNameWithType: false);
+            global::Converter.Output output = OutputSettingsOfVariable(variableName);
             if (output != null)
             {
                 formulaVariable.VariableSettings.Output.MaxLength = output.MaxLength;
@@ -1258,16 +1257,16 @@ namespace LvConverter
             return formulaVariable.CreateLinked($"DataBarData({(Context.DocumentConverter.IsNameOfVariable(variableName) ? QuoteData(variableName) : variableName)},\"{lengthList}\",\"{maxLength}\",\"{(HasBarcodeCompositeData ? "1" : "0")}\")");
         }
 
-        private Converter.Formula UpdateFormulaExpression(string variableName, string expression)
+        private global::Converter.Formula UpdateFormulaExpression(string variableName, string expression)
         {
             // A formula lookup that returns null means the name is not an existing formula (a
             // plain value or another variable kind), so a new linked formula wraps it first; the
             // template is then applied to that wrapper's expression.
-            Converter.Formula formula = Context.Document.Variables.Formulas[variableName];
+            global::Converter.Formula formula = Context.Document.Variables.Formulas[variableName];
             if (formula == null)
             {
-                FormulaVariable formulaVariable = new FormulaVariable(Context, ObjectName + "_Data", forMainObjectVariable: false);
-                Converter.Output output = OutputSettingsOfVariable(variableName);
+                FormulaVariable formulaVariable = new FormulaVariable(Context, ObjectName + "_Data", bConcatNameWithType: false);
+                global::Converter.Output output = OutputSettingsOfVariable(variableName);
                 formulaVariable.VariableSettings.Output.MaxLength = ((output != null) ? output.MaxLength : MaxDataLength);
                 string linkedName = formulaVariable.CreateLinked(Context.DocumentConverter.IsNameOfVariable(variableName) ? QuoteData(variableName) : variableName);
                 formula = Context.Document.Variables.Formulas[linkedName];

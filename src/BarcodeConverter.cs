@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
-using Converter;
-using LvConstants;
-using LvObjects;
-using ULD;
+using Converter; using String = System.String;
+using static LvConverter.LvConstants;
+using static LvConverter.LvObjects;
 
 namespace LvConverter
 {
@@ -153,7 +152,7 @@ namespace LvConverter
         {
             LvObject = lvBarcode;
 
-            UldBarcode = new Converter.Barcode();
+            UldBarcode = new global::Converter.Barcode();
         }
 
         public Barcode_Object LvBarcode
@@ -161,9 +160,9 @@ namespace LvConverter
             get { return (Barcode_Object)LvObject; }
         }
 
-        public Converter.Barcode UldBarcode
+        public global::Converter.Barcode UldBarcode
         {
-            get { return (Converter.Barcode)UldObject; }
+            get { return (global::Converter.Barcode)UldObject; }
             set { UldObject = value; }
         }
 
@@ -240,13 +239,13 @@ namespace LvConverter
             ConvertAnchorPoint();
 
             //Code1D settings
-            UldBarcode.Code1D = new Converter.Code1D();
+            UldBarcode.Code1D = new global::Converter.Code1D();
             ConvertCode1D(UldBarcode.Code1D);
 
             // human readable text settings
             if (HasHumanReadable)
             {
-                UldBarcode.HumanReadable = new Converter.HumanReadable();
+                UldBarcode.HumanReadable = new global::Converter.HumanReadable();
                 ConvertHumanReadable(UldBarcode.HumanReadable);
             }
 
@@ -280,71 +279,71 @@ namespace LvConverter
         /// <summary>
         /// Every type listed here generates its check digit. Types not listed get None.
         /// </summary>
-        private Converter.Code1D.EnumCheck CheckCharacter
+        private global::Converter.Code1D.EnumCheck CheckCharacter
         {
             get
             {
-                var res = Converter.Code1D.EnumCheck.None;
+                var res = global::Converter.Code1D.EnumCheck.None;
 
                 switch (BarcodeType)
                 {
                     case LVCode1D.UCC12:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.UPCA:
                     case LVCode1D.UPC_EXTENDED_COUPON_CODE:
                     case LVCode1D.GS1_UPC_EXTENDED_COUPON_CODE:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.UPCA_PLUS_2:
                     case LVCode1D.UPCA_PLUS_5:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.UPCE:
                     case LVCode1D.UPCE_PLUS_2:
                     case LVCode1D.UPCE_PLUS_5:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
-                    case LVCode1D.EAN_UCC13: res = Converter.Code1D.EnumCheck.Generate; break;
+                    case LVCode1D.EAN_UCC13: res = global::Converter.Code1D.EnumCheck.Generate; break;
                     case LVCode1D.EAN13:
                     case LVCode1D.EAN13_PLUS_2:
                     case LVCode1D.EAN13_PLUS_5:
                     case LVCode1D.EAN_EXTENDED_COUPON_CODE:
                     case LVCode1D.GS1_EAN_EXTENDED_COUPON_CODE:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.EAN_UCC8:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.EAN8:
                     case LVCode1D.EAN8_PLUS_2:
                     case LVCode1D.EAN8_PLUS_5:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.UPCSHIP:
                     case LVCode1D.ITF14:
                     case LVCode1D.EAN_UCC14: 
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.INT2OF5M10: 
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.UCC_128:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.CODE128A:
                     case LVCode1D.CODE128B:
                     case LVCode1D.CODE128C:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.GERMANPOSTAL:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.POSTNET: 
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                     case LVCode1D.PLESSEY:
-                        res = Converter.Code1D.EnumCheck.Generate;
+                        res = global::Converter.Code1D.EnumCheck.Generate;
                         break;
                 }
 
@@ -352,7 +351,7 @@ namespace LvConverter
             }
         }
 
-        private void ConvertCode1D(Converter.Code1D code1d)
+        private void ConvertCode1D(global::Converter.Code1D code1d)
         {
             code1d.NarrowBarWidth = NarrowBarWidth;
 
@@ -392,9 +391,9 @@ namespace LvConverter
             }
         }
 
-        private void ConvertHumanReadable(Converter.HumanReadable humanReadable)
+        private void ConvertHumanReadable(global::Converter.HumanReadable humanReadable)
         {
-            humanReadable.Font = new Converter.Font();
+            humanReadable.Font = new global::Converter.Font();
 
             FontConversion conv;
 
@@ -416,8 +415,8 @@ namespace LvConverter
                 humanReadable.OutputMask = CustomHROutputMask;
                 // A source justification is used only if it names a member of the alignment enum.
                 // Otherwise the per-type default is used.
-                if (!string.IsNullOrEmpty(Enum.GetName(typeof(Converter.HumanReadable.EnumHRAlignment), HumanReadableJustification)))
-                    humanReadable.Alignment = (Converter.HumanReadable.EnumHRAlignment)HumanReadableJustification;
+                if (!string.IsNullOrEmpty(Enum.GetName(typeof(global::Converter.HumanReadable.EnumHRAlignment), HumanReadableJustification)))
+                    humanReadable.Alignment = (global::Converter.HumanReadable.EnumHRAlignment)HumanReadableJustification;
                 else
                     humanReadable.Alignment = DefaultHumanReadableAlignment;
                 humanReadable.Position = HumanReadablePosition;
@@ -438,7 +437,7 @@ namespace LvConverter
                     FontChoice = defaultText.font_choice,
                     XFactor = defaultText.xfactor,
                     YFactor = defaultText.yfactor,
-                    DlFontPtSize = Context.PrinterConverter.LvPrinterType == LvPrinterType.WINDOWS ? defaultText.DL_font_ptsize : (short)0
+                    DlFontPtSize = Context.PrinterConverter.LvPrinterType == LvPrinterType.Windows ? defaultText.DL_font_ptsize : (short)0
                 };
 
                 humanReadable.Gap = DefaultHumanReadableGap;
@@ -616,7 +615,7 @@ namespace LvConverter
                    BarcodeType == LVCode1D.ISBT128;
         }
 
-        private void AdjustBarcodeEAN13Location(Converter.Location location)
+        private void AdjustBarcodeEAN13Location(global::Converter.Location location)
         {
             switch (BarcodeOrientation)
             {
@@ -1714,7 +1713,7 @@ namespace LvConverter
             }
         }
 
-        public virtual Converter.HumanReadable.EnumHRAlignment DefaultHumanReadableAlignment
+        public virtual global::Converter.HumanReadable.EnumHRAlignment DefaultHumanReadableAlignment
         {
             get
             {
@@ -1738,34 +1737,34 @@ namespace LvConverter
                             case "clever":
                             case "citoh":
                             case "bellmark":
-                                return Converter.HumanReadable.EnumHRAlignment.Left;
+                                return global::Converter.HumanReadable.EnumHRAlignment.Left;
                             default:
-                                return Converter.HumanReadable.EnumHRAlignment.Center;
+                                return global::Converter.HumanReadable.EnumHRAlignment.Center;
                         }
                     default:
-                        return Converter.HumanReadable.EnumHRAlignment.Center;
+                        return global::Converter.HumanReadable.EnumHRAlignment.Center;
                 }
             }
         }
 
-        public virtual Converter.HumanReadable.EnumHRPosition HumanReadablePosition
+        public virtual global::Converter.HumanReadable.EnumHRPosition HumanReadablePosition
         {
             get
             {
                 // Source locations are zero-based and the enum is offset by one. Values with no
                 // enum member fall back to Below.
-                if (string.IsNullOrEmpty(Enum.GetName(typeof(Converter.HumanReadable.EnumHRPosition), LvBarcode.hr_location + 1)))
+                if (string.IsNullOrEmpty(Enum.GetName(typeof(global::Converter.HumanReadable.EnumHRPosition), LvBarcode.hr_location + 1)))
                     return DefaultHumanReadablePosition;
                 else
-                    return (Converter.HumanReadable.EnumHRPosition)(LvBarcode.hr_location + 1);
+                    return (global::Converter.HumanReadable.EnumHRPosition)(LvBarcode.hr_location + 1);
             }
         }
 
-        public virtual Converter.HumanReadable.EnumHRPosition DefaultHumanReadablePosition
+        public virtual global::Converter.HumanReadable.EnumHRPosition DefaultHumanReadablePosition
         {
             get
             {
-                return Converter.HumanReadable.EnumHRPosition.Below;
+                return global::Converter.HumanReadable.EnumHRPosition.Below;
             }
         }
 

@@ -1,4 +1,4 @@
-using LvObjects;
+using static LvConverter.LvObjects;
 using System;
 
 namespace LvConverter
@@ -117,7 +117,7 @@ namespace LvConverter
             // The line width is set twice: here the raw source thickness, and in the next settings
             // the converted value.
             UldBox.ShapeSettings.LineWidth = LvBox.horizontal_thickness;
-            UldBox.Type = global::Converter.Shape.EnumType.LINE;
+            UldBox.Type = global::Converter.Shape.EnumType.Line;
             UldBox.LineWidth = Geometry.LvCoordToCs(LvBox.horizontal_thickness);
         }
 

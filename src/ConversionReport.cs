@@ -129,7 +129,7 @@ namespace LvConverter
         /// </summary>
         /// <param name="messageID">Message to add.</param>
         /// <param name="parameters">Message parameters.</param>
-        public void BeginScope(MessageID messageID, object[] parameters)
+        public void BeginScope(MessageID messageID, params object[] parameters)
         {
             // The scope header starts as Info; EndScope later raises its severity to the worst
             // nested severity and swaps its ID for the outcome message.
@@ -163,7 +163,7 @@ namespace LvConverter
             MessageID msgIDError,
             MessageID msgIDFatalError,
             object[] parameters,
-            bool bInfoOptional)
+            bool bInfoOptional = false)
         {
             // The root collection is never popped, so an unmatched EndScope is ignored and the
             // stack never empties.
@@ -266,7 +266,7 @@ namespace LvConverter
         /// <param name="severity">The severity.</param>
         /// <param name="messageID">Message to add.</param>
         /// <param name="parameters">Message parameters.</param>
-        public void AddMessage(MessageSeverity severity, MessageID messageID, object[] parameters)
+        public void AddMessage(MessageSeverity severity, MessageID messageID, params object[] parameters)
         {
             if (parameters == null)
                 parameters = new object[] { };
@@ -288,7 +288,7 @@ namespace LvConverter
         /// <param name="severity">The severity.</param>
         /// <param name="msgID">The message ID.</param>
         /// <param name="parameters">The parameters.</param>
-        public void ProcessException(Exception ex, MessageSeverity severity, MessageID msgID, object[] parameters)
+        public void ProcessException(Exception ex, MessageSeverity severity, MessageID msgID, params object[] parameters)
         {
             // A ConversionException carries its own severity, ID and parameters, which take
             // precedence over the caller's arguments.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SystemInt = System.Int32;
 using ULDLabel = Converter.LabelDocument;
-using LvLab = LvLabel.Label;
+using LvLab = LvConverter.LvLabel.Label;
 using System.Windows.Interop;
 using System.Runtime.CompilerServices;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Data.OleDb;
 using System.IO;
-using Converter.Database;
+using static Converter.Database;
 
 namespace LvConverter
 {

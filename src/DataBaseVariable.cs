@@ -1,5 +1,5 @@
-using Converter;
-using LvObjects;
+using Converter; using String = System.String;
+using static LvConverter.LvObjects;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ namespace LvConverter
     public abstract class DataBaseVariable : CsVariable
     {
         protected abstract string ConnectionString { get; }
-        protected abstract Converter.Database.ConnectionTechnology Technology { get; }
+        protected abstract global::Converter.Database.ConnectionTechnology Technology { get; }
         protected abstract string ConnectionName { get; }
 
         public virtual string FieldValue { get; set; }
@@ -100,11 +100,11 @@ namespace LvConverter
         {
             // Reuse needs a case-insensitive name match and the same technology; SingleOrDefault
             // throws if two databases match.
-            Converter.Database converterDb = Context.Document.Databases.SingleOrDefault(db => string.Compare(db.Name, this.ConnectionName, true) == 0 && db.Technology == this.Technology);
+            global::Converter.Database converterDb = Context.Document.Databases.SingleOrDefault(db => string.Compare(db.Name, this.ConnectionName, true) == 0 && db.Technology == this.Technology);
             if (converterDb == null)
             {
                 //Create Database
-                converterDb = new Converter.Database()
+                converterDb = new global::Converter.Database()
                 {
                     CreationMode = Context.Options.AdvancedOptions.DataBaseCreationMode,
                     Name = ConnectionName,
@@ -483,7 +483,7 @@ namespace LvConverter
             }
         }
 
-        protected virtual void UpdateDataBaseCollection(Converter.Database db)
+        protected virtual void UpdateDataBaseCollection(global::Converter.Database db)
         {
             // Only a warning: further databases are still added.
             if (Context.Document.Databases.Count > 0)

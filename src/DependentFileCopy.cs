@@ -141,7 +141,7 @@ namespace LvConverter
                 }
                 else if (File.Exists(destinationFile))
                 {
-                    if (mode == ExternalFilesCreationMode.Overwrite)
+                    if (mode == ExternalFilesCreationMode.OverWrite)
                     {
                         CopyDependentFile(dependentFile.SourceFile.FullName, destinationFile, true);
                     }

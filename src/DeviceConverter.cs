@@ -108,9 +108,9 @@ namespace LvConverter
             if (data.PropertyExists("tgtheight") && data.PropertyExists("tgtwidth"))
             {
                 // target font dimensions
-                var fontHeightPix = data.GetProperty<double>("tgtheight", 1.0);
-                var fontWidthPix = data.GetProperty<double>("tgtwidth", 1.0);
-                var fontIntLeadPix = data.GetProperty<double>("tgtinternalleading", 0.0);
+                var fontHeightPix = data.GetProperty("tgtheight", 1.0);
+                var fontWidthPix = data.GetProperty("tgtwidth", 1.0);
+                var fontIntLeadPix = data.GetProperty("tgtinternalleading", 0.0);
                 // Factors below 1 are raised to 1 so a zero factor cannot collapse the size.
                 var factY = Math.Max(fontSrc.YFactor, 1);
                 var factX = Math.Max(fontSrc.XFactor, 1);
@@ -166,9 +166,9 @@ namespace LvConverter
             var fontWidth1Pix = fontSrc.Width * fontSrc.XFactor;
 
             // target font dimensions
-            var fontHeightAdjust = data.GetProperty<double>("tgtheightadjust", 1.0);
+            var fontHeightAdjust = data.GetProperty("tgtheightadjust", 1.0);
             // If no width adjust is set, the height adjust is used for width too.
-            var fontWidthAdjust = data.GetProperty<double>("tgtwidthadjust", fontHeightAdjust);
+            var fontWidthAdjust = data.GetProperty("tgtwidthadjust", fontHeightAdjust);
             // tall and thin fonts tend to come out flat so we have full width adjust
             fontTgt.Height = Context.PrinterConverter.VertPixelToMM(fontHeight1Pix);
             fontTgt.Width = Context.PrinterConverter.HorzPixelToMM(fontWidth1Pix);

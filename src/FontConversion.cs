@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using Converter;
+using Converter; using String = System.String;
 
 namespace LvConverter
 {
@@ -343,7 +343,7 @@ namespace LvConverter
 		/// depend on them. Any exception is reported instead of being thrown, which leaves f partly
 		/// filled.
 		/// </summary>
-		public void ConvertFont( ref Converter.Font f )
+		public void ConvertFont( ref global::Converter.Font f )
 		{
 			try
 			{
@@ -426,7 +426,7 @@ namespace LvConverter
 		/// is reported. A TrueType choice, or an empty font name from the PFT list, returns after
 		/// setting only the face name.
 		/// </summary>
-		private void DoNativePrinterFontConversion( ref Converter.Font f )
+		private void DoNativePrinterFontConversion( ref global::Converter.Font f )
 		{
 			if ( Context.PrinterConverter.NativeToCsPrnConv != null )
 			{
@@ -487,7 +487,7 @@ namespace LvConverter
 			Context.Report.AddMessage( MessageSeverity.Error, MessageID.NativeFontNotSupported );
 		}
 
-		private void SetDefaultFontOnNativeConversion(Converter.Font f)
+		private void SetDefaultFontOnNativeConversion(global::Converter.Font f)
 		{
 			// Estimates the width ratio by assuming a glyph is half as wide as it is high; width
 			// 10 and height 20 give (0.5/0.5) = 100%. A FontActualHeight of 0 makes the double
@@ -522,7 +522,7 @@ namespace LvConverter
 		}
 
 
-		private void DoExtendedPrinterFontConversion( ref Converter.Font f )
+		private void DoExtendedPrinterFontConversion( ref global::Converter.Font f )
 		{
 			// Extract fonts list from printer PFT file
 			string [] printerFontsList = Context.Loader.ObtainPrinterFontsList();
@@ -577,7 +577,7 @@ namespace LvConverter
 			}
 		}
 
-		private void CalculateWidthRatioForVectorFont( Converter.Font f, string fontName )
+		private void CalculateWidthRatioForVectorFont( global::Converter.Font f, string fontName )
 		{
 			f.IsVectorFont = true;
 			f.WidthRatio = 100;
@@ -592,7 +592,7 @@ namespace LvConverter
 		/// substitution or a font-existence check. The height is in points only when DlFontPtSize
 		/// &gt; 0; otherwise it is in hundredths of a mm.
 		/// </summary>
-		private string ProcessTrueTypeFont( Converter.Font f )
+		private string ProcessTrueTypeFont( global::Converter.Font f )
 		{
 			string riFontName = DlFontName;
 

@@ -1,5 +1,5 @@
-using Converter;
-using LvObjects;
+using Converter; using String = System.String;
+using static LvConverter.LvObjects;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

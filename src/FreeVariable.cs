@@ -123,7 +123,7 @@ namespace LvConverter
             else
             {
                 ExternalFilesCreationMode creationMode = this.Context.Options.AdvancedOptions.CreationModeForExternalFiles;
-                if (ExternalFilesCreationMode.OverwriteFile == creationMode)
+                if (ExternalFilesCreationMode.OverWrite == creationMode)
                 {
                     // overwrite
                 }

@@ -1,7 +1,7 @@
 using System;
 
 using Converter;
-using LvLabel;
+using static LvConverter.LvLabel;
 
 namespace LvConverter
 {

@@ -16,9 +16,9 @@ namespace LvConverter
 			return newSize;
 		}
 
-		public static Converter.Location ConvertLocation( int x1, int y1 )
+		public static global::Converter.Location ConvertLocation( int x1, int y1 )
 		{
-			var location = new Converter.Location { AnchorPoint = Converter.Location.EnumAnchor.TopLeft, X = LvCoordToCs( x1 ), Y = LvCoordToCs( y1 ) };
+			var location = new global::Converter.Location { AnchorPoint = global::Converter.Location.EnumAnchor.TopLeft, X = LvCoordToCs( x1 ), Y = LvCoordToCs( y1 ) };
 			return location;
 		}
 
@@ -97,25 +97,25 @@ namespace LvConverter
 		/// <summary>
 		/// Each orientation code 0..3 picks the corner used as anchor; other values throw.
 		/// </summary>
-		public static Converter.Location.EnumAnchor LvAnchrorPointToCSRotation( int orientation )
+		public static global::Converter.Location.EnumAnchor LvAnchrorPointToCSRotation( int orientation )
 		{
-			Converter.Location.EnumAnchor ret;
+			global::Converter.Location.EnumAnchor ret;
 			switch ( orientation )
 			{
 				case 0:
-					ret = Converter.Location.EnumAnchor.TopLeft;
+					ret = global::Converter.Location.EnumAnchor.TopLeft;
 					break;
 
 				case 1:
-					ret = Converter.Location.EnumAnchor.BottomLeft;
+					ret = global::Converter.Location.EnumAnchor.BottomLeft;
 					break;
 
 				case 2:
-					ret = Converter.Location.EnumAnchor.TopRight;
+					ret = global::Converter.Location.EnumAnchor.TopRight;
 					break;
 
 				case 3:
-					ret = Converter.Location.EnumAnchor.BottomRight;
+					ret = global::Converter.Location.EnumAnchor.BottomRight;
 					break;
 
 				default:

@@ -1,6 +1,6 @@
 #region
 
-using LvConstants;
+using static LvConverter.LvConstants;
 using System.IO;
 
 #endregion

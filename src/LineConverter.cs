@@ -21,7 +21,7 @@ namespace LvConverter
 			: this(context, lvLine, lvObj, 0)
         {
 			LvObject = lvLine;
-			UldLine = new Converter.Shape();
+			UldLine = new global::Converter.Shape();
 		}
 
 		/// <summary>
@@ -31,14 +31,14 @@ namespace LvConverter
 			: this(context, lvLine, lvObj, 0)
         {
 			LvObject = lvLine;
-			UldLine = new Converter.Shape();
+			UldLine = new global::Converter.Shape();
 			bUsedForBoxConversion = bBoxLine;
 		}
 
         public LineConverter(ConversionContext context, LvObjects.Line_Object lvLine, LvObjects.Object lvObj, int compensation) : base(context, lvObj)
         {
             LvObject = lvLine;
-            UldLine = new Converter.Shape();
+            UldLine = new global::Converter.Shape();
             _compensation = compensation;
         }
 
@@ -53,9 +53,9 @@ namespace LvConverter
         /// <summary>
 		/// Returns the Converted Uld Line
 		/// </summary>
-		public Converter.Shape UldLine
+		public global::Converter.Shape UldLine
         {
-            get { return (Converter.Shape)UldObject; }
+            get { return (global::Converter.Shape)UldObject; }
             set { UldObject = value; }
         }
 
@@ -110,7 +110,7 @@ namespace LvConverter
         /// <summary>
         /// Converts location for the line
         /// </summary>
-        override protected Converter.Location ConvertLocation()
+        override protected global::Converter.Location ConvertLocation()
         {
 			return base.ConvertLocation();
         }
@@ -150,7 +150,7 @@ namespace LvConverter
 
 			if (Context.Document.Objects.Shapes == null)
 			{
-				Context.Document.Objects.Shapes = new Converter.ShapeCollection();
+				Context.Document.Objects.Shapes = new global::Converter.ShapeCollection();
 			}
 
 			Context.Document.Objects.Shapes.Add(UldLine);
@@ -168,7 +168,7 @@ namespace LvConverter
         {
             base.InitSettings();
 
-            UldLine.Type = Converter.Shape.EnumType.Line;
+            UldLine.Type = global::Converter.Shape.EnumType.Line;
 
             // The width is converted after adding compensation, then the cancellation is taken off
             // in target units. With compensation 0 and a one-unit cancellation of c, a 3-unit line
@@ -191,7 +191,7 @@ namespace LvConverter
             UldLine.ShapeSettings.UseBorder = true;
             // Square caps extend the stroke by half the width at each end, which the size
             // reduction in ConvertSize allows for.
-            UldLine.ShapeSettings.LineDashCap = Converter.ShapeSettings.EnumCapStyle.Square;
+            UldLine.ShapeSettings.LineDashCap = global::Converter.ShapeSettings.EnumCapStyle.Square;
         }
 
         /// <summary>
@@ -237,7 +237,7 @@ namespace LvConverter
             // inclusive-mode increment.
             var lineWidth = IsVerticalLine ? x2 - x1 : y2 - y1;
 
-            UldLine.Location.AnchorPoint = Converter.Location.EnumAnchor.TopLeft;
+            UldLine.Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopLeft;
             UldLine.Location.X = x1 + lineWidth / 2;
             UldLine.Location.Y = y1 + lineWidth / 2;
 

@@ -336,5 +336,41 @@ namespace LvConverter
             /// </summary>
             BaseCustom = 255 /* Custom base.*/
         };
+
+        /// <summary>
+        /// The 0..3 object orientation code, named by the target rotation that
+        /// Geometry.LvOrientationToCSRotation gives for it: 1 gives 2700 and 2 gives 900. So Row90
+        /// starts at the top-right corner (x2,y1), the anchor LvAnchrorPointToCSRotation picks for 2.
+        /// </summary>
+        public enum EnumRotation
+        {
+            Row0 = 0,
+            Row270 = 1,
+            Row90 = 2,
+            Row180 = 3
+        }
+
+        /// <summary>
+        /// The same 0..3 orientation code under the paragraph's names, which count the codes in
+        /// order: ROT180 (2, target 900) moves the start along X and ROT270 (3, target 1800) along Y.
+        /// Constants rather than an enum, because they are case labels of a switch on a short.
+        /// </summary>
+        public static class LvShapeOrientation
+        {
+            public const short NORMAL = 0;
+            public const short ROT90 = 1;
+            public const short ROT180 = 2;
+            public const short ROT270 = 3;
+        }
+
+        /// <summary>
+        /// Barcode_Object.hr_justification codes. They are cast straight to
+        /// HumanReadable.EnumHRAlignment, which the 2D converter fills with a zero-based field plus
+        /// one; 0 names no alignment and selects the per-type default.
+        /// </summary>
+        public enum LVHumanReadableJustification
+        {
+            LV_HRT_JUST_CENTER = 2
+        }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Data.Odbc;
 using Converter;
-using Converter.Database;
+using static Converter.Database;
 
 namespace LvConverter
 {

@@ -23,7 +23,7 @@ namespace LvConverter
         {
             _Context = context;
             LvObject = lvObj;
-            UldOLE = new Converter.OLEObject();
+            UldOLE = new global::Converter.OLEObject();
         }
         private ConversionContext _Context;
         public ConversionContext Context
@@ -36,12 +36,12 @@ namespace LvConverter
 
         protected void InitSettings()
         {
-            UldOLE.Location = new Converter.Location();
+            UldOLE.Location = new global::Converter.Location();
             // This replaces the location created on the line above, so only the converted value is
             // kept.
             UldOLE.Location = Geometry.ConvertLocation(LvOLEObject.x1, LvOLEObject.y1);
             UldOLE.Size = Geometry.ConvertSize(LvOLEObject.x1, LvOLEObject.y1, LvOLEObject.x2, LvOLEObject.y2);
-            UldOLE.ShapeSettings = new Converter.ShapeSettings();
+            UldOLE.ShapeSettings = new global::Converter.ShapeSettings();
 
             UldOLE.ShapeSettings.IsPrintable = IsPrintable;
             UldOLE.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(LvOLEObject.orientation);
@@ -80,7 +80,7 @@ namespace LvConverter
                     Context.Report.AddMessage(MessageSeverity.Error, MessageID.ObjectTypeNotSupported, TypeObject);
                     break;
             }
-            if (Context.Document.Objects.OLEObjects == null) { Context.Document.Objects.OLEObjects = new Converter.OLEObjectCollection(); }
+            if (Context.Document.Objects.OLEObjects == null) { Context.Document.Objects.OLEObjects = new global::Converter.OLEObjectCollection(); }
             Context.Document.Objects.OLEObjects.Add(UldOLE);
         }
 
@@ -88,9 +88,9 @@ namespace LvConverter
         {
             get { return (LvObjects.OLEObject)LvObject; }
         }
-        public Converter.OLEObject UldOLE
+        public global::Converter.OLEObject UldOLE
         {
-            get { return (Converter.OLEObject)UldObject; }
+            get { return (global::Converter.OLEObject)UldObject; }
             set { UldObject = value; }
         }
 

@@ -1,6 +1,6 @@
 using System.Data.OleDb;
 using System.IO;
-using Converter.Database;
+using static Converter.Database;
 
 namespace LvConverter
 {

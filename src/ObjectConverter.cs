@@ -1,4 +1,4 @@
-using LvObjects;
+using static LvConverter.LvObjects;
 using System;
 using System.Runtime.CompilerServices;
 
@@ -157,7 +157,7 @@ namespace LvConverter
         /// </summary>
         public virtual bool IsObjectShifted(PrinterConverter printerConv)
         {
-            if (printerConv.LvPrinterType != LvPrinterType.Thermal)
+            if (printerConv.LvPrinterType == LvPrinterType.Windows)
             {
                 return false;
             }
@@ -281,10 +281,10 @@ namespace LvConverter
                     switch ((global::Converter.Text.EnumAlignment)alignment)
                     {
                         case global::Converter.Text.EnumAlignment.allCenter:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TOP_CENTER;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopCenter;
                             break;
                         case global::Converter.Text.EnumAlignment.allRight:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TOP_RIGHT;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopRight;
                             break;
                     }
 
@@ -294,15 +294,15 @@ namespace LvConverter
                     switch ((global::Converter.Text.EnumAlignment)alignment)
                     {
                         case global::Converter.Text.EnumAlignment.allLeft:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TOP_LEFT;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopLeft;
                             Location.Y += Size.Height;
                             break;
                         case global::Converter.Text.EnumAlignment.allCenter:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TOP_CENTER;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopCenter;
                             Location.Y += MoveObject(BaseObject.y1, BaseObject.y2, alignment);
                             break;
                         case global::Converter.Text.EnumAlignment.allRight:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TOP_RIGHT;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopRight;
                             break;
                     }
 
@@ -311,14 +311,14 @@ namespace LvConverter
                     switch ((global::Converter.Text.EnumAlignment)alignment)
                     {
                         case global::Converter.Text.EnumAlignment.allLeft:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BOTTOM_LEFT;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomLeft;
                             break;
                         case global::Converter.Text.EnumAlignment.allCenter:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BOTTOM_CENTER; 
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomCenter; 
                             Location.Y += MoveObject(BaseObject.y1, BaseObject.y2, alignment);
                             break;
                         case global::Converter.Text.EnumAlignment.allRight:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BOTTOM_RIGHT; 
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomRight; 
                             Location.Y += MoveObject(BaseObject.y1, BaseObject.y2, alignment);
                             break;
                     }
@@ -328,15 +328,15 @@ namespace LvConverter
                     switch ((global::Converter.Text.EnumAlignment)alignment)
                     {
                         case global::Converter.Text.EnumAlignment.allLeft:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BOTTOM_LEFT;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomLeft;
                             Location.X += Size.Width;
                             break;
                         case global::Converter.Text.EnumAlignment.allCenter:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BOTTOM_CENTER; 
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomCenter; 
                             Location.X += MoveObject(BaseObject.x1, BaseObject.x2, alignment);
                             break;
                         case global::Converter.Text.EnumAlignment.allRight:
-                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BOTTOM_RIGHT;
+                            Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomRight;
                             break;
                     }
 

@@ -5,18 +5,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Converter;
-using LabelRender;
-using LabelView.General;
-using LabelView.Printers;
-using LvConverter.JobConverter;
-using LvConverter.Logic;
-using LvConverter.Utils;
-using LvConverter.ViewMaestro.Document;
-using LvLabel;
-using LvLayoutObjects;
-using LvObjects;
-using SystemsGeneral.VersionControl;
+using Converter; using String = System.String;
+using static LvConverter.LvLabel;
+using static LvConverter.LvObjects;
 
 namespace LvConverter
 {

@@ -1,4 +1,3 @@
-using LvPclConfig;
 using System;
 using System.IO;
 
@@ -17,7 +16,7 @@ namespace LvConverter
         {
             _Context = context;
             LvObject = lbl;
-            UldPage = new Converter.Page();
+            UldPage = new global::Converter.Page();
         }
 
         public object LvObject { get; set; }
@@ -27,16 +26,16 @@ namespace LvConverter
             get { return (LvLabel.Label)this.LvObject; }
             set { this.LvObject = value; }
         }
-        public Converter.Page UldPage
+        public global::Converter.Page UldPage
         {
-            get { return (Converter.Page)this.UldObject; }
+            get { return (global::Converter.Page)this.UldObject; }
             set { this.UldObject = value; }
         }
 
         public void ConvertToUld()
         {
             // The page is recreated, discarding the instance from the constructor.
-            UldPage = new Converter.Page();
+            UldPage = new global::Converter.Page();
 
             UldPage.AutoSize = false;
             UldPage.AutomaticMargins = false;
@@ -75,7 +74,7 @@ namespace LvConverter
 
             // Orientations 0 and 2 are treated as portrait; every other value becomes landscape.
             UldPage.PageOrientation = LvPage.view_orientation == 0 || LvPage.view_orientation == 2 ?
-                Converter.Page.EnumOrientation.Portrait : Converter.Page.EnumOrientation.Landscape;
+                global::Converter.Page.EnumOrientation.Portrait : global::Converter.Page.EnumOrientation.Landscape;
 
 
             // The width adds the left margin twice, for symmetric side margins, while the height
@@ -211,17 +210,17 @@ namespace LvConverter
                 {
                     case LvConstants.LvObjectsDatasources.DATABASE:
                         {
-                            variable = new DBFVariable(Context, stDb.Value);
+                            variable = new DBFVariable(Context, stDb.Value, string.Empty);
                             break;
                         }
                     case LvConstants.LvObjectsDatasources.ODBCDB:
                         {
-                            variable = new ODBCVariable(Context, stDb.Value);
+                            variable = new ODBCVariable(Context, stDb.Value, null, string.Empty);
                             break;
                         }
                     case LvConstants.LvObjectsDatasources.OLEDB:
                         {
-                            variable = new OLEDBVariable(Context, stDb.Value);
+                            variable = new OLEDBVariable(Context, stDb.Value, null, string.Empty);
                             break;
                         }
                 }

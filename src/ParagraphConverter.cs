@@ -6,8 +6,8 @@ using System.Linq;
 using System.Windows;
 using Microsoft.Win32;
 using Converter;
-using LvObjects;
-using LvConstants;
+using static LvConverter.LvObjects;
+using static LvConverter.LvConstants;
 
 namespace LvConverter
 {
@@ -325,7 +325,7 @@ namespace LvConverter
             : base(context, lvObj)
         {
             LvObject = lvParagraph;
-            UldParagraph = new Converter.Text();
+            UldParagraph = new global::Converter.Text();
         }
 
         #endregion
@@ -519,7 +519,7 @@ namespace LvConverter
                 FreeVariable varM = new FreeVariable(Context, UldParagraph.Name);
                 varM.VariableSettings.Output.MaxLength = ParagraphCharsCount;
 
-                UldParagraph.Strings.Add(new Converter.String() { BackColor = ShapeSettings.BackColor, ForeColor = ShapeSettings.ForeColor,
+                UldParagraph.Strings.Add(new global::Converter.String() { BackColor = ShapeSettings.BackColor, ForeColor = ShapeSettings.ForeColor,
                                                                   Data = string.Empty, VariableName = varM.CreateFreeLocal(GetNormalizedParagraphString(parToParse)) });
 
                 UldParagraph.IsWordWrap = false;
@@ -527,7 +527,7 @@ namespace LvConverter
             }
             else
             {
-                UldParagraph.Strings.Add(new Converter.String() { BackColor = ShapeSettings.BackColor, ForeColor = ShapeSettings.ForeColor });
+                UldParagraph.Strings.Add(new global::Converter.String() { BackColor = ShapeSettings.BackColor, ForeColor = ShapeSettings.ForeColor });
                 NeedDatasourceProcessing = true;
 
                 if (IsDataSourceWhenPrinted && !string.IsNullOrEmpty(parToParse))
@@ -572,9 +572,9 @@ namespace LvConverter
                         UldParagraph.SampleStr = _parSampleString;
                 }
 
-                foreach (Converter.String uStr in UldParagraph.Strings)
+                foreach (global::Converter.String uStr in UldParagraph.Strings)
                 {
-                    uStr.Font = new Converter.Font();
+                    uStr.Font = new global::Converter.Font();
                     FontConversion conversion = new FontConversion(Context)
                     {
                         DlFontName = LvParagraph.DL_FontName,
@@ -671,7 +671,7 @@ namespace LvConverter
                 // when the height is in points and 2540 otherwise, which matches hundredths of a
                 // millimetre.
                 double vertDpiCore = Context.PrinterConverter.VertDPI;
-                Converter.Font font = UldParagraph.Strings[0].Font;
+                global::Converter.Font font = UldParagraph.Strings[0].Font;
 
                 // convert to hundredthInch
                 if (font.FontHeightInPoints)

@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Text;
-using LvConstants;
-using LvObjects;
+using static LvConverter.LvConstants;
+using static LvConverter.LvObjects;
 
 using Microsoft.Win32;
 
@@ -31,7 +31,7 @@ namespace LvConverter
             base(context, lvObj)
         {
             LvObject = lvPicture;
-            UldPicture = new Converter.Image();
+            UldPicture = new global::Converter.Image();
         }
 
         #endregion
@@ -53,11 +53,11 @@ namespace LvConverter
         /// <summary>
         /// Gets or sets picture object in CodeSoftware format.
         /// </summary>
-        public Converter.Image UldPicture
+        public global::Converter.Image UldPicture
         {
             get
             {
-                return (Converter.Image)UldObject;
+                return (global::Converter.Image)UldObject;
             }
             set
             {
@@ -133,11 +133,11 @@ namespace LvConverter
 
             switch (LvPicture.proportion_type)
             {
-                case LvPictureStretch.FixedRatio: UldPicture.ResizingMode = Converter.Image.EnumResizing.KeepAspectRatio; break;
+                case LvPictureStretch.FixedRatio: UldPicture.ResizingMode = global::Converter.Image.EnumResizing.KeepAspectRatio; break;
                 case LvPictureStretch.Stretchable:
-                default: UldPicture.ResizingMode = Converter.Image.EnumResizing.Adjustable; break;
+                default: UldPicture.ResizingMode = global::Converter.Image.EnumResizing.Adjustable; break;
                 case LvPictureStretch.NonResizable:
-                    UldPicture.ResizingMode = Converter.Image.EnumResizing.NoResizing;
+                    UldPicture.ResizingMode = global::Converter.Image.EnumResizing.NoResizing;
                     // Non-resizable images get the printer's DPI, rounded half up.
                     int printerType = Context.Loader.GetPclConfiguration().printer_type;
                     UldPicture.DeviceXDPI = (int)(Context.Loader.GetPrinterHDPI(printerType) + 0.5);
@@ -213,7 +213,7 @@ namespace LvConverter
             }
 
 
-            UldPicture.Mirror = (Converter.Image.EnumMirror)mirrorType;
+            UldPicture.Mirror = (global::Converter.Image.EnumMirror)mirrorType;
         }
 
         /// <summary>
@@ -233,7 +233,7 @@ namespace LvConverter
         private void AddPicture()
         {
             if (Context.Document.Objects.Images == null)
-                Context.Document.Objects.Images = new Converter.ImageCollection();
+                Context.Document.Objects.Images = new global::Converter.ImageCollection();
             Context.Document.Objects.Images.Add(UldPicture);
         }
 

@@ -1,9 +1,9 @@
 namespace LvConverter
 {
     using System;
-    using Converter;
-    using LvConstants;
-    using LvObjects;
+    using global::Converter;
+    using static LvConstants;
+    using static LvObjects;
     using Size = System.Drawing.Size;
     using Point = System.Windows.Point;
 

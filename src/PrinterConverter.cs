@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Converter;
+using Converter; using String = System.String;
 
 
 
@@ -22,7 +22,7 @@ namespace LvConverter
 		private readonly LvLabel.Label _lbl;
 		private readonly LvPclCfg _pclCfg;
 
-		private Converter.UldPrinter _uldPrinter;
+		private global::Converter.UldPrinter _uldPrinter;
 
 		private System.Windows.Point? windowsPrintingOffsets;
 
@@ -144,7 +144,7 @@ namespace LvConverter
 			}
 		}
 
-		public Converter.UldPrinter UldPrinter
+		public global::Converter.UldPrinter UldPrinter
 		{
 			get
 			{
@@ -160,7 +160,7 @@ namespace LvConverter
 			string newPrinterName = ConvertPrinterName();
 			string port = _pclCfg.printerPort;
 
-			_uldPrinter = new Converter.UldPrinter();
+			_uldPrinter = new global::Converter.UldPrinter();
 			_uldPrinter.PrinterName = newPrinterName;
 
 			_uldPrinter.Port = port;

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using LvConstants;
-using LvObjects;
-using Converter;
+using static LvConverter.LvConstants;
+using static LvConverter.LvObjects;
+using Converter; using String = System.String;
 using System.Text.RegularExpressions;
 
 namespace LvConverter
@@ -20,7 +20,7 @@ namespace LvConverter
 		protected readonly ConversionContext _context;
 		protected readonly LvLabel.Label _label;
 		protected readonly LvPclCfg _pclCfg;
-		protected readonly Converter.PrinterSettings _printerSettings;
+		protected readonly global::Converter.PrinterSettings _printerSettings;
 
         private readonly string _jobModExtension = ".jms";
 		#endregion
@@ -38,7 +38,7 @@ namespace LvConverter
 			_context = context;
 			_label = lbl;
 			_pclCfg = pclCfg;
-			_printerSettings = new Converter.PrinterSettings();
+			_printerSettings = new global::Converter.PrinterSettings();
 		}
 
 		#endregion
@@ -51,7 +51,7 @@ namespace LvConverter
 
 		#region IPrinterConverter's implementation
 
-		public Converter.PrinterSettings PrinterSettings { get { return _printerSettings; } }
+		public global::Converter.PrinterSettings PrinterSettings { get { return _printerSettings; } }
 
 		public void ConvertToUld()
 		{

@@ -16,7 +16,7 @@ namespace LvConverter
         List<TagPropertyConverter> _tagProperties;
         List<BlockConverter> _blocks;
         private RfTag _rfTag;
-        private Converter.RFTag _resultRfTag;
+        private global::Converter.RFTag _resultRfTag;
         #endregion
 
         public RfidConverter(ConversionContext context)
@@ -86,7 +86,7 @@ namespace LvConverter
 
         private void FinalizeRfidTagConversion()
         {
-            _resultRfTag = new Converter.RFTag
+            _resultRfTag = new global::Converter.RFTag
             {
                 Name = _name,
                 ID = _id,
@@ -95,7 +95,7 @@ namespace LvConverter
 
             if (_resultRfTag.TagProperties == null)
             {
-                _resultRfTag.TagProperties = new List<Converter.TagProperty>();
+                _resultRfTag.TagProperties = new List<global::Converter.TagProperty>();
             }
 
             foreach (TagPropertyConverter tpConv in _tagProperties)
@@ -107,7 +107,7 @@ namespace LvConverter
                     tpConv.Value = UpdateValueAccordingToMeasureSystem(tpConv.Name, tpConv.Value).ToString();
                 }
 
-                Converter.TagProperty tp = new Converter.TagProperty
+                global::Converter.TagProperty tp = new global::Converter.TagProperty
                 {
                     Name = tpConv.Name,
                     Value = tpConv.Value,
@@ -118,12 +118,12 @@ namespace LvConverter
 
             if (_resultRfTag.Blocks == null)
             {
-                _resultRfTag.Blocks = new List<Converter.Block>();
+                _resultRfTag.Blocks = new List<global::Converter.Block>();
             }
 
             foreach (BlockConverter blkConv in _blocks)
             {
-                Converter.Block newBlk = new Converter.Block();
+                global::Converter.Block newBlk = new global::Converter.Block();
                 newBlk.Attributes = blkConv.Attributes;
                 newBlk.Data = blkConv.Data;
                 newBlk.DataFormat = blkConv.DataFormat;
@@ -142,16 +142,16 @@ namespace LvConverter
             }
         }
 
-        private void ProcessBlockFields(Converter.Block blk, BlockConverter block)
+        private void ProcessBlockFields(global::Converter.Block blk, BlockConverter block)
         {
             if (blk.BlockFields == null)
             {
-                blk.BlockFields = new List<Converter.TagBlockField>();
+                blk.BlockFields = new List<global::Converter.TagBlockField>();
             }
 
             foreach (FieldConverter fConv in block.Fields)
             {
-                Converter.TagBlockField fld = new Converter.TagBlockField();
+                global::Converter.TagBlockField fld = new global::Converter.TagBlockField();
                 fld.DataType = fConv.DataType;
                 fld.Flags = fConv.Flags;
                 fld.LinkedObjectName = fConv.LinkedObjectName;
@@ -212,7 +212,7 @@ namespace LvConverter
 
         public ConversionContext Context { get { return _Context; } }
 
-        public Converter.RFTag RfTag { get { return _resultRfTag; } }
+        public global::Converter.RFTag RfTag { get { return _resultRfTag; } }
     }
 
     public class TagPropertyConverter : IConverter
@@ -279,7 +279,7 @@ namespace LvConverter
 
         public string Name;
         public int Size;
-        public Converter.Block.EnumFormat DataFormat;
+        public global::Converter.Block.EnumFormat DataFormat;
         public int Attributes;
         public int Retries;
         public string LinkedObjectName;
@@ -314,31 +314,31 @@ namespace LvConverter
                 switch (dt)
                 {
                     case enumRfTagBlockDataType.enumBlkDataBinary:
-                        DataFormat = Converter.Block.EnumFormat.Binary;
+                        DataFormat = global::Converter.Block.EnumFormat.Binary;
                         break;
                     case enumRfTagBlockDataType.enumBlkDataDécNumber:
-                        DataFormat = Converter.Block.EnumFormat.DecNumber;
+                        DataFormat = global::Converter.Block.EnumFormat.DecNumber;
                         break;
                     case enumRfTagBlockDataType.enumBlkDataHexNumber:
-                        DataFormat = Converter.Block.EnumFormat.HexNumber;
+                        DataFormat = global::Converter.Block.EnumFormat.HexNumber;
                         break;
                     case enumRfTagBlockDataType.enumBlkDataNumber:
-                        DataFormat = Converter.Block.EnumFormat.Number;
+                        DataFormat = global::Converter.Block.EnumFormat.Number;
                         break;
                     case enumRfTagBlockDataType.enumBlkDataRawBinary:
-                        DataFormat = Converter.Block.EnumFormat.RawBinary;
+                        DataFormat = global::Converter.Block.EnumFormat.RawBinary;
                         break;
                     case enumRfTagBlockDataType.enumBlkDataText:
-                        DataFormat = Converter.Block.EnumFormat.Text;
+                        DataFormat = global::Converter.Block.EnumFormat.Text;
                         break;
                     case enumRfTagBlockDataType.enumBlkDataUserData:
-                        DataFormat = Converter.Block.EnumFormat.UserData;
+                        DataFormat = global::Converter.Block.EnumFormat.UserData;
                         break;
                     case enumRfTagBlockDataType.enumBlkDataUserStream:
-                        DataFormat = Converter.Block.EnumFormat.UserStream;
+                        DataFormat = global::Converter.Block.EnumFormat.UserStream;
                         break;
                     default:
-                        DataFormat = Converter.Block.EnumFormat.Binary;
+                        DataFormat = global::Converter.Block.EnumFormat.Binary;
                         break;
                 }
 

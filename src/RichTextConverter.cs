@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
-using LvConstants;
-using LvObjects;
+using static LvConverter.LvConstants;
+using static LvConverter.LvObjects;
 using System.IO;
 using Converter = Converter;
 
@@ -26,11 +26,11 @@ namespace LvConverter
 
         #region Overrides from PluginConverter, ObjectConverter
 
-        public override Converter.OtherObject UldPlugin
+        public override global::Converter.OtherObject UldPlugin
         {
             get
             {
-                return (Converter.OtherObject)this.UldObject;
+                return (global::Converter.OtherObject)this.UldObject;
             }
             set
             {
@@ -44,17 +44,17 @@ namespace LvConverter
 
             // Replaces the object built by the base class with a RichTextField; the settings and
             // the font depend on this object.
-            UldPlugin = new Converter.RichTextField { Name = LvPlugin.object_name, };
+            UldPlugin = new global::Converter.RichTextField { Name = LvPlugin.object_name, };
             InitSettings();
 
             // Manual data keeps no converted font; for the other sources the default font is
             // converted, with a warning.
-            if (LvPlugin.datasource != (int)LvObjects.Enums.DatasourceType.Manual)
+            if (LvPlugin.datasource != (int)LvConstants.LvObjectsDatasources.FIXEDDATASOURCE)
                 ConvertFont();
             ConvertText();
             ProcessDataSource();
 
-            if (LvPlugin.datasource == (int)LvObjects.Enums.DatasourceType.PrintTime)
+            if (LvPlugin.datasource == (int)LvConstants.LvObjectsDatasources.WHENPRINTED)
             {
                 Context.Report.AddMessage(MessageSeverity.Warning, MessageID.RTFWhenPrintedDefaultLength);
             }
@@ -64,7 +64,7 @@ namespace LvConverter
         {
             try
             {
-                UldPlugin.Font = new Converter.Font();
+                UldPlugin.Font = new global::Converter.Font();
                 new FontConversion(Context)
                 {
                     // The label's own font name and point size are replaced by the fixed Arial, 7
@@ -90,11 +90,11 @@ namespace LvConverter
         private void ConvertText()
         {
             if (Context.Document.Objects.OtherObjects == null)
-                Context.Document.Objects.OtherObjects = new Converter.OtherObjects();
+                Context.Document.Objects.OtherObjects = new global::Converter.OtherObjects();
 
             // The field is registered in the document before the data source is processed, and the
             // data source then fills the same instance.
-            Context.Document.Objects.OtherObjects.RichTextFields.Add((Converter.RichTextField)UldPlugin);
+            Context.Document.Objects.OtherObjects.RichTextFields.Add((global::Converter.RichTextField)UldPlugin);
         }
 
         public override bool IsIncrementable

@@ -5,8 +5,8 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Converter;
-using LvConstants;
-using LvObjects;
+using static LvConverter.LvConstants;
+using static LvConverter.LvObjects;
 using Size = System.Drawing.Size;
 using Text = Converter.Text;
 using Point = System.Windows.Point;
@@ -67,13 +67,13 @@ namespace LvConverter
             UldText.Location.AnchorPoint = Geometry.LvAnchrorPointToCSRotation(LvText.orientation);
             if (UldText.Strings == null)
             {
-                UldText.Strings = new List<Converter.String>();
+                UldText.Strings = new List<global::Converter.String>();
             }
 
             // Everything below reads and writes Strings[0]; if Strings already held entries, the
             // new string would not be at index 0.
-            UldText.Strings.Add(new Converter.String());
-            UldText.Strings[0].Font = new Converter.Font();
+            UldText.Strings.Add(new global::Converter.String());
+            UldText.Strings[0].Font = new global::Converter.Font();
             UldText.Strings[0].Font.Charset = LvText.CharSet;
             // A fixed data source counts as image text and gets no sample string.
             bool imageText = TypeDataSource == LvConstants.LvObjectsDatasources.FIXEDDATASOURCE;

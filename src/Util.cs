@@ -135,7 +135,7 @@ namespace LvConverter
                 // path.
                 switch (mode)
                 {
-                    case ExternalFilesCreationMode.OverwriteFileIfExists:
+                    case ExternalFilesCreationMode.OverWrite:
                         File.Copy(sourceFileName, sMediaFile, true);
                         break;
 

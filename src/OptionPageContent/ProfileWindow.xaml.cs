@@ -14,7 +14,7 @@ namespace LvConverter.OptionPageContent
         /// </summary>
         public ProfileWindow(OptionsProfile profile)
         {            
-            Title = string.Format(Resources.IDS_Title_ProfileEditingWindow, profile.ProfileName);
+            Title = string.Format(Properties.Resources.IDS_Title_ProfileEditingWindow, profile.ProfileName);
             InitializeComponent();
 
             // Replaces whatever content the XAML declared; the window only hosts the profile
