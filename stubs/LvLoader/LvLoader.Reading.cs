@@ -1,4 +1,4 @@
-// Stand-in for the native label engine: reads the text description of a label (stubs/LvLoader/FORMAT.md)
+// Stand-in for the native label engine: reads the text description of a label (README.md, "Label description format")
 // instead of the binary label format, filling the record structs by reflection on their field names.
 using System;
 using System.Collections.Generic;

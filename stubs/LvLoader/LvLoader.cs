@@ -1,5 +1,5 @@
 // Stand-in for the native label engine (Context.Loader): it reads a text description of a label
-// (stubs/LvLoader/FORMAT.md) instead of the binary label format; LvLoader.Reading.cs reads the file.
+// (README.md, "Label description format") instead of the binary label format; LvLoader.Reading.cs reads the file.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -8,7 +8,7 @@ using LvConverter;
 namespace LvConverter.Tests
 {
     /// <summary>
-    /// Converts a label description (the stand-in loader's format, stubs/LvLoader/FORMAT.md) the
+    /// Converts a label description (the stand-in loader's format, README.md) the
     /// way the host does: options, Converter with passwords, ConvertToUld(label, uld).
     /// </summary>
     internal sealed class LabelRun
