@@ -394,11 +394,15 @@ namespace LvConverter
             return record?.GetType().GetProperty("SerilaFileNameWithoutExtension")?.GetValue(record) as string ?? "";
         }
 
+        /// <summary>The record's texts that a linked data source reads: its text, data fields, HIBC and MaxiCode parts.</summary>
+        private static readonly Regex LinkedFields = new Regex(@"^(text_string|data_field\d|HIBC_\w+|MC_\w+)$");
+
         private static string LinkedExpressionOf(object record)
         {
-            if (record is TwoDimSymb_Object symbol)
-                return symbol.dyn_link_expression == IntPtr.Zero ? "" : Marshal.PtrToStringAnsi(symbol.dyn_link_expression);
-            return Field(record, "text_string") as string ?? "";
+            var parts = record.GetType().GetFields().Where(f => LinkedFields.IsMatch(f.Name)).Select(f => f.GetValue(record) as string);
+            if (record is TwoDimSymb_Object symbol && symbol.dyn_link_expression != IntPtr.Zero)
+                parts = parts.Append(Marshal.PtrToStringAnsi(symbol.dyn_link_expression));
+            return string.Join("\n", parts);
         }
 
         private static object Field(object record, string name) => record?.GetType().GetField(name)?.GetValue(record);
