@@ -299,7 +299,8 @@ namespace LvConverter
                     Dates = new global::Converter.DateCollection(),
                     Formulas = new global::Converter.FormulaCollection(),
                     TableLookups = new global::Converter.TableLookupCollection()
-                }
+                },
+                RequiredDataBaseVar = new global::Converter.Variables { Imports = new global::Converter.ImportCollection() }
             }; 
         }
 

@@ -229,13 +229,13 @@ namespace LvConverter
 
 		public double HorzPixelToHundredthsOfInch(double pixVal)
 		{
-			// Adds 0.5 after dividing by DPI, so 300 px at 300 DPI returns 1.5.
-			return pixVal / HorzDPI + 0.5;
+			// Adds 0.5 for rounding by a cast, so 300 px at 300 DPI returns 100.5.
+			return pixVal * 100 / HorzDPI + 0.5;
 		}
 
 		public double VertPixelToHundredthsOfInch(double pixVal)
 		{
-			return pixVal / VertDPI + 0.5;
+			return pixVal * 100 / VertDPI + 0.5;
 		}
 
 		public LvLabel.Label Label
@@ -292,10 +292,10 @@ namespace LvConverter
 		protected string ProcessExtendedPrinter()
 		{
 			string result = _pclCfg.printerName;
-			string template = String.Empty;
+			string template = result;
 
-			// Only names carrying the " - (X)" marker yield a template; otherwise the template
-			// stays empty and the printer name returned is empty too.
+			// A name carrying the " - (X)" marker names its device without the marker; any other
+			// name is the device name itself.
 			if (result.Contains(" - (X)"))
 			{
 				template = result.Replace(" - (X)", "");

@@ -29,5 +29,80 @@ horizontal_thickness=2
             Assert.Equal("2540", shape.Element("Size").Element("Width").Value);
             Assert.Equal(MessageID.ObjectConvertedSuccess, run.Report.Messages.Single().ID);
         }
+
+        private const string ProtectedLabel = LabelRun.WindowsLabel + @"
+[Label]
+password=Secret
+";
+
+        [Fact]
+        public void RefusesAProtectedLabelWithoutAMatchingPassword()
+        {
+            var run = LabelRun.Convert(ProtectedLabel, passwords: new[] { "secret", "" });
+            Assert.False(run.Converted);
+            var message = run.Report.Messages.Single();
+            Assert.Equal(MessageID.InvalidPassword, message.ID);
+            Assert.Equal(MessageSeverity.FatalError, message.Severity);
+            Assert.False(File.Exists(run.UldPath));
+        }
+
+        [Fact]
+        public void ConvertsAProtectedLabelWithItsPassword()
+        {
+            var run = LabelRun.Convert(ProtectedLabel, passwords: new[] { "other", "Secret" });
+            Assert.True(run.Converted);
+            Assert.Equal("Secret", run.First("OwnerPassword").Value);
+        }
+
+        [Fact]
+        public void RefusesALabelOfVersion6()
+        {
+            var run = LabelRun.Convert(LabelRun.WindowsLabel.Replace("version=8.0", "version=6.2"));
+            Assert.False(run.Converted);
+            Assert.Equal(MessageID.FailedToLoadLv6File, run.Report.Messages.Single().ID);
+            Assert.False(File.Exists(run.UldPath));
+        }
+
+        [Fact]
+        public void ReportsAMissingWindowsPrinterOnlyWhenAsked()
+        {
+            string label = LabelRun.WindowsLabel.Replace("windows_printers=Test Printer", "windows_printers=Other");
+            Assert.False(LabelRun.Convert(label, o => o.AdvancedOptions.ErrorOnMissingWindowsPrinter = false).Has(MessageID.WindowsPrinterIsMissing));
+            var run = LabelRun.Convert(label);
+            Assert.True(run.Converted);
+            Assert.True(run.Has(MessageID.WindowsPrinterIsMissing));
+        }
+
+        /// <summary>
+        /// A prompt in custom SQL becomes a form variable kept with the database's required
+        /// variables (issue 10 #13: the document had no RequiredDataBaseVar).
+        /// </summary>
+        [Fact]
+        public void KeepsThePromptOfCustomSqlAsARequiredVariable()
+        {
+            var run = LabelRun.Convert(PrinterTests.NativeLabel + @"
+[Label]
+ODBCstr=DSN=Shop
+[Object]
+x1=20
+y1=20
+x2=220
+y2=70
+[Text]
+object_name=Name
+datasource=7
+font_choice=1
+font_height=40
+xfactor=1
+yfactor=1
+stDb.dbfname=Products
+stDb.outfldname=Name
+stDb.bCustSQL=1
+stDb.CustSQLStr=SELECT Name FROM Products WHERE Code = {Code|""A1""}
+");
+            Assert.False(run.Has(MessageID.ObjectConvGeneralFailure));
+            Assert.Equal("SELECT Name FROM Products WHERE Code = APPLICATION.DOCUMENT.Products_Form", run.First("QueryString").Value);
+            Assert.Equal("A1", run.First("RequiredDataBaseVar").Descendants("Value").Single().Value);
+        }
     }
 }
