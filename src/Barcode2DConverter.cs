@@ -561,11 +561,11 @@ namespace LvConverter
             {
                 case 0:
                     UldTwoDimSymb.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(3);
-                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopRight;
+                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomRight;
                     break;
                 case 1:
                     UldTwoDimSymb.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(2);
-                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.BottomRight;
+                    UldTwoDimSymb.Location.AnchorPoint = global::Converter.Location.EnumAnchor.TopRight;
                     break;
                 case 2:
                     UldTwoDimSymb.ShapeSettings.Rotation = Geometry.LvOrientationToCSRotation(1);
@@ -1060,8 +1060,8 @@ namespace LvConverter
             LOGFONT lf = LvTwoDimSymb.lf;
             font.FaceName = lf.lfFaceName;
             font.FontHeightInPoints = true;
-            font.Escapement = ShapeSettings.Rotation;
-            font.Orientation = ShapeSettings.Rotation;
+            font.Escapement = UldTwoDimSymb.ShapeSettings.Rotation;
+            font.Orientation = UldTwoDimSymb.ShapeSettings.Rotation;
             font.OutPrecision = 7;
             font.ClipPrecision = 0;
             font.Quality = 0;

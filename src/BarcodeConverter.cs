@@ -655,10 +655,9 @@ namespace LvConverter
                         HumanReadableCheckDigit = false;
                         var HIBCData = new Code39HIBC(Context, LvBarcode, BaseObject);
                         ConvertedVariableName = HIBCData.ProcessHIBCData();
-                        // Shows the plain form (1) only when there is no output mask. This reads
-                        // HumanReadable directly, so it fails with a null reference when the
-                        // barcode has no readable text.
-                        UldBarcode.Option = string.IsNullOrEmpty(UldBarcode.HumanReadable.OutputMask) ? 1 : 0;
+                        // Shows the plain form (1) only when there is no output mask (or no
+                        // readable text).
+                        UldBarcode.Option = string.IsNullOrEmpty(UldBarcode.HumanReadable?.OutputMask) ? 1 : 0;
                     }
                     else
                     {
@@ -966,14 +965,12 @@ namespace LvConverter
         }
 
         /// <summary>
-        /// Fixed data is trimmed by one character at each end. The end position comes from the
-        /// current ConvertedData length, so this step relies on ProcessFixedDataSource having set
-        /// it first.
+        /// Fixed data is trimmed by one character at each end.
         /// </summary>
         private void ProcessECCEAN13()
         {
             if (IsDataSourceFixed) 
-                ConvertedData = LvTextData.Substring(0, ConvertedData.Length - 1).Substring(1);
+                ConvertedData = LvTextData.Substring(0, LvTextData.Length - 1).Substring(1);
         }
 
         /// <summary>
@@ -1088,7 +1085,7 @@ namespace LvConverter
         private void ProcessUCCEAN8Barcode()
         {
             if (IsDataSourceFixed)
-                ConvertedData = LvTextData.Substring(0, ConvertedData.Length - 1).Substring(6);
+                ConvertedData = LvTextData.Substring(0, LvTextData.Length - 1).Substring(6);
         }
 
         private void ProcesCode128(LVCode1D type)
@@ -1407,16 +1404,13 @@ namespace LvConverter
                         var sb = new StringBuilder();
                         foreach (var ch in data)              
                         {                   
-                            // Each character is encoded with the system ANSI code page. Only
-                            // single-byte results are compared with the table characters. A match
+                            // Each character is compared with the table characters. A match
                             // is written as {NAME}, for example {FNC1}.
-                            var printCode = Encoding.Default.GetBytes(new[] { ch });                            
                             bool s = false;
-                            if (printCode.Length == 1)
-                            {                                
+                            {
                                 foreach (var nonprcode in nonPrinterNames)
                                 {
-                                    if (printCode[0] == nonprcode.PrintCode)
+                                    if (ch == nonprcode.PrintCode)
                                     {
                                         sb.Append(string.Format("{{{0}}}", nonprcode.PrintName));
                                         s = true;
@@ -1446,7 +1440,7 @@ namespace LvConverter
                 string resolvedData = LvTextData;
 
                 ProcessVarSettings(freeVar.VariableSettings, resolvedData);
-                CounterSettings counterSettings = IncrementSettings(resolvedData);
+                CounterSettings counterSettings = freeVar.VariableSettings.CounterSettings;
                 if (IsIncrementable && counterSettings != null)
                 {
                     freeVar.VariableSettings.CounterSettings = counterSettings;

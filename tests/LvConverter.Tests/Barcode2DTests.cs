@@ -1,0 +1,106 @@
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+
+namespace LvConverter.Tests
+{
+    /// <summary>2D codes: QR, DataMatrix, PDF417, MaxiCode, Aztec, DataBar/composite, Code 16K/49, MicroPDF (job 7).</summary>
+    public class Barcode2DTests
+    {
+        /// <summary>A 2D symbol of the given name, type and fixed data, followed by its extra fields.</summary>
+        private static string Symbol(string name, int type, string data, params string[] fields)
+        {
+            return $@"
+[Object]
+x1=50
+y1=50
+x2=250
+y2=150
+[TwoDimSymb]
+object_name={name}
+type={type}
+text_string={data}
+datasource=0
+x_multiplier=4
+y_multiplier=4
+" + string.Join("\n", fields) + "\n";
+        }
+
+        private static string Value(XElement e, string name) => e.Element(name)?.Value;
+
+        private static XElement Named(LabelRun run, string name) =>
+            run.Uld.Descendants("Barcode").Single(b => Value(b, "Name") == name);
+
+        private static string Formula(LabelRun run, string name) =>
+            Value(run.Uld.Descendants("Formula").Single(f => Value(f, "Name") == name), "Expression");
+
+        [Fact]
+        public void ConvertsEachTwoDimensionalFamily()
+        {
+            var run = LabelRun.Convert(LabelRun.WindowsLabel +
+                Symbol("QR", 4, @"a\b", "qrCode.density=10", "qrCode.model=2", "qrCode.ecc=2") +
+                Symbol("DM", 3, "dm", "datamatrix.density=10") + Symbol("PDF", 0, "pdf", "ECC_level=3") +
+                Symbol("MAXI", 1, "", "mode=2", "data_field1=841706672", "data_field2=840", "data_field3=001", "MC_tracking_num=1Z1") +
+                Symbol("AZ", 11, "az", "aztec.density=10") + Symbol("RSS", 13, "0123456789012", "rss14.density=9") +
+                Symbol("COMP", 15, "0123456789012", "text_string2=ABC", "rss14.type=1", "eanUccComp.density=9") +
+                Symbol("C16", 7, "c16", "code16kAuto.density=9") + Symbol("C49", 6, "c49", "code49.density=9") +
+                Symbol("MPDF", 2, "mpdf", "microPDF.density=10"));
+
+            Assert.True(run.Converted);
+            Assert.DoesNotContain(run.AllMessages, m => m.Severity >= MessageSeverity.Warning);
+            var codes = new[] { "QR", "DM", "PDF", "MAXI", "AZ", "RSS", "COMP", "C16", "C49", "MPDF" }.Select(n => Value(Named(run, n), "SymbologyCode"));
+            Assert.Equal(new[] { "123", "120", "122", "53", "128", "124", "125", "54", "52", "59" }, codes);
+            Assert.Equal(@"a\\b", Value(Named(run, "QR"), "Data"));
+            Assert.Equal("M", Named(run, "QR").Element("Code2D").Element("ECC").Value);
+            Assert.Equal("ReplaceString(FileToData(\"dm\", \"dm\", 10000), \"\\\", \"\\\\\")", Formula(run, "DM_Formula"));
+            Assert.Equal("2", Named(run, "PDF").Element("Code2D").Element("ECC").Value);
+            Assert.StartsWith("\"[)>{RS}01{GS}96\"&\"841706672\"&\"{GS}\"&\"840\"&\"{GS}\"&\"001\"&\"{GS}\"&\"1Z1\"&", Formula(run, "MAXI_Formula"));
+            Assert.Equal("DataBarData(\"0123456789012|ABC\",\"11\",\"11\",\"1\")", Formula(run, "COMP_Data"));
+            Assert.Null(Named(run, "C16").Element("Code2D"));
+            Assert.NotNull(Named(run, "C49").Element("Code1D"));
+        }
+
+        [Fact]
+        public void DataBarReadableTextTurnsWithTheSymbol()
+        {
+            var run = LabelRun.Convert(LabelRun.WindowsLabel + Symbol("RSS", 13, "0123456789012",
+                "rss14.density=9", "rss14.hr=1", "orientation=2", "lf.lfHeight=10", "lf.lfFaceName=Arial", "lf.lfWeight=400"));
+
+            var barcode = run.First("Barcode");
+            Assert.Equal("900", barcode.Element("ShapeSettings").Element("Rotation").Value);
+            Assert.Equal("900", barcode.Element("HumanReadable").Element("Font").Element("Escapement").Value);
+        }
+
+        [Fact]
+        public void MaxiCodeAnchorMatchesItsReversedRotation()
+        {
+            var run = LabelRun.Convert(LabelRun.WindowsLabel + Symbol("M0", 1, "x", "mode=4") + Symbol("M1", 1, "x", "mode=4", "orientation=1"));
+
+            string Placement(string name)
+            {
+                var b = Named(run, name);
+                return b.Element("ShapeSettings").Element("Rotation").Value + " " + b.Element("Location").Element("AnchorPoint").Value;
+            }
+            Assert.Equal("1800 BottomRight", Placement("M0"));
+            Assert.Equal("900 TopRight", Placement("M1"));
+            Assert.Equal("\"x\"", Formula(run, "M0_Formula"));
+        }
+
+        [Fact]
+        public void RotatedQrCodeIsPrintedAsGraphics()
+        {
+            var run = LabelRun.Convert(LabelRun.WindowsLabel + Symbol("QR", 4, "q", "qrCode.density=10", "orientation=3"));
+
+            Assert.Equal("false", Value(run.First("Barcode"), "IsDevice"));
+        }
+
+        [Fact]
+        public void UnknownTypeIsReportedAsNotSupported()
+        {
+            var run = LabelRun.Convert(LabelRun.WindowsLabel + Symbol("Bad", 18, "x"));
+
+            Assert.True(run.Has(MessageID.BarcodeTypeNotSupported));
+            Assert.Empty(run.Uld.Descendants("Barcode"));
+        }
+    }
+}
