@@ -154,8 +154,8 @@ namespace LvConverter
 
         protected LineConverter MakeLine(int x1, int y1, int x2, int y2, string objectName)
         {
-            // A synthetic base object carries only the coordinates and colors. Coordinates are
-            // cast to short, so values outside the short range wrap.
+            // A synthetic base object carries the coordinates, colors and run-separator flag.
+            // Coordinates are cast to short, so values outside the short range wrap.
             LvObjects.Object modifiedBase = new LvObjects.Object()
             {
                 x1 = (short)x1,
@@ -163,7 +163,8 @@ namespace LvConverter
                 x2 = (short)x2,
                 y2 = (short)y2,
                 color = BaseObject.color,
-                color2 = BaseObject.color2
+                color2 = BaseObject.color2,
+                run_seperator_object = BaseObject.run_seperator_object
             };
             // The lines are converted at once, so they are added before the outer loop moves on
             // and share the box's order index.

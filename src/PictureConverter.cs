@@ -102,9 +102,9 @@ namespace LvConverter
                     // Copies file.
                     sourceFilename = FileUtils.CopyFileToDirectory(Context, sourceFilename, destinationDir, false);
                 }
-                else // check if file exists in local
-                    if (File.Exists(System.IO.Path.Combine(CsDestinationPicturePath, LvPicture.text_string)))
-                        sourceFilename = System.IO.Path.Combine(CsDestinationPicturePath, LvPicture.text_string);
+                else // check if file exists in local, where the copy above puts it
+                    if (File.Exists(System.IO.Path.Combine(CsDestinationPicturePath, Path.GetFileName(LvPicture.text_string))))
+                        sourceFilename = System.IO.Path.Combine(CsDestinationPicturePath, Path.GetFileName(LvPicture.text_string));
 
                 // Saves file settings.
                 UldPicture.FileName = sourceFilename;
@@ -318,8 +318,8 @@ namespace LvConverter
                     case LvObjectsDatasources.LINKED:
                     case LvObjectsDatasources.ODBCDB:
                     case LvObjectsDatasources.OLEDB:
-                        // text file default value
-                        string picFilePath = Path.Combine(LvSourcePicturePath, sourcePicturesFileName);
+                        // The picture file named by text_string is the default value.
+                        string picFilePath = Path.Combine(LvSourcePicturePath, LvPicture.text_string);
                         return (File.Exists(picFilePath)) ? picFilePath : string.Empty;
                         
                     default: throw new ObjectNotSupportedException(null, MessageID.ImageNotSupportedDataSourceType, TypeDataSource);

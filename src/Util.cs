@@ -157,8 +157,7 @@ namespace LvConverter
                             // Numbered names start at 0, e.g. a.png, then a(0).png, a(1).png,
                             // until an unused name is found.
                             while (File.Exists(Path.Combine(destDirectory, fileName)))
-                                fileName = Path.Combine(
-                                    destDirectory, string.Format("{0}({1}){2}", fileNameRoot, i++, fileExt));
+                                fileName = string.Format("{0}({1}){2}", fileNameRoot, i++, fileExt);
 
                             sMediaFile = Path.Combine(destDirectory, fileName);
                             File.Copy(sourceFileName, sMediaFile);
