@@ -190,17 +190,15 @@ namespace LvConverter
 
             var increment = Math.Abs(int.Parse(incrementValue));
 
-            // This repeats the sequence's second symbol once for each full sequence length. For
-            // example, alphabetic (26) with increment 28 gives "B" plus targetStr[2] = "BC".
-            var first = new string(targetStr[1], increment / targetStr.Length);
-
-            var second = increment % targetStr.Length;
-            // A zero remainder adds nothing, so 26 in alphabetic gives "B" alone.
-            if (second > 0)
+            // The increment written in the base's digits, e.g. hexadecimal 16 gives "10" and
+            // alphabetic (26) 28 gives "BC".
+            var first = string.Empty;
+            do
             {
-                first += targetStr[second];
-            }
-               
+                first = targetStr[increment % targetStr.Length] + first;
+                increment /= targetStr.Length;
+            } while (increment > 0);
+
 
             // The sign is taken from the original text because Math.Abs dropped it.
             if (!incrementValue.StartsWith("-"))

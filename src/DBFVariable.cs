@@ -103,7 +103,7 @@ namespace LvConverter
                 return;
             }
             // IndexOfAny greater than zero ignores a disallowed character in the first position.
-            if(DbfFileNameIsLong || fileName.IndexOfAny(BadCharacterInDbfFileName.ToCharArray()) > 0)
+            if(DbfFileNameIsLong || DbfName.IndexOfAny(BadCharacterInDbfFileName.ToCharArray()) > 0)
                 _uniqueDbfName = MakeUniqueConnectionName(fullFileName);
         }
 

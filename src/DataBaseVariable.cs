@@ -316,13 +316,16 @@ namespace LvConverter
                 int iPos = queryString.IndexOf(strLVFullField, StringComparison.OrdinalIgnoreCase);
                 int iSelectPos = queryString.IndexOf("SELECT ", StringComparison.OrdinalIgnoreCase) + "SELECT ".Length;
                 // A key field found later in the list moves to the first SELECT position, and the
-                // comma before it is removed.
-                if (iPos > 0 && iPos != iSelectPos)
+                // comma before it is removed; a missing key field is put there.
+                if (iPos != iSelectPos)
                 {
-                    queryString = queryString.Remove(iPos, strLVFullField.Length);
-                    if (queryString[iPos - 1] == ',')
+                    if (iPos > 0)
                     {
-                        queryString = queryString.Remove(iPos - 1, 1);
+                        queryString = queryString.Remove(iPos, strLVFullField.Length);
+                        if (queryString[iPos - 1] == ',')
+                        {
+                            queryString = queryString.Remove(iPos - 1, 1);
+                        }
                     }
                     queryString = queryString.Insert(iSelectPos, strLVFullField + ",");
                 }

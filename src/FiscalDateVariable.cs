@@ -53,7 +53,7 @@ namespace LvConverter
                         string.Format("BestBefore({0}, \"yyyy.mm.dd\", {1}, \"{2}\", 0, \"yyyy.mm.dd\")",
                                       "FiscalStartDate",
                                       string.IsNullOrEmpty(_date.OffsetVariableName) ? _date.OffsetValue.ToString() : _date.OffsetVariableName,
-                                      OffsetUnitForBestBefore((enumLvDateOffsetUnit)VariableOffsetUnit)));
+                                      OffsetUnitForBestBefore((enumLvDateOffsetUnit)DateOffsets[VariableOffsetUnit])));
                 }
                 else
                 {
@@ -61,7 +61,7 @@ namespace LvConverter
                         string.Format("BestBefore({0}, \"yyyy.mm.dd\", -({1}), \"{2}\", 0, \"yyyy.mm.dd\")",
                                       "FiscalStartDate",
                                       string.IsNullOrEmpty(_date.OffsetVariableName) ? _date.OffsetValue.ToString() : _date.OffsetVariableName,
-                                      OffsetUnitForBestBefore((enumLvDateOffsetUnit)VariableOffsetUnit)));
+                                      OffsetUnitForBestBefore((enumLvDateOffsetUnit)DateOffsets[VariableOffsetUnit])));
                 }
             }
             else

@@ -93,6 +93,13 @@ namespace LvConverter
                 return base.TableName;
             }
         }
+        /// <summary>
+        /// No schema when dbfname is taken whole as the table name (see TableName).
+        /// </summary>
+        protected override string SchemaName
+        {
+            get { return !string.IsNullOrEmpty(DBQ) && !DbDataObject.dbfname.StartsWith(".") ? string.Empty : base.SchemaName; }
+        }
         protected override ConnectionTechnology Technology
         {
             get { return ConnectionTechnology.Odbc; }

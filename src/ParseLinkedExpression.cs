@@ -7,18 +7,17 @@ namespace LvConverter
     /// <summary>
     /// Turns the expression of a linked data source into a formula expression of the document.
     /// The old expression joins items with '+': object names written bare (TEXT1), text in double
-    /// quotes ("-"), whole numbers, calls of the functions in Signatures (LEFT(TEXT1,3)) and
-    /// parentheses; an expression that is exactly one object name may hold any character. Object
-    /// names become the names of the variables DocumentConverter.Variables records for them, in
-    /// braces when the name has characters a formula can't read bare; '+' becomes '&amp;'.
-    /// For example TEXT1+"-"+LEFT(TEXT2,3) gives TEXT1_Free &amp; "-" &amp; Left(TEXT2_Free, 3).
+    /// quotes ("-"), whole numbers and parentheses; a function call is not converted. An
+    /// expression that is exactly one object name may hold any character. Object names become
+    /// the names of the variables DocumentConverter.Variables records for them, in braces when
+    /// the name has characters a formula can't read bare; '+' becomes '&amp;'.
+    /// For example TEXT1+"-"+TEXT2 gives TEXT1_Free &amp; "-" &amp; TEXT2_Free.
     /// </summary>
     public class ParseLinkedExpression
     {
         /// <summary>
         /// A function of the old expressions: its name there, its number of arguments, and
-        /// ReplaceName, the document's function called with the converted arguments, or for a
-        /// function without arguments the whole expression that replaces it.
+        /// ReplaceName, the whole document expression that replaces it.
         /// </summary>
         public class SignatureOfFunction
         {
@@ -41,12 +40,6 @@ namespace LvConverter
         /// </summary>
         private static readonly SignatureOfFunction[] Signatures =
         {
-            new SignatureOfFunction("LEFT", 2, "Left"),
-            new SignatureOfFunction("RIGHT", 2, "Right"),
-            new SignatureOfFunction("MID", 3, "Mid"),
-            new SignatureOfFunction("UPPER", 1, "Upper"),
-            new SignatureOfFunction("LOWER", 1, "Lower"),
-            new SignatureOfFunction("TRIM", 1, "Trim"),
             new SignatureOfFunction("FISCALDAY", 0, "FiscalDay(FiscalStartDate)"),
             new SignatureOfFunction("FISCALWEEK", 0, "FiscalWeek(FiscalStartDate)"),
             new SignatureOfFunction("FISCALMONTH", 0, "FiscalMonth(FiscalStartDate)"),
@@ -71,7 +64,7 @@ namespace LvConverter
 
         /// <summary>
         /// The signature of the function that the expression starts with ("FiscalWeek",
-        /// "LEFT(TEXT1,3)"), ignoring case; null when there is none.
+        /// "FiscalWeek()"), ignoring case; null when there is none.
         /// </summary>
         public static SignatureOfFunction FindSignature(string expression)
         {
@@ -180,7 +173,7 @@ namespace LvConverter
         }
 
         /// <summary>
-        /// item := "text" | number | name | function '(' [sum {',' sum}] ')' | '(' sum ')'
+        /// item := "text" | number | name | '(' sum ')'
         /// </summary>
         private bool ParseItem(out string result)
         {
@@ -218,7 +211,7 @@ namespace LvConverter
                 return NotSupported(_text);
 
             if (Accept('('))
-                return ParseCall(name, out result);
+                return NotSupported(name);
 
             if (_context.DocumentConverter.IsValidObjectName(name))
             {
@@ -231,39 +224,6 @@ namespace LvConverter
                 return true;
             }
             return NotSupported(name);
-        }
-
-        private bool ParseCall(string name, out string result)
-        {
-            result = null;
-            SignatureOfFunction signature = FindSignature(name);
-            if (signature == null || signature.NumberOfArguments == 0)
-                return NotSupported(name);
-
-            List<string> arguments = new List<string>();
-            if (!Accept(')'))
-            {
-                do
-                {
-                    string argument;
-                    if (!ParseSum(out argument))
-                        return false;
-                    arguments.Add(argument);
-                }
-                while (Accept(','));
-
-                if (!Accept(')'))
-                    return NotSupported(_text);
-            }
-
-            if (arguments.Count != signature.NumberOfArguments)
-            {
-                _context.Report.AddMessage(MessageSeverity.Error, MessageID.LinkedFunctionIncorrectNumberOfArguments, name);
-                return false;
-            }
-
-            result = string.Format("{0}({1})", signature.ReplaceName, string.Join(", ", arguments));
-            return true;
         }
 
         private string VariableReference(string objectName)

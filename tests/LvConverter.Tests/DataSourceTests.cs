@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Xunit;
+
+namespace LvConverter.Tests
+{
+    /// <summary>Data sources of label objects turned into document variables (job 14).</summary>
+    public class DataSourceTests
+    {
+        /// <summary>A native-printer label (device font, so no TrueType font step), without objects.</summary>
+        internal const string NativeLabel = @"
+[Label]
+version=8.0
+width=400
+height=200
+formats_across=1
+formats_down=1
+printerName=Zebra ZT410
+[PclCfg]
+printer_type=2
+printerName=Zebra ZT410
+[Engine]
+family=zebra
+fonts=Font A,Font B,Font 0
+hdpi=203
+vdpi=203
+software_incrementing=1
+";
+
+        /// <summary>A text object of the given name and data source, followed by its extra fields.</summary>
+        internal static string Text(string name, int datasource, params string[] fields)
+        {
+            return $@"
+[Object]
+x1=100
+y1=100
+x2=200
+y2=150
+[Text]
+object_name={name}
+datasource={datasource}
+font_choice=0
+font_height=50
+xfactor=1
+yfactor=1
+ttfWidthPercent=100
+timeClockCycle=1
+" + string.Join("\n", fields) + "\n";
+        }
+
+        private static string Value(XElement e, string name) => e.Element(name)?.Value;
+
+        private static XElement Import(LabelRun run, string name) =>
+            run.Uld.Descendants("Import").Single(i => Value(i, "Name") == name);
+
+        private static string Formula(LabelRun run, string name) =>
+            Value(run.Uld.Descendants("Formula").Single(f => Value(f, "Name") == name), "Expression");
+
+        private static string Query(LabelRun run) => Value(run.First("Database"), "QueryString");
+
+        [Fact]
+        public void EachDataSourceKindBecomesItsVariable()
+        {
+            string folder = LabelRun.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "serial.srl"), "1234");
+            File.WriteAllText(Path.Combine(folder, "shifts.sft"), "[params]\nstrlen=4\n[items]\nA=6:00-14:00-EARLY\nB=14:00-22:00-LATE\n");
+            var run = LabelRun.Convert(NativeLabel + "date_formats=MM/DD/YYYY,DD.MM.YY,Custom\ndate_offsets=0,1,2,3\n" +
+                Text("FIX", 0, "text_string=Hello") +
+                Text("WP", 1, "text_string=5", "prompt=Qty?", "max_strlen=10") +
+                Text("LNK", 2, "text_string=FIX+\"-\"+WP") +
+                Text("DATE", 4, "date_fmt=1", "date_offset=2", "dateORtime_offset_unit_type=1") +
+                Text("SRL", 6, "serial_name=serial") +
+                Text("SHIFT", 11, "serial_name=shifts"), folder: folder);
+
+            Assert.True(run.Converted);
+            Assert.Equal("Hello", Value(Import(run, "FIX_Free"), "Value"));
+            Assert.Equal("Qty?", Import(run, "Qty_").Element("Input").Element("Prompt").Value);
+            Assert.Equal("FIX_Free & \"-\" & Qty_", Formula(run, "LNK_Formula"));
+            var date = run.Uld.Descendants("Date").Single();
+            Assert.Equal(new[] { "DATE_DateStamp", "dd.mm.yy", "14" }, new[] { Value(date, "Name"), Value(date, "Format"), Value(date, "OffsetValue") });
+            Assert.Equal("1234", Value(Import(run, "SRL_Free"), "Value"));
+            Assert.Equal("Trim(ShiftCode(\"6:00-14:00-EARLY|14:00-22:00-LATE\", \"0000\"))", Formula(run, "SHIFT_Formula"));
+        }
+
+        [Fact]
+        public void HexadecimalCounterKeepsTheIncrementInItsDigits()
+        {
+            var run = LabelRun.Convert(NativeLabel.Replace("printerName=Zebra ZT410\n[PclCfg]", "printerName=Zebra ZT410\nincrement_method=2\n[PclCfg]") +
+                Text("HEX", 0, "text_string=00FF", "increment=16"));
+
+            var counter = Import(run, "HEX_Free").Element("CounterSettings");
+            Assert.Equal("16", Value(counter, "Base"));
+            Assert.Equal("10", Value(counter, "Increment"));
+        }
+
+        [Fact]
+        public void OdbcTableNamedWithADotInADatabaseFolderHasNoSchema()
+        {
+            string folder = LabelRun.NewFolder();
+            string ini = Path.Combine(folder, "odbc.ini");
+            File.WriteAllText(ini, "[Orders]\nDriver=Text\nDBQ=/data/orders\n");
+            string saved = Environment.GetEnvironmentVariable("ODBCINI");
+            Environment.SetEnvironmentVariable("ODBCINI", ini);
+            try
+            {
+                var run = LabelRun.Convert(NativeLabel.Replace("printerName=Zebra ZT410\n[PclCfg]", "printerName=Zebra ZT410\nODBCstr=DSN=Orders\n[PclCfg]") +
+                    "db_field_lengths=Orders.csv.NAME=12\n" +
+                    Text("ODBC", 7, "stDb.dbfname=Orders.csv", "stDb.outfldname=NAME"), folder: folder);
+
+                Assert.Equal("SELECT [Orders.csv].[NAME] FROM [Orders.csv]", Query(run));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("ODBCINI", saved);
+            }
+        }
+
+        [Fact]
+        public void LinkedKeyFieldJoinsTheSelectOfAnExistingQuery()
+        {
+            string folder = LabelRun.NewFolder();
+            File.WriteAllBytes(Path.Combine(folder, "parts.dbf"), new byte[] { 3, 126, 1, 1, 0x0d, 0x1a });
+            var run = LabelRun.Convert(NativeLabel +
+                Text("KEY", 1, "prompt=Part?") +
+                Text("A", 3, "stDb.dbfname=parts", "stDb.outfldname=A") +
+                Text("B", 3, "text_string=KEY", "stDb.dbfname=parts", "stDb.outfldname=B", "stDb.keyfldname=K", "stDb.keydata=1"), folder: folder);
+
+            Assert.Equal("SELECT [parts].[K],[parts].[A],[parts].[B] FROM [parts] ORDER BY [parts].[K] ASC", Query(run));
+            Assert.Equal("Part_", run.Uld.Descendants("SearchField").Single().Element("VariableName").Value);
+        }
+
+        [Fact]
+        public void ShortCleanDbfNameIsNotRenamed()
+        {
+            string folder = LabelRun.NewFolder();
+            File.WriteAllBytes(Path.Combine(folder, "parts.dbf"), new byte[] { 3, 126, 1, 1, 0x0d, 0x1a });
+            // A different table of that name is already in the data folder.
+            Directory.CreateDirectory(Path.Combine(folder, "out"));
+            File.WriteAllBytes(Path.Combine(folder, "out", "parts.dbf"), new byte[] { 3, 0x1a });
+            var run = LabelRun.Convert(NativeLabel + Text("A", 3, "stDb.dbfname=parts", "stDb.outfldname=A"), folder: folder);
+
+            Assert.False(run.Has(MessageID.DbfFileWillBeRenamed));
+            Assert.Equal("SELECT [parts].[A] FROM [parts]", Query(run));
+        }
+
+        [Fact]
+        public void FiscalDateOffsetUnitComesFromTheOffsetTable()
+        {
+            // The second offset unit of the list is months.
+            var run = LabelRun.Convert(NativeLabel + "fiscal_start_date=2026.04.01\ndate_formats=MM/DD/YYYY,FiscalWeek(),Custom\ndate_offsets=0,2\n" +
+                Text("FISC", 4, "date_fmt=1", "date_offset=3", "dateORtime_offset_unit_type=1"));
+
+            Assert.Equal("2026.04.01", Value(Import(run, "FiscalStartDate"), "Value"));
+            Assert.Equal("FiscalWeek(BestBefore(FiscalStartDate, \"yyyy.mm.dd\", -(3), \"m\", 0, \"yyyy.mm.dd\"))", Formula(run, "FISC_Formula"));
+        }
+    }
+}
