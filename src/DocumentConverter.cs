@@ -380,11 +380,8 @@ namespace LvConverter
                 int i = 0;
                 while ((obj = loaderPool.GetNextOLEObject(ref nextElement)) != null)
                 {
-                    ConvertOLEObject((LvObjects.OLEObject)obj);
-                    // ObjectIndex is set after the conversion call, so each OLE object gets the
-                    // index computed in the previous pass, and the first one keeps the value left
-                    // from the last label object.
                     ObjectIndex = GetObjectOrderOffset(obj) + i++; // increment serial obj counter
+                    ConvertOLEObject((LvObjects.OLEObject)obj);
                 }
             }
             catch (Exception ex)

@@ -511,10 +511,10 @@ namespace LvConverter
                 }
             }
 
-            // A local variable is built only in high-WYSIWYG mode for a fixed source whose file
-            // was not found. In that case parToParse is still empty.
+            // In high-WYSIWYG mode a fixed source whose file was found keeps the lines the engine
+            // broke it into, in a local variable.
             if (Context.Options.AdvancedOptions.ParaghraphHighWysiwyg && TypeDataSource == LvObjectsDatasources.FIXEDDATASOURCE &&
-                 !parFileExist)
+                 parFileExist)
             {
                 FreeVariable varM = new FreeVariable(Context, UldParagraph.Name);
                 varM.VariableSettings.Output.MaxLength = ParagraphCharsCount;

@@ -189,9 +189,7 @@ namespace LvConverter
                     }
                     break;
                 case enumMeasureSystem.enumInches:
-                    // The marker is spelled "(milimeter)" here, so a name containing
-                    // "(millimeter)" does not match and is never converted.
-                    if (name.Contains("(milimeter)"))
+                    if (name.Contains("(millimeter)"))
                     {
                         if (value is string)
                         {
