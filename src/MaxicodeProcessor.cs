@@ -62,33 +62,7 @@ namespace LvConverter
 
         private string Field(string data, string dbField, string prompt)
         {
-            switch ((LvConstants.LvObjectsDatasources)_symbol.datasource)
-            {
-                case LvConstants.LvObjectsDatasources.WHENPRINTED:
-                    return new FormVariable(_context, ObjectName).CreateFormVariableForWhenprinted(prompt, data);
-                case LvConstants.LvObjectsDatasources.LINKED:
-                    ParseLinkedExpression parsedData = new ParseLinkedExpression(_context);
-                    return !string.IsNullOrEmpty(data) && parsedData.Parse(data) ? "(" + parsedData.Expression + ")" : "\"\"";
-                case LvConstants.LvObjectsDatasources.DATABASE:
-                case LvConstants.LvObjectsDatasources.ODBCDB:
-                case LvConstants.LvObjectsDatasources.OLEDB:
-                    return string.IsNullOrEmpty(dbField) ? "\"\"" : CreateDatabase(dbField);
-                default:
-                    return "\"" + data + "\"";
-            }
-        }
-
-        private string CreateDatabase(string keyField)
-        {
-            DataBaseVariable database;
-            if (_symbol.datasource == (short)LvConstants.LvObjectsDatasources.DATABASE)
-                database = new DBFVariable(_context, _symbol.stDb, ObjectName);
-            else if (_symbol.datasource == (short)LvConstants.LvObjectsDatasources.ODBCDB)
-                database = new ODBCVariable(_context, _symbol.stDb, null, ObjectName);
-            else
-                database = new OLEDBVariable(_context, _symbol.stDb, null, ObjectName);
-            database.SpecificKeyFieldName = keyField;
-            return database.CreateDataBase();
+            return FormulaPart.Create(_context, _symbol.datasource, _symbol.stDb, ObjectName, data, dbField, prompt);
         }
     }
 }

@@ -64,33 +64,7 @@ namespace LvConverter
 
         private string GetAIData(string ai, string data, string dbField)
         {
-            switch ((LvConstants.LvObjectsDatasources)_barcode.datasource)
-            {
-                case LvConstants.LvObjectsDatasources.WHENPRINTED:
-                    return new FormVariable(_context, ObjectName).CreateFormVariableForWhenprinted("(" + ai + ")", data);
-                case LvConstants.LvObjectsDatasources.LINKED:
-                    ParseLinkedExpression parsedData = new ParseLinkedExpression(_context);
-                    return !string.IsNullOrEmpty(data) && parsedData.Parse(data) ? "(" + parsedData.Expression + ")" : "\"\"";
-                case LvConstants.LvObjectsDatasources.DATABASE:
-                case LvConstants.LvObjectsDatasources.ODBCDB:
-                case LvConstants.LvObjectsDatasources.OLEDB:
-                    return string.IsNullOrEmpty(dbField) ? "\"\"" : CreateDatabase(dbField);
-                default:
-                    return "\"" + data + "\"";
-            }
-        }
-
-        private string CreateDatabase(string keyField)
-        {
-            DataBaseVariable database;
-            if (_barcode.datasource == (short)LvConstants.LvObjectsDatasources.DATABASE)
-                database = new DBFVariable(_context, _barcode.stDb, ObjectName);
-            else if (_barcode.datasource == (short)LvConstants.LvObjectsDatasources.ODBCDB)
-                database = new ODBCVariable(_context, _barcode.stDb, null, ObjectName);
-            else
-                database = new OLEDBVariable(_context, _barcode.stDb, null, ObjectName);
-            database.SpecificKeyFieldName = keyField;
-            return database.CreateDataBase();
+            return FormulaPart.Create(_context, _barcode.datasource, _barcode.stDb, ObjectName, data, dbField, "(" + ai + ")");
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
+using static LvConverter.Tests.LabelRun;
 
 namespace LvConverter.Tests
 {
@@ -26,14 +27,6 @@ y_multiplier=4
 " + string.Join("\n", fields) + "\n";
         }
 
-        private static string Value(XElement e, string name) => e.Element(name)?.Value;
-
-        private static XElement Named(LabelRun run, string name) =>
-            run.Uld.Descendants("Barcode").Single(b => Value(b, "Name") == name);
-
-        private static string Formula(LabelRun run, string name) =>
-            Value(run.Uld.Descendants("Formula").Single(f => Value(f, "Name") == name), "Expression");
-
         [Fact]
         public void ConvertsEachTwoDimensionalFamily()
         {
@@ -48,16 +41,16 @@ y_multiplier=4
 
             Assert.True(run.Converted);
             Assert.DoesNotContain(run.AllMessages, m => m.Severity >= MessageSeverity.Warning);
-            var codes = new[] { "QR", "DM", "PDF", "MAXI", "AZ", "RSS", "COMP", "C16", "C49", "MPDF" }.Select(n => Value(Named(run, n), "SymbologyCode"));
+            var codes = new[] { "QR", "DM", "PDF", "MAXI", "AZ", "RSS", "COMP", "C16", "C49", "MPDF" }.Select(n => Value(run.Named("Barcode", n), "SymbologyCode"));
             Assert.Equal(new[] { "123", "120", "122", "53", "128", "124", "125", "54", "52", "59" }, codes);
-            Assert.Equal(@"a\\b", Value(Named(run, "QR"), "Data"));
-            Assert.Equal("M", Named(run, "QR").Element("Code2D").Element("ECC").Value);
-            Assert.Equal("ReplaceString(FileToData(\"dm\", \"dm\", 10000), \"\\\", \"\\\\\")", Formula(run, "DM_Formula"));
-            Assert.Equal("2", Named(run, "PDF").Element("Code2D").Element("ECC").Value);
-            Assert.StartsWith("\"[)>{RS}01{GS}96\"&\"841706672\"&\"{GS}\"&\"840\"&\"{GS}\"&\"001\"&\"{GS}\"&\"1Z1\"&", Formula(run, "MAXI_Formula"));
-            Assert.Equal("DataBarData(\"0123456789012|ABC\",\"11\",\"11\",\"1\")", Formula(run, "COMP_Data"));
-            Assert.Null(Named(run, "C16").Element("Code2D"));
-            Assert.NotNull(Named(run, "C49").Element("Code1D"));
+            Assert.Equal(@"a\\b", Value(run.Named("Barcode", "QR"), "Data"));
+            Assert.Equal("M", run.Named("Barcode", "QR").Element("Code2D").Element("ECC").Value);
+            Assert.Equal("ReplaceString(FileToData(\"dm\", \"dm\", 10000), \"\\\", \"\\\\\")", run.Formula("DM_Formula"));
+            Assert.Equal("2", run.Named("Barcode", "PDF").Element("Code2D").Element("ECC").Value);
+            Assert.StartsWith("\"[)>{RS}01{GS}96\"&\"841706672\"&\"{GS}\"&\"840\"&\"{GS}\"&\"001\"&\"{GS}\"&\"1Z1\"&", run.Formula("MAXI_Formula"));
+            Assert.Equal("DataBarData(\"0123456789012|ABC\",\"11\",\"11\",\"1\")", run.Formula("COMP_Data"));
+            Assert.Null(run.Named("Barcode", "C16").Element("Code2D"));
+            Assert.NotNull(run.Named("Barcode", "C49").Element("Code1D"));
         }
 
         [Fact]
@@ -78,12 +71,12 @@ y_multiplier=4
 
             string Placement(string name)
             {
-                var b = Named(run, name);
+                var b = run.Named("Barcode", name);
                 return b.Element("ShapeSettings").Element("Rotation").Value + " " + b.Element("Location").Element("AnchorPoint").Value;
             }
             Assert.Equal("1800 BottomRight", Placement("M0"));
             Assert.Equal("900 TopRight", Placement("M1"));
-            Assert.Equal("\"x\"", Formula(run, "M0_Formula"));
+            Assert.Equal("\"x\"", run.Formula("M0_Formula"));
         }
 
         [Fact]

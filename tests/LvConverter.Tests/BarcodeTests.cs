@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
+using static LvConverter.Tests.LabelRun;
 
 namespace LvConverter.Tests
 {
@@ -28,14 +29,6 @@ height=100
 " + string.Join("\n", fields) + "\n";
         }
 
-        private static string Value(XElement e, string name) => e.Element(name)?.Value;
-
-        private static XElement Named(LabelRun run, string name) =>
-            run.Uld.Descendants("Barcode").Single(b => Value(b, "Name") == name);
-
-        private static string Formula(LabelRun run, string name) =>
-            Value(run.Uld.Descendants("Formula").Single(f => Value(f, "Name") == name), "Expression");
-
         [Fact]
         public void ConvertsEachOneDimensionalFamilyWithHibcAndMultiAi()
         {
@@ -51,17 +44,17 @@ height=100
 
             Assert.True(run.Converted);
             Assert.DoesNotContain(run.AllMessages, m => m.Severity == MessageSeverity.Error);
-            var codes = new[] { "C39", "C128", "EAN13", "UPCA", "ITF", "GS1", "MultiAI", "P39", "P128" }.Select(n => Value(Named(run, n), "SymbologyCode"));
+            var codes = new[] { "C39", "C128", "EAN13", "UPCA", "ITF", "GS1", "MultiAI", "P39", "P128" }.Select(n => Value(run.Named("Barcode", n), "SymbologyCode"));
             Assert.Equal(new[] { "51", "67", "69", "85", "50", "68", "68", "51", "67" }, codes);
-            Assert.Equal("ABC123", Value(Named(run, "C39"), "Data"));
-            Assert.Equal(@"A\\1", Value(Named(run, "C128"), "Data"));
-            Assert.Equal("left(\"01234567890\",11)", Formula(run, Value(Named(run, "UPCA"), "VariableName")));
-            Assert.Equal("\"01\"&\"09501101530003\"&\"10\"&\"ABC\"&\"{FNC1}\"&\"21\"&\"7\"", Formula(run, "MultiAI_Formula"));
-            Assert.Equal("1", Value(Named(run, "P39"), "Option"));
+            Assert.Equal("ABC123", Value(run.Named("Barcode", "C39"), "Data"));
+            Assert.Equal(@"A\\1", Value(run.Named("Barcode", "C128"), "Data"));
+            Assert.Equal("left(\"01234567890\",11)", run.Formula(Value(run.Named("Barcode", "UPCA"), "VariableName")));
+            Assert.Equal("\"01\"&\"09501101530003\"&\"10\"&\"ABC\"&\"{FNC1}\"&\"21\"&\"7\"", run.Formula("MultiAI_Formula"));
+            Assert.Equal("1", Value(run.Named("Barcode", "P39"), "Option"));
             const string primary = "\"+\"&upper(pad(\"A123\",4,0)&\"ITEM01\"&\"1\")";
-            Assert.Equal("addmodulo43(" + primary + ")", Formula(run, "P39_Formula"));
+            Assert.Equal("addmodulo43(" + primary + ")", run.Formula("P39_Formula"));
             // A secondary carries the check character of the first primary.
-            Assert.EndsWith("\"LOT9\" & modulo43(" + primary + ")))", Formula(run, "S128_Formula"));
+            Assert.EndsWith("\"LOT9\" & modulo43(" + primary + ")))", run.Formula("S128_Formula"));
         }
 
         [Fact]
@@ -84,9 +77,9 @@ height=100
                 Barcode("E13", 36, "01234567890128", "increment=1") + Barcode("E8", 35, "00000012345670", "log=1"));
 
             Assert.False(run.Has(MessageID.ObjectConvGeneralFailure));
-            Assert.Equal("123456789012", Value(Named(run, "E13"), "Data"));
-            Assert.Equal("1234567", Value(Named(run, "E8"), "Data"));
-            Assert.Equal("E8_Free", Value(Named(run, "E8"), "VariableName"));
+            Assert.Equal("123456789012", Value(run.Named("Barcode", "E13"), "Data"));
+            Assert.Equal("1234567", Value(run.Named("Barcode", "E8"), "Data"));
+            Assert.Equal("E8_Free", Value(run.Named("Barcode", "E8"), "VariableName"));
         }
 
         [Fact]
@@ -105,8 +98,8 @@ height=100
         {
             var run = LabelRun.Convert(LabelRun.WindowsLabel + Barcode("Auto", 26, "å‡12Š") + Barcode("C", 4, "‡AB"));
 
-            Assert.Equal("{FNC1}{CODE A}12{STOP}", Value(Named(run, "Auto"), "Data"));
-            Assert.Equal("{CODE A}AB", Value(Named(run, "C"), "Data"));
+            Assert.Equal("{FNC1}{CODE A}12{STOP}", Value(run.Named("Barcode", "Auto"), "Data"));
+            Assert.Equal("{CODE A}AB", Value(run.Named("Barcode", "C"), "Data"));
         }
 
         [Fact]
@@ -122,7 +115,7 @@ height=100
         {
             var run = LabelRun.Convert(LabelRun.WindowsLabel + Barcode("Ok", 0, "123D") + Barcode("Bad", 0, "A1X2B"));
 
-            Assert.Equal("@A123@D", Value(Named(run, "Ok"), "Data"));
+            Assert.Equal("@A123@D", Value(run.Named("Barcode", "Ok"), "Data"));
             Assert.True(run.Has(MessageID.IncorrectCodabarData));
         }
     }

@@ -80,7 +80,7 @@ password=Secret
         [Fact]
         public void KeepsThePromptOfCustomSqlAsARequiredVariable()
         {
-            var run = LabelRun.Convert(PrinterTests.NativeLabel + @"
+            var run = LabelRun.Convert(LabelRun.NativeLabel + @"
 [Label]
 ODBCstr=DSN=Shop
 [Object]

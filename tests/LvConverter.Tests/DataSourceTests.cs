@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
+using static LvConverter.Tests.LabelRun;
 
 namespace LvConverter.Tests
 {
@@ -10,24 +11,7 @@ namespace LvConverter.Tests
     public class DataSourceTests
     {
         /// <summary>A native-printer label (device font, so no TrueType font step), without objects.</summary>
-        internal const string NativeLabel = @"
-[Label]
-version=8.0
-width=400
-height=200
-formats_across=1
-formats_down=1
-printerName=Zebra ZT410
-[PclCfg]
-printer_type=2
-printerName=Zebra ZT410
-[Engine]
-family=zebra
-fonts=Font A,Font B,Font 0
-hdpi=203
-vdpi=203
-software_incrementing=1
-";
+        internal const string NativeLabel = LabelRun.NativeLabel + "software_incrementing=1\n";
 
         /// <summary>A text object of the given name and data source, followed by its extra fields.</summary>
         internal static string Text(string name, int datasource, params string[] fields)
@@ -50,14 +34,6 @@ timeClockCycle=1
 " + string.Join("\n", fields) + "\n";
         }
 
-        private static string Value(XElement e, string name) => e.Element(name)?.Value;
-
-        private static XElement Import(LabelRun run, string name) =>
-            run.Uld.Descendants("Import").Single(i => Value(i, "Name") == name);
-
-        private static string Formula(LabelRun run, string name) =>
-            Value(run.Uld.Descendants("Formula").Single(f => Value(f, "Name") == name), "Expression");
-
         private static string Query(LabelRun run) => Value(run.First("Database"), "QueryString");
 
         [Fact]
@@ -75,13 +51,13 @@ timeClockCycle=1
                 Text("SHIFT", 11, "serial_name=shifts"), folder: folder);
 
             Assert.True(run.Converted);
-            Assert.Equal("Hello", Value(Import(run, "FIX_Free"), "Value"));
-            Assert.Equal("Qty?", Import(run, "Qty_").Element("Input").Element("Prompt").Value);
-            Assert.Equal("FIX_Free & \"-\" & Qty_", Formula(run, "LNK_Formula"));
+            Assert.Equal("Hello", Value(run.Named("Import", "FIX_Free"), "Value"));
+            Assert.Equal("Qty?", run.Named("Import", "Qty_").Element("Input").Element("Prompt").Value);
+            Assert.Equal("FIX_Free & \"-\" & Qty_", run.Formula("LNK_Formula"));
             var date = run.Uld.Descendants("Date").Single();
             Assert.Equal(new[] { "DATE_DateStamp", "dd.mm.yy", "14" }, new[] { Value(date, "Name"), Value(date, "Format"), Value(date, "OffsetValue") });
-            Assert.Equal("1234", Value(Import(run, "SRL_Free"), "Value"));
-            Assert.Equal("Trim(ShiftCode(\"6:00-14:00-EARLY|14:00-22:00-LATE\", \"0000\"))", Formula(run, "SHIFT_Formula"));
+            Assert.Equal("1234", Value(run.Named("Import", "SRL_Free"), "Value"));
+            Assert.Equal("Trim(ShiftCode(\"6:00-14:00-EARLY|14:00-22:00-LATE\", \"0000\"))", run.Formula("SHIFT_Formula"));
         }
 
         [Fact]
@@ -90,7 +66,7 @@ timeClockCycle=1
             var run = LabelRun.Convert(NativeLabel.Replace("printerName=Zebra ZT410\n[PclCfg]", "printerName=Zebra ZT410\nincrement_method=2\n[PclCfg]") +
                 Text("HEX", 0, "text_string=00FF", "increment=16"));
 
-            var counter = Import(run, "HEX_Free").Element("CounterSettings");
+            var counter = run.Named("Import", "HEX_Free").Element("CounterSettings");
             Assert.Equal("16", Value(counter, "Base"));
             Assert.Equal("10", Value(counter, "Increment"));
         }
@@ -152,8 +128,8 @@ timeClockCycle=1
             var run = LabelRun.Convert(NativeLabel + "fiscal_start_date=2026.04.01\ndate_formats=MM/DD/YYYY,FiscalWeek(),Custom\ndate_offsets=0,2\n" +
                 Text("FISC", 4, "date_fmt=1", "date_offset=3", "dateORtime_offset_unit_type=1"));
 
-            Assert.Equal("2026.04.01", Value(Import(run, "FiscalStartDate"), "Value"));
-            Assert.Equal("FiscalWeek(BestBefore(FiscalStartDate, \"yyyy.mm.dd\", -(3), \"m\", 0, \"yyyy.mm.dd\"))", Formula(run, "FISC_Formula"));
+            Assert.Equal("2026.04.01", Value(run.Named("Import", "FiscalStartDate"), "Value"));
+            Assert.Equal("FiscalWeek(BestBefore(FiscalStartDate, \"yyyy.mm.dd\", -(3), \"m\", 0, \"yyyy.mm.dd\"))", run.Formula("FISC_Formula"));
         }
     }
 }

@@ -33,6 +33,49 @@ fonts=Arial
 font_kinds=truetype
 ";
 
+        /// <summary>A label for the native printer Zebra ZT410 of the native device database, without objects.</summary>
+        public const string NativeLabel = @"
+[Label]
+version=8.0
+width_ti=4000
+height_ti=2000
+formats_across=1
+formats_down=1
+printerName=Zebra ZT410
+[PclCfg]
+printer_type=2
+printerName=Zebra ZT410
+printerPort=LPT1:
+[Engine]
+hdpi=203
+vdpi=203
+family=zebra
+fonts=Font A,Font B,Font 0
+";
+
+        /// <summary>A label for the extended printer ZEBRA ZT410 of the CS device database.</summary>
+        public const string ExtendedLabel = @"
+[Label]
+version=8.0
+width_ti=4000
+height_ti=2000
+formats_across=1
+formats_down=1
+[PclCfg]
+printer_type=1
+printerName=ZEBRA ZT410 - (X)
+printerPort=USB001
+[Engine]
+hdpi=203
+vdpi=203
+family=zebra
+manufacturer=Zebra
+driver=ZEBRA
+model=ZT410
+fonts=Zebra A,Zebra B,Zebra 0
+devmode=AQID
+";
+
         public bool Converted { get; private set; }
         public ConversionReport Report { get; private set; }
         public XDocument Uld { get; private set; }
@@ -93,6 +136,23 @@ font_kinds=truetype
         public XElement First(string name)
         {
             return Uld.Descendants(name).First();
+        }
+
+        /// <summary>The element of the .uld with this name whose Name is name, e.g. Named("Barcode", "Code").</summary>
+        public XElement Named(string element, string name)
+        {
+            return Uld.Descendants(element).Single(e => Value(e, "Name") == name);
+        }
+
+        /// <summary>The expression of the formula variable of this name.</summary>
+        public string Formula(string name)
+        {
+            return Value(Named("Formula", name), "Expression");
+        }
+
+        public static string Value(XElement e, string name)
+        {
+            return e.Element(name)?.Value;
         }
 
         private static IEnumerable<ConversionMessage> Flatten(IEnumerable<ConversionMessage> messages)

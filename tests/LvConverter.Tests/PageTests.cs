@@ -10,7 +10,7 @@ namespace LvConverter.Tests
         [Fact]
         public void ConvertsThePageAndTheGeneralSettings()
         {
-            var run = LabelRun.Convert(PrinterTests.NativeLabel + @"
+            var run = LabelRun.Convert(LabelRun.NativeLabel + @"
 [Label]
 description=Shelf label
 width_ti=2000

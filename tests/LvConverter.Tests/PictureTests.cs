@@ -158,7 +158,7 @@ convert1bit=Bayer
         [Fact]
         public void ColourReductionOnAMonochromeNativePrinter()
         {
-            var run = LabelRun.Convert(TextTests.NativeLabel
+            var run = LabelRun.Convert(LabelRun.NativeLabel
                 + Picture("D", "convert1bit=Diffusion\nreduce_parameter=100")
                 + Picture("T", "convert1bit=Threshold"),
                 options => options.AdvancedOptions.WarningOnDesignDifferences = true);

@@ -7,49 +7,6 @@ namespace LvConverter.Tests
     /// <summary>The printer of a label: Windows, extended and native printers, their settings and device fonts (job 4).</summary>
     public class PrinterTests
     {
-        /// <summary>A label for the native printer Zebra ZT410 of the native device database, without objects.</summary>
-        internal const string NativeLabel = @"
-[Label]
-version=8.0
-width_ti=4000
-height_ti=2000
-formats_across=1
-formats_down=1
-printerName=Zebra ZT410
-[PclCfg]
-printer_type=2
-printerName=Zebra ZT410
-printerPort=LPT1:
-[Engine]
-hdpi=203
-vdpi=203
-family=zebra
-fonts=Font A,Font B,Font 0
-";
-
-        /// <summary>A label for the extended printer ZEBRA ZT410 of the CS device database.</summary>
-        private const string ExtendedLabel = @"
-[Label]
-version=8.0
-width_ti=4000
-height_ti=2000
-formats_across=1
-formats_down=1
-[PclCfg]
-printer_type=1
-printerName=ZEBRA ZT410 - (X)
-printerPort=USB001
-[Engine]
-hdpi=203
-vdpi=203
-family=zebra
-manufacturer=Zebra
-driver=ZEBRA
-model=ZT410
-fonts=Zebra A,Zebra B,Zebra 0
-devmode=AQID
-";
-
         /// <summary>A text in the device font of font_choice (0-2: Font A, Font B, Font 0) with the given magnification.</summary>
         private static string DeviceText(int fontChoice, int xfactor, int yfactor) => $@"
 [Object]
@@ -72,7 +29,7 @@ yfactor={yfactor}
         [Fact]
         public void ConvertsANativePrinterWithItsSettingsAndDeviceFonts()
         {
-            var run = LabelRun.Convert(NativeLabel + @"
+            var run = LabelRun.Convert(LabelRun.NativeLabel + @"
 [Label]
 sensor_type=1
 speed=1
@@ -111,7 +68,7 @@ temperature_range=10,20,10,20
         [Fact]
         public void ReportsANativePrinterMissingFromTheDeviceDatabase()
         {
-            var run = LabelRun.Convert(NativeLabel.Replace("printerName=Zebra ZT410", "printerName=Zebra ZT999"));
+            var run = LabelRun.Convert(LabelRun.NativeLabel.Replace("printerName=Zebra ZT410", "printerName=Zebra ZT999"));
             Assert.True(run.Has(MessageID.NativePrinterNotSupported));
             Assert.Equal("", Printer(run, "PrinterName"));
             Assert.Equal("true", Printer(run, "UseDefaultPrinter"));
@@ -120,7 +77,7 @@ temperature_range=10,20,10,20
         [Fact]
         public void ConvertsAnExtendedPrinterNamedWithItsMarker()
         {
-            var run = LabelRun.Convert(ExtendedLabel);
+            var run = LabelRun.Convert(LabelRun.ExtendedLabel);
             Assert.True(run.Converted);
             Assert.Equal("ZEBRA ZT410", Printer(run, "PrinterName"));
             Assert.Equal("ZEBRA", Printer(run, "DriverName"));
@@ -133,7 +90,7 @@ temperature_range=10,20,10,20
         [Fact]
         public void KeepsTheNameOfAnExtendedPrinterWithoutTheMarker()
         {
-            var run = LabelRun.Convert(ExtendedLabel.Replace(" - (X)", ""));
+            var run = LabelRun.Convert(LabelRun.ExtendedLabel.Replace(" - (X)", ""));
             Assert.Equal("ZEBRA ZT410", Printer(run, "PrinterName"));
             Assert.Equal("ZEBRA", Printer(run, "DriverName"));
             Assert.Equal("false", Printer(run, "UseDefaultPrinter"));
@@ -168,7 +125,7 @@ job_modifier_file=job
         {
             string folder = LabelRun.NewFolder();
             System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "para.txt"), "Line one");
-            var run = LabelRun.Convert(NativeLabel + @"
+            var run = LabelRun.Convert(LabelRun.NativeLabel + @"
 [Object]
 x1=10
 y1=10

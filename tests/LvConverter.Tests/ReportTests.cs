@@ -11,7 +11,7 @@ namespace LvConverter.Tests
     public class ReportTests
     {
         /// <summary>A native-printer label with a box inside the label and one left of it.</summary>
-        private const string TwoBoxes = PrinterTests.NativeLabel + @"
+        private const string TwoBoxes = LabelRun.NativeLabel + @"
 [Object]
 x1=50
 y1=50

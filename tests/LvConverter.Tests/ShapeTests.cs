@@ -72,7 +72,7 @@ namespace LvConverter.Tests
         [Fact]
         public void LineOnANativePrinterIsPlacedFromItsOwnCoordinates()
         {
-            var run = LabelRun.Convert(TextTests.NativeLabel + Line(100, 100, 300, 102));
+            var run = LabelRun.Convert(LabelRun.NativeLabel + Line(100, 100, 300, 102));
 
             var line = ShapeNamed(run, "Line1");
             Assert.Equal("50", line.Element("LineWidth").Value);

@@ -11,44 +11,6 @@ namespace LvConverter.Tests
     /// </summary>
     public class TextTests
     {
-        internal const string NativeLabel = @"
-[Label]
-version=8.0
-width=400
-height=200
-formats_across=1
-formats_down=1
-printerName=Zebra ZT410
-[PclCfg]
-printer_type=2
-printerName=Zebra ZT410
-[Engine]
-hdpi=203
-vdpi=203
-family=zebra
-fonts=Font A,Font B,Font 0
-";
-
-        private const string ExtendedLabel = @"
-[Label]
-version=8.0
-width=400
-height=200
-formats_across=1
-formats_down=1
-printerName=ZEBRA ZT410 - (X)
-[PclCfg]
-printer_type=1
-printerName=ZEBRA ZT410 - (X)
-[Engine]
-hdpi=203
-vdpi=203
-manufacturer=Zebra
-driver=ZEBRA
-model=ZT410
-fonts=Zebra A,Zebra B,Zebra 0
-";
-
         /// <summary>A text at (50,50)-(250,100), i.e. (1270,1270) of 5080 x 1270 in the .uld.</summary>
         private static string Text(string name, string fields)
         {
@@ -82,7 +44,7 @@ ttfWidthPercent=100
         [Fact]
         public void ConvertsATextInANativePrinterFont()
         {
-            var run = LabelRun.Convert(NativeLabel + Text("T1", "font_choice=2\nfont_height=50\nfont_width=40\nDL_font_style=1"));
+            var run = LabelRun.Convert(LabelRun.NativeLabel + Text("T1", "font_choice=2\nfont_height=50\nfont_width=40\nDL_font_style=1"));
 
             Assert.True(run.Converted);
             var text = TextNamed(run, "T1");
@@ -100,7 +62,7 @@ ttfWidthPercent=100
         [Fact]
         public void ReverseSwapsTheColoursPhantomPrintsBlackAndAnUnknownJustificationIsLeft()
         {
-            var run = LabelRun.Convert(NativeLabel + Text("R", "font_choice=2\nfont_height=50\nreverse=1\njustification=9")
+            var run = LabelRun.Convert(LabelRun.NativeLabel + Text("R", "font_choice=2\nfont_height=50\nreverse=1\njustification=9")
                 + Text("P", "font_choice=2\nfont_height=50\nphantom=1"));
 
             var reverse = TextNamed(run, "R");
@@ -117,7 +79,7 @@ ttfWidthPercent=100
         [Fact]
         public void OrientationGivesTheRotationAndAnchorAndAnUnknownOneFailsTheText()
         {
-            var run = LabelRun.Convert(NativeLabel + Text("T1", "font_choice=2\nfont_height=50\norientation=1")
+            var run = LabelRun.Convert(LabelRun.NativeLabel + Text("T1", "font_choice=2\nfont_height=50\norientation=1")
                 + Text("Bad", "font_choice=2\nfont_height=50\norientation=7"));
 
             var text = TextNamed(run, "T1");
@@ -130,7 +92,7 @@ ttfWidthPercent=100
         [Fact]
         public void PromptedTextIsPlacedByItsJustification()
         {
-            var run = LabelRun.Convert(NativeLabel + Text("T1", "font_choice=2\nfont_height=50\ndatasource=1\nprompt=Name?\nmax_strlen=10\njustification=2"));
+            var run = LabelRun.Convert(LabelRun.NativeLabel + Text("T1", "font_choice=2\nfont_height=50\ndatasource=1\nprompt=Name?\nmax_strlen=10\njustification=2"));
 
             var location = TextNamed(run, "T1").Element("Location");
             Assert.Equal("TopRight", location.Element("AnchorPoint").Value);
@@ -140,7 +102,7 @@ ttfWidthPercent=100
         [Fact]
         public void NativeFontChoiceOutsideThePrinterFontsFallsBackToArial()
         {
-            var run = LabelRun.Convert(NativeLabel + Text("T1", "font_choice=7\nfont_height=50"));
+            var run = LabelRun.Convert(LabelRun.NativeLabel + Text("T1", "font_choice=7\nfont_height=50"));
 
             var font = FontOf(TextNamed(run, "T1"));
             Assert.Equal("Arial", font.Element("FaceName").Value);
@@ -150,7 +112,7 @@ ttfWidthPercent=100
         [Fact]
         public void NativePrinterMissingFromTheDeviceDatabaseGetsADefaultFont()
         {
-            var run = LabelRun.Convert(NativeLabel.Replace("Zebra ZT410", "Zebra ZT999")
+            var run = LabelRun.Convert(LabelRun.NativeLabel.Replace("Zebra ZT410", "Zebra ZT999")
                 + Text("T1", "font_choice=2\nfont_height=50\nfont_width=50"));
 
             Assert.True(run.Has(MessageID.NativeFontNotSupported));
@@ -166,7 +128,7 @@ ttfWidthPercent=100
             // Rotated by 900, the position moves by the source font's descent (measured through the
             // GDI stand-in) less the device font's: 0 for the dot-matrix Zebra A, 15 for the vector
             // Zebra 0 (leading 100 + 1000 - ascent 800 per mille of 50 dots).
-            var run = LabelRun.Convert(ExtendedLabel
+            var run = LabelRun.Convert(LabelRun.ExtendedLabel
                 + Text("A", "font_choice=0\nfont_height=25\nyfactor=2\nxfactor=1\norientation=2")
                 + Text("Z", "font_choice=2\nfont_height=25\nyfactor=2\norientation=2"));
 
