@@ -4,7 +4,7 @@ namespace LvConverter
     /// HIBC in Interleaved 2 of 5, which holds digits only: the primary is always the UCC/EAN-14
     /// form with its modulo-10 check (the symbology adds none), whatever the HIBC type.
     /// </summary>
-    public class CodeInt2Of5HIBC : LICHIBC
+    public class CodeInt2Of5HIBC : Code39HIBC
     {
         public CodeInt2Of5HIBC(ConversionContext context, LvObjects.Barcode_Object Barcode, LvObjects.Object lvObj)
             : base(context, Barcode, lvObj)

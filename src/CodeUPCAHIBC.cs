@@ -4,7 +4,7 @@ namespace LvConverter
     /// HIBC in UPC-A: the primary is always the UCC form in 11 digits (package level as number
     /// system, manufacturer ID and item number); the symbology generates the check digit.
     /// </summary>
-    public class CodeUPCAHIBC : LICHIBC
+    public class CodeUPCAHIBC : Code39HIBC
     {
         public CodeUPCAHIBC(ConversionContext context, LvObjects.Barcode_Object Barcode, LvObjects.Object lvObj)
             : base(context, Barcode, lvObj)
