@@ -318,7 +318,7 @@ namespace LvConverter
         /// <summary>The ConnectionString key of the connection file's [**Connection**] section.</summary>
         public string GetOLEDBConnectionString(string connectionFilePath)
         {
-            return File.Exists(connectionFilePath) ? Lookup(IniSection(connectionFilePath, "**Connection**"), "ConnectionString") ?? "" : "";
+            return LvConverterUtilities.GetIniString(connectionFilePath, "**Connection**", "ConnectionString", "");
         }
 
         /// <summary>
@@ -328,12 +328,10 @@ namespace LvConverter
         public string GetShiftCodeValue(string shiftCodeFileName)
         {
             var path = Path.Combine(_context.Options.SourceDirectories.MiscellaneousFilePath, shiftCodeFileName);
-            if (!File.Exists(path))
-                return "";
             var now = DateTime.Now.TimeOfDay;
-            foreach (var item in IniSection(path, "items"))
+            foreach (var key in LvConverterUtilities.GetIniAllEntriesForSection(path, "items"))
             {
-                var m = Regex.Match(item, @"^[^=]*=\s*(\d+)\s*:\s*(\d+)\s*-\s*(\d+)\s*:\s*(\d+)\s*-\s*(.*)$");
+                var m = Regex.Match(LvConverterUtilities.GetIniString(path, "items", key, ""), @"^(\d+)\s*:\s*(\d+)\s*-\s*(\d+)\s*:\s*(\d+)\s*-\s*(.*)$");
                 if (!m.Success)
                     continue;
                 var start = new TimeSpan(int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value), 0);
@@ -371,21 +369,6 @@ namespace LvConverter
         {
             return (entries ?? new string[0]).Select(e => e.Split(new[] { '=' }, 2))
                 .FirstOrDefault(kv => kv.Length == 2 && string.Equals(kv[0].Trim(), key, StringComparison.OrdinalIgnoreCase))?[1].Trim();
-        }
-
-        /// <summary>The "key=value" lines of one section of an INI file.</summary>
-        private static List<string> IniSection(string path, string section)
-        {
-            var lines = new List<string>();
-            string current = null;
-            foreach (var line in File.ReadAllLines(path).Select(l => l.Trim()))
-            {
-                if (line.StartsWith("[") && line.EndsWith("]"))
-                    current = line.Substring(1, line.Length - 2);
-                else if (string.Equals(current, section, StringComparison.OrdinalIgnoreCase) && line.Contains("="))
-                    lines.Add(line);
-            }
-            return lines;
         }
 
         private string SerialNameOf(LvObjects.Object lvObj)
