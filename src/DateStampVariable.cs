@@ -46,8 +46,7 @@ namespace LvConverter
         }
 
         /// <summary>
-        /// True when the non-device format names a fiscal function (no arguments) known to
-        /// ParseLinkedExpression.
+        /// True when the non-device format names a fiscal function known to ParseLinkedExpression.
         /// </summary>
         public static bool IsFiscalDateFormat(ConversionContext context, int dateFormat)
         {
@@ -55,8 +54,7 @@ namespace LvConverter
             if (dateFormat < 0 || dateFormat >= formats.Length)
                 return false;
 
-            ParseLinkedExpression.SignatureOfFunction signature = ParseLinkedExpression.FindSignature(formats[dateFormat]);
-            return signature != null && signature.NumberOfArguments == 0;
+            return ParseLinkedExpression.FindSignature(formats[dateFormat]) != null;
         }
 
         public bool IsCustomDateFormat

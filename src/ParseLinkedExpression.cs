@@ -16,35 +16,33 @@ namespace LvConverter
     public class ParseLinkedExpression
     {
         /// <summary>
-        /// A function of the old expressions: its name there, its number of arguments, and
-        /// ReplaceName, the whole document expression that replaces it.
+        /// A function of the old expressions: its name there and ReplaceName, the whole document
+        /// expression that replaces it.
         /// </summary>
         public class SignatureOfFunction
         {
-            public SignatureOfFunction(string name, int numberOfArguments, string replaceName)
+            public SignatureOfFunction(string name, string replaceName)
             {
                 Name = name;
-                NumberOfArguments = numberOfArguments;
                 ReplaceName = replaceName;
             }
 
             public string Name { get; }
-            public int NumberOfArguments { get; }
             public string ReplaceName { get; }
         }
 
         /// <summary>
-        /// The functions without arguments are the fiscal date formats (FiscalDateVariable): each
+        /// The functions are the fiscal date formats, without arguments (FiscalDateVariable): each
         /// computes from the document's FiscalStartDate variable, which only a fiscal date stamp
         /// creates, so they are not accepted inside linked expressions.
         /// </summary>
         private static readonly SignatureOfFunction[] Signatures =
         {
-            new SignatureOfFunction("FISCALDAY", 0, "FiscalDay(FiscalStartDate)"),
-            new SignatureOfFunction("FISCALWEEK", 0, "FiscalWeek(FiscalStartDate)"),
-            new SignatureOfFunction("FISCALMONTH", 0, "FiscalMonth(FiscalStartDate)"),
-            new SignatureOfFunction("FISCALQUARTER", 0, "FiscalQuarter(FiscalStartDate)"),
-            new SignatureOfFunction("FISCALYEAR", 0, "FiscalYear(FiscalStartDate)")
+            new SignatureOfFunction("FISCALDAY", "FiscalDay(FiscalStartDate)"),
+            new SignatureOfFunction("FISCALWEEK", "FiscalWeek(FiscalStartDate)"),
+            new SignatureOfFunction("FISCALMONTH", "FiscalMonth(FiscalStartDate)"),
+            new SignatureOfFunction("FISCALQUARTER", "FiscalQuarter(FiscalStartDate)"),
+            new SignatureOfFunction("FISCALYEAR", "FiscalYear(FiscalStartDate)")
         };
 
         private readonly ConversionContext _context;
