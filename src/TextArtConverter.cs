@@ -27,7 +27,8 @@ namespace LvConverter
             UldPlugin = new global::Converter.OtherObject { Name = LvPlugin.object_name, };
             InitSettings();
             ConvertFont();
-            // The text is drawn in one colour, so a separate outline colour is not kept.
+            // The text is drawn in one colour, its fill colour, so a separate outline colour is not kept.
+            UldPlugin.ShapeSettings.ForeColor = Color.IntColorToRGB(LvPlugin.FillColor);
             if (LvPlugin.UseOutline == 1 && LvPlugin.OutlineColor != LvPlugin.FillColor)
                 Context.Report.AddMessage(MessageSeverity.Warning, MessageID.TextArtOutlineColorChanged);
 

@@ -66,19 +66,23 @@ namespace Converter
         public string BackPatternBackColor { get; set; }
         public string LinePatternBackColor { get; set; }
         public int InternalMargin { get; set; }
-        public EnumCapStyle LineDashCap { get; set; }
-        public EnumDashStyle LineDashStyle { get; set; }
+        [XmlIgnore] public EnumCapStyle LineDashCap { get; set; }
+        [XmlElement("LineDashCap")] public string LineDashCapText { get => LineDashCap.ToString(); set => LineDashCap = (EnumCapStyle)System.Enum.Parse(typeof(EnumCapStyle), value); }
+        [XmlIgnore] public EnumDashStyle LineDashStyle { get; set; }
+        [XmlElement("LineDashStyle")] public string LineDashStyleText { get => LineDashStyle.ToString(); set => LineDashStyle = (EnumDashStyle)System.Enum.Parse(typeof(EnumDashStyle), value); }
         public int LineWidth { get; set; }
         public int Rotation { get; set; }
         public int RoundPercentX { get; set; }
         public int RoundPercentY { get; set; }
-        public EnumShape Shape { get; set; }
+        [XmlIgnore] public EnumShape Shape { get; set; }
+        [XmlElement("Shape")] public string ShapeText { get => Shape.ToString(); set => Shape = (EnumShape)System.Enum.Parse(typeof(EnumShape), value); }
         public bool UseBackGround { get; set; }
         public bool UseBorder { get; set; }
         public bool UseOutLine { get; set; }
 
+        // The plug-in record's shorts are cast into these enums, so each is written by its
+        // member's name, or by its number where no member has that value.
         public enum EnumCapStyle { Flat, Square }
-        /// <summary>Only cast from the plug-in record; Solid names the default 0.</summary>
         public enum EnumDashStyle { Solid }
         public enum EnumShape { RECTANGLE }
     }

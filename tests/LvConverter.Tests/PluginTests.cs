@@ -28,6 +28,11 @@ BorderColor=0x0000FF
 BackgroundColor=0x00FF00
 UseBorder=1
 BorderWidth=2
+Shape=1
+PctX=25
+PctY=30
+BorderDashStyle=1
+BorderDashCap=2
 ");
             var field = run.Uld.Descendants("RichTextFields").Elements().Single();
             Assert.Equal("Rich1", field.Element("Name").Value);
@@ -40,6 +45,12 @@ BorderWidth=2
             Assert.Equal("255,0,0", shape.Element("ForeColor").Value);
             Assert.Equal("0,255,0", shape.Element("BackColor").Value);
             Assert.Equal("true", shape.Element("UseBorder").Value);
+            // A rounded, dashed frame keeps the record's values, also where the model names none.
+            Assert.Equal("1", shape.Element("Shape").Value);
+            Assert.Equal("25", shape.Element("RoundPercentX").Value);
+            Assert.Equal("30", shape.Element("RoundPercentY").Value);
+            Assert.Equal("1", shape.Element("LineDashStyle").Value);
+            Assert.Equal("2", shape.Element("LineDashCap").Value);
             Assert.Equal(MessageID.ObjectConvertedSuccess, run.Report.Messages.Single().ID);
         }
 
@@ -77,12 +88,16 @@ DL_font_ptsize=14
 ttfWidthPercent=100
 UseOutline=1
 OutlineColor=0xFF0000
-FillColor=0x000000
+UseFill=1
+FillColor=0x800000
+BorderColor=0x0000FF
 ");
             var art = run.Uld.Descendants("TextArts").Elements().Single();
             Assert.Equal("Art1", art.Element("Name").Value);
             Assert.Equal("Arty", art.Element("Data").Value);
             Assert.Equal("5080", art.Element("Size").Element("Width").Value);
+            // The text is written in its fill colour, not the border's.
+            Assert.Equal("0,0,128", art.Element("ShapeSettings").Element("ForeColor").Value);
             Assert.True(run.Has(MessageID.TextArtOutlineColorChanged));
             Assert.False(run.Has(MessageID.ObjectConvGeneralFailure));
         }
