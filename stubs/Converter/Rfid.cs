@@ -1,5 +1,6 @@
 // Stand-in for the target product's label document library (namespace Converter): the RFID tag of the page.
 using System.Collections.Generic;
+using System.Xml.Serialization;
 using FenritorRFTAG;
 
 namespace Converter
@@ -7,7 +8,9 @@ namespace Converter
     public class RFTag
     {
         public string Name { get; set; }
-        public enumRfTagID ID { get; set; }
+        [XmlIgnore] public enumRfTagID ID { get; set; }
+        /// <summary>The ID by its member's name, or by its number where the library names none.</summary>
+        [XmlElement("ID")] public string IDText { get => ID.ToString(); set => ID = (enumRfTagID)System.Enum.Parse(typeof(enumRfTagID), value); }
         public enumMeasureSystem MeasureSystem { get; set; }
         public List<TagProperty> TagProperties { get; set; }
         public List<Block> Blocks { get; set; }

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 
 namespace FenritorRFTAG
 {
-    public enum enumRfTagID { enumTagImage }
+    /// <summary>The kind of a tag or of a tag property; only the image property's is named here, the
+    /// others are given by number, and 0 (no ID given) names none.</summary>
+    public enum enumRfTagID { enumTagImage = 1 }
 
     public enum enumMeasureSystem { enumMilliMeters, enumInches }
 

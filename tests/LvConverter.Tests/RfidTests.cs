@@ -16,10 +16,14 @@ namespace LvConverter.Tests
             var run = LabelRun.Convert(LabelRun.WindowsLabel + @"
 [RfTag]
 Name=Gen2
+ID=2
 MeasureSystem=enumInches
 [RfTagProperty]
 Name=Power
 Value=12
+[RfTagProperty]
+Name=Log file
+Value=/var/spool/rfid.log
 [RfTagBlock]
 Name=EPC
 Size=12
@@ -39,8 +43,11 @@ Value=xyz
 ");
             var tag = run.First("RFTag");
             Assert.Equal("Gen2", tag.Element("Name").Value);
+            Assert.Equal("2", tag.Element("ID").Value);
             Assert.Equal("enumInches", tag.Element("MeasureSystem").Value);
             Assert.Equal("12", Property(run, "Power"));
+            // Only the image property is redirected to the image folder.
+            Assert.Equal("/var/spool/rfid.log", Property(run, "Log file"));
             var blocks = tag.Descendants("Block").ToList();
             Assert.Equal("HexNumber", blocks[0].Element("DataFormat").Value);
             Assert.Equal("3", blocks[0].Element("Retries").Value);
