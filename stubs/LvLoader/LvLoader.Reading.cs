@@ -96,7 +96,10 @@ namespace LvConverter
             Section tag = null;
             var properties = new List<RfTagProperty>();
             var blocks = new List<(Section Section, List<BlockField> Fields)>();
-            foreach (var s in ReadSections(lvFilePath))
+            var sections = ReadSections(lvFilePath);
+            if (!sections.Any(s => s.Name == "Label"))
+                throw new FormatException(_path + ": no [Label] section, so the file is no label");
+            foreach (var s in sections)
             {
                 switch (s.Name)
                 {

@@ -74,16 +74,18 @@ namespace LvConverter
         /// <summary>The record of the object (Text_Object, Barcode_Object, ...), found by its objectHandle.</summary>
         public object GetObject(LvObjects.Object lvObj, Type type) => EntryOf(lvObj).Record;
 
-        /// <summary>Counts the other objects with a LINKED data source whose expression names this object.</summary>
+        /// <summary>
+        /// Counts the references to this object that the converters resolve by its converted name:
+        /// the other objects that name it (ReferencesOf), and the label's linked print quantity.
+        /// </summary>
         public int GetLinksCount(LvObjects.Object lvObj)
         {
             var name = Field(EntryOf(lvObj).Record, "object_name") as string;
             if (string.IsNullOrEmpty(name))
                 return 0;
             var names = new Regex(@"(?<!\w)" + Regex.Escape(name) + @"(?!\w)", RegexOptions.IgnoreCase);
-            return _objects.Count(e => e.Header.objectHandle != lvObj.objectHandle
-                && Convert.ToInt32(Field(e.Record, "datasource") ?? -1) == (int)LvConstants.LvObjectsDatasources.LINKED
-                && names.IsMatch(LinkedExpressionOf(e.Record)));
+            return _objects.Count(e => e.Header.objectHandle != lvObj.objectHandle && names.IsMatch(ReferencesOf(e.Record)))
+                + (_label.qty_datasource == (int)LvConstants.LvObjectsDatasources.LINKED && names.IsMatch(_label.qty_text_string ?? "") ? 1 : 0);
         }
 
         /// <summary>Returns the OLE objects in file order, then null; next counts the ones returned.</summary>
@@ -379,6 +381,18 @@ namespace LvConverter
 
         /// <summary>The record's texts that a linked data source reads: its text, data fields, HIBC and MaxiCode parts.</summary>
         private static readonly Regex LinkedFields = new Regex(@"^(text_string|data_field\d|HIBC_\w+|MC_\w+)$");
+
+        /// <summary>
+        /// The record's texts that name objects: its date offset and, for a LINKED data source or a
+        /// database key linked to the object's data (keydata 1, DataBaseVariable.IsLinked), its expression.
+        /// </summary>
+        private static string ReferencesOf(object record)
+        {
+            var db = Field(record, "stDb") as DBData_Object?;
+            bool linked = Convert.ToInt32(Field(record, "datasource") ?? -1) == (int)LvConstants.LvObjectsDatasources.LINKED
+                || db?.keydata == 1 && !string.IsNullOrEmpty(db?.keyfldname);
+            return Field(record, "date_offset") + "\n" + (linked ? LinkedExpressionOf(record) : "");
+        }
 
         private static string LinkedExpressionOf(object record)
         {

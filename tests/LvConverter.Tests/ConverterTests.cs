@@ -64,6 +64,17 @@ password=Secret
         }
 
         [Fact]
+        public void RefusesAFileThatIsNoLabel()
+        {
+            var run = LabelRun.Convert("");
+            Assert.False(run.Converted);
+            var message = run.Report.Messages.Single();
+            Assert.Equal(MessageID.GeneralFailure, message.ID);
+            Assert.Contains("label.lvt", message.GetText(System.Globalization.CultureInfo.InvariantCulture));
+            Assert.False(File.Exists(run.UldPath));
+        }
+
+        [Fact]
         public void ReportsAMissingWindowsPrinterOnlyWhenAsked()
         {
             string label = LabelRun.WindowsLabel.Replace("windows_printers=Test Printer", "windows_printers=Other");

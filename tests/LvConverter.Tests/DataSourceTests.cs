@@ -61,6 +61,17 @@ timeClockCycle=1
         }
 
         [Fact]
+        public void DateOffsetNamingALaterObjectTakesItsVariable()
+        {
+            var run = LabelRun.Convert(NativeLabel + "date_formats=MM/DD/YYYY,DD.MM.YY,Custom\n" +
+                Text("EXPIRY", 4, "date_fmt=1", "date_offset=NDAYS") +
+                Text("NDAYS", 1, "prompt=N days"));
+
+            Assert.False(run.Has(MessageID.DateOffsetConvGeneralFailure));
+            Assert.Equal("N_days", Value(run.Uld.Descendants("Date").Single(), "OffsetVariableName"));
+        }
+
+        [Fact]
         public void HexadecimalCounterKeepsTheIncrementInItsDigits()
         {
             var run = LabelRun.Convert(NativeLabel.Replace("printerName=Zebra ZT410\n[PclCfg]", "printerName=Zebra ZT410\nincrement_method=2\n[PclCfg]") +
@@ -98,10 +109,11 @@ timeClockCycle=1
         {
             string folder = LabelRun.NewFolder();
             File.WriteAllBytes(Path.Combine(folder, "parts.dbf"), new byte[] { 3, 126, 1, 1, 0x0d, 0x1a });
+            // The key's object comes last in the file, so it is converted first for its link.
             var run = LabelRun.Convert(NativeLabel +
-                Text("KEY", 1, "prompt=Part?") +
                 Text("A", 3, "stDb.dbfname=parts", "stDb.outfldname=A") +
-                Text("B", 3, "text_string=KEY", "stDb.dbfname=parts", "stDb.outfldname=B", "stDb.keyfldname=K", "stDb.keydata=1"), folder: folder);
+                Text("B", 3, "text_string=KEY", "stDb.dbfname=parts", "stDb.outfldname=B", "stDb.keyfldname=K", "stDb.keydata=1") +
+                Text("KEY", 1, "prompt=Part?"), folder: folder);
 
             Assert.Equal("SELECT [parts].[K],[parts].[A],[parts].[B] FROM [parts] ORDER BY [parts].[K] ASC", Query(run));
             Assert.Equal("Part_", run.Uld.Descendants("SearchField").Single().Element("VariableName").Value);

@@ -24,11 +24,12 @@ namespace LvConverter.Tests
         [Fact]
         public void LinkedQuantityReadsTheObjectsVariable()
         {
+            // A fixed text gets its variable only because the quantity links to it.
             var run = LabelRun.Convert(Label("qty_datasource=2\nqty_text_string=COPIES") +
-                DataSourceTests.Text("COPIES", 1, "text_string=2", "prompt=Copies?"));
+                DataSourceTests.Text("COPIES", 0, "text_string=2"));
 
             string linked = Quantity(run);
-            Assert.Equal("Copies_", run.Uld.Descendants("Formula").Single(f => f.Element("Name").Value == linked).Element("Expression").Value);
+            Assert.Equal("COPIES_Free", run.Uld.Descendants("Formula").Single(f => f.Element("Name").Value == linked).Element("Expression").Value);
         }
 
         [Fact]
