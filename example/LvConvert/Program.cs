@@ -66,8 +66,16 @@ namespace LvConvert
                 }
             }
 
-            if (reportPath != null)
-                ConversionReport.SaveReportToFile(reportPath, CultureInfo.CurrentUICulture, converter.Report.WriteMessagesToXml);
+            try
+            {
+                if (reportPath != null)
+                    ConversionReport.SaveReportToFile(reportPath, CultureInfo.CurrentUICulture, converter.Report.WriteMessagesToXml);
+            }
+            catch (Exception ex)
+            {
+                // The exit code still tells whether the conversion succeeded.
+                Console.Error.WriteLine("The report was not saved to {0}: {1}", reportPath, ex.Message);
+            }
 
             foreach (ConversionMessage message in converter.Report.Messages)
                 Print(message, "");
