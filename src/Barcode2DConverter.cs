@@ -1651,7 +1651,7 @@ namespace LvConverter
                     case SymbologyCodes.RSS:
                         return LvTwoDimSymb.rss14.hr;
                     case SymbologyCodes.COMPOSITE:
-                        if (RSSComposite)
+                        if (CheckIfComposite())
                         {
                             return LvTwoDimSymb.rss14.hr;
                         }

@@ -366,11 +366,17 @@ namespace LvConverter
             else
             {
                 // A non-key field is appended to the end of the SELECT list, just before FROM,
-                // unless already present.
+                // unless already present, and its table is added to FROM as for a key field.
                 int iFromPos = queryString.IndexOf(" FROM ", StringComparison.OrdinalIgnoreCase) ;
                 if (queryString.Substring(0, iFromPos).IndexOf(strLVFullField, StringComparison.OrdinalIgnoreCase) == -1)
                 {
                     queryString = queryString.Insert(iFromPos, "," + strLVFullField);
+                    iFromPos += strLVFullField.Length + 1;
+                }
+                int iOrderPos = queryString.IndexOf(" ORDER BY ", StringComparison.OrdinalIgnoreCase);
+                if (queryString.IndexOf(strLVFullTableName, iFromPos, (iOrderPos > 0 ? iOrderPos : queryString.Length) - iFromPos, StringComparison.OrdinalIgnoreCase) == -1)
+                {
+                    queryString = queryString.Insert(iFromPos + " FROM ".Length, strLVFullTableName + ",");
                 }
             }
 

@@ -41,8 +41,7 @@ namespace LvConverter
         public static string GetCorrectDependentFileName(string fileName)
         {
             var newFileName = string.Empty;
-            // Built lazily from Converter.DependentFiles, but only if no rename has created the
-            // map already. Earlier renames stop these entries from being seeded.
+            // Built lazily from Converter.DependentFiles, here or by the first rename.
             if (_newlyCopiedFiles == null && Converter.DependentFiles != null)
             {
                 _newlyCopiedFiles = new Dictionary<string, string>(Converter.DependentFiles);
@@ -202,9 +201,10 @@ namespace LvConverter
 
         static private void FillTheNewlyCopiedFilesCollection(string dictValue, string dictKey)
         {
+            // Seeded from Converter.DependentFiles, as a first lookup would have done.
             if (_newlyCopiedFiles == null)
             {
-                _newlyCopiedFiles = new Dictionary<string, string>();
+                _newlyCopiedFiles = Converter.DependentFiles != null ? new Dictionary<string, string>(Converter.DependentFiles) : new Dictionary<string, string>();
             }
 
             // Only the first rename of a given name is kept.

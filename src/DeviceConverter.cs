@@ -291,6 +291,7 @@ namespace LvConverter
             fontTgt.WidthRatio = 1.0;
             fontTgt.Bold = fontSrc.Bold;
             fontTgt.Italic = fontSrc.Italic;
+            fontTgt.Rotation = fontSrc.Rotation;
 
             return fontTgt;
         }

@@ -190,20 +190,24 @@ namespace LvConverter
 		/// <summary>
 		/// Size is given in pixels here, so dlFontPtSize is taken as a pixel height. The GDI font
 		/// is selected into the bitmap's DC only to read TEXTMETRIC, and the previous object is
-		/// restored before the DC is released.
+		/// restored before the DC is released and the GDI font deleted.
 		/// </summary>
 		public static TEXTMETRIC GetLvFontTextMetric( string lvFontName, int dlFontPtSize, FontStyle fontStyle )
 		{
-			System.Drawing.Font font = new System.Drawing.Font( lvFontName, dlFontPtSize, fontStyle, GraphicsUnit.Pixel );
-			Bitmap bmp = new Bitmap( 300, 300 );
-			Graphics gr = Graphics.FromImage( bmp );
-			IntPtr hdc = gr.GetHdc();
-			IntPtr h = SelectObject( hdc, font.ToHfont() );
-			TEXTMETRIC metric;
-			FontConversion.GetTextMetrics( hdc, out metric );
-			SelectObject( hdc, h );
-			gr.ReleaseHdc( hdc );
-			return metric;
+			using ( System.Drawing.Font font = new System.Drawing.Font( lvFontName, dlFontPtSize, fontStyle, GraphicsUnit.Pixel ) )
+			using ( Bitmap bmp = new Bitmap( 300, 300 ) )
+			using ( Graphics gr = Graphics.FromImage( bmp ) )
+			{
+				IntPtr hdc = gr.GetHdc();
+				IntPtr hFont = font.ToHfont();
+				IntPtr h = SelectObject( hdc, hFont );
+				TEXTMETRIC metric;
+				FontConversion.GetTextMetrics( hdc, out metric );
+				SelectObject( hdc, h );
+				gr.ReleaseHdc( hdc );
+				DeleteObject( hFont );
+				return metric;
+			}
 		}
 
 		/// <summary>
@@ -408,13 +412,15 @@ namespace LvConverter
 		/// <returns>Returns the average width of the given character in the specified font family.</returns>
 		protected int GetAverageCharacterWidth(string fontName, int fontSize, char character)
 		{
-			System.Drawing.Font font = new System.Drawing.Font(fontName, fontSize, GraphicsUnit.Pixel);
-			float fontSizes = font.Size;
-			Control ctrl = new Control();
-			Graphics gfx = ctrl.CreateGraphics();
-			float widthInPixel = gfx.MeasureString(character.ToString(), font).Width;
-			gfx.Dispose();
-			return (int)widthInPixel;
+			using (System.Drawing.Font font = new System.Drawing.Font(fontName, fontSize, GraphicsUnit.Pixel))
+			using (Control ctrl = new Control())
+			{
+				float fontSizes = font.Size;
+				Graphics gfx = ctrl.CreateGraphics();
+				float widthInPixel = gfx.MeasureString(character.ToString(), font).Width;
+				gfx.Dispose();
+				return (int)widthInPixel;
+			}
 		}
 
 		#endregion
@@ -642,10 +648,11 @@ namespace LvConverter
 				try
 				{
 					FontStyle fontStyle = GetFontStyle( riFontName, DlFontStyle );
-					System.Drawing.Font font = new System.Drawing.Font( riFontName, dlFontPtSizeEmend, fontStyle, GraphicsUnit.Point );
-
-					double averageCharWidth = GetAverageCharacterWidth( Text,
-						System.Drawing.Graphics.FromImage( new System.Drawing.Bitmap( 300, 300 ) ), font );
+					double averageCharWidth;
+					using ( System.Drawing.Font font = new System.Drawing.Font( riFontName, dlFontPtSizeEmend, fontStyle, GraphicsUnit.Point ) )
+					using ( System.Drawing.Bitmap bmp = new System.Drawing.Bitmap( 300, 300 ) )
+					using ( System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage( bmp ) )
+						averageCharWidth = GetAverageCharacterWidth( Text, gr, font );
 					double dpi = Context.Loader.GetPrinterHDPI( Context.Loader.GetPclConfiguration().printer_type );
 					// Converts the average glyph width to printer dots; e.g. 36 at 300 dpi gives
 					// 36*300/72 = 150.
@@ -780,6 +787,9 @@ namespace LvConverter
 
 		[DllImport( "gdi32" )]
 		static extern IntPtr SelectObject( IntPtr hdc, IntPtr hObj );
+
+		[DllImport( "gdi32" )]
+		static extern bool DeleteObject( IntPtr hObject );
 
 		[DllImport( "gdi32.dll" )]
 		static extern int GetDeviceCaps( IntPtr hdc, int index );

@@ -160,21 +160,21 @@ namespace LvConverter
                 while ((readLine = srFile.ReadLine()) != null && !string.IsNullOrEmpty(readLine))
                 {
                     readLine = readLine.TrimStart();
-                    // Prefix match ignoring case: a field named "AB" also matches a line for
-                    // "ABC".
-                    if (readLine.StartsWith(dataDictionaryField, true, CultureInfo.CurrentUICulture))
+                    // The field name and its comma, ignoring case: a field named "AB" does not
+                    // match a line for "ABC".
+                    if (readLine.StartsWith(dataDictionaryField + ",", true, CultureInfo.CurrentUICulture))
                     {
                         // For "$NAME,12" the comma is at index 5 and the length parsed is 12.
                         int commaIdx = readLine.IndexOf(',', dataDictionaryField.Length); // $FIELDNAME,##, 
-                        // IndexOf returns -1 when there is no comma, which is below the field
-                        // length, so the method returns false.
+                        // Never true: the line starts with the field name and its comma.
                         if (commaIdx < dataDictionaryField.Length)
                         {
                             return false;
                         }
-                        // Everything after the comma must be an integer; anything else throws
-                        // FormatException.
-                        dataFieldLength = int.Parse(readLine.Substring(commaIdx + 1));
+                        // The length runs to the next comma or the end of the line and must be an
+                        // integer; anything else throws FormatException.
+                        int endIdx = readLine.IndexOf(',', commaIdx + 1);
+                        dataFieldLength = int.Parse(endIdx < 0 ? readLine.Substring(commaIdx + 1) : readLine.Substring(commaIdx + 1, endIdx - commaIdx - 1));
                         return true;
                     }
                 }

@@ -20,19 +20,19 @@ namespace LvConverter
         { }
 
         /// <summary>
-        /// TryGetValue leaves the value null when the key is absent, so ToString then throws.
+        /// Empty when the key is absent (TryGetValue leaves the value null).
         /// </summary>
         public string UserID(OdbcConnectionStringBuilder connStr)
         {
             object uid;
             connStr.TryGetValue("UID", out uid);
-            return uid.ToString();
+            return Convert.ToString(uid);
         }
         public string Password(OdbcConnectionStringBuilder connStr)
         {
             object pwd;
             connStr.TryGetValue("PWD", out pwd);
-            return pwd.ToString();
+            return Convert.ToString(pwd);
         }
 
         private string DsnName

@@ -108,12 +108,12 @@ namespace LvConverter
             string destFileExtention)
         {
             string sMediaFileName = Path.GetFileName(sourceFileName);
-            string sMediaFile = Path.Combine(destDirectory, sMediaFileName);
 
-            // The extension is replaced in the returned path before copying, so the copy gets the
-            // new extension.
+            // The extension is replaced in the name before copying, so the copy gets the new
+            // extension in either creation mode.
             if (!string.IsNullOrEmpty(destFileExtention))
-                sMediaFile = Path.ChangeExtension(sMediaFile, destFileExtention);
+                sMediaFileName = Path.ChangeExtension(sMediaFileName, destFileExtention);
+            string sMediaFile = Path.Combine(destDirectory, sMediaFileName);
 
             // A missing destination folder is reported and the intended path is still returned,
             // without creating the folder.

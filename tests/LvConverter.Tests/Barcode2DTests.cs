@@ -57,11 +57,14 @@ y_multiplier=4
         public void DataBarReadableTextTurnsWithTheSymbol()
         {
             var run = LabelRun.Convert(LabelRun.WindowsLabel + Symbol("RSS", 13, "0123456789012",
-                "rss14.density=9", "rss14.hr=1", "orientation=2", "lf.lfHeight=10", "lf.lfFaceName=Arial", "lf.lfWeight=400"));
+                "rss14.density=9", "rss14.hr=1", "orientation=2", "lf.lfHeight=10", "lf.lfFaceName=Arial", "lf.lfWeight=400") +
+                // A GS1 DataBar composite takes its readable text's position (2, above) from the DataBar settings.
+                Symbol("GDB", 17, "0123456789012", "text_string2=ABC", "rss14.type=1", "rss14.density=9", "rss14.hr=2", "lf.lfHeight=10", "lf.lfFaceName=Arial"));
 
-            var barcode = run.First("Barcode");
+            var barcode = run.Named("Barcode", "RSS");
             Assert.Equal("900", barcode.Element("ShapeSettings").Element("Rotation").Value);
             Assert.Equal("900", barcode.Element("HumanReadable").Element("Font").Element("Escapement").Value);
+            Assert.Equal("Above", run.Named("Barcode", "GDB").Element("HumanReadable").Element("Position").Value);
         }
 
         [Fact]

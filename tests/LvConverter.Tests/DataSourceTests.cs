@@ -93,15 +93,28 @@ timeClockCycle=1
             try
             {
                 var run = LabelRun.Convert(NativeLabel.Replace("printerName=Zebra ZT410\n[PclCfg]", "printerName=Zebra ZT410\nODBCstr=DSN=Orders\n[PclCfg]") +
-                    "db_field_lengths=Orders.csv.NAME=12\n" +
-                    Text("ODBC", 7, "stDb.dbfname=Orders.csv", "stDb.outfldname=NAME"), folder: folder);
+                    "db_field_lengths=Orders.csv.NAME=12,Items.csv.QTY=5\n" +
+                    Text("ODBC", 7, "stDb.dbfname=Orders.csv", "stDb.outfldname=NAME") +
+                    // A field of another table of the same connection brings its table into FROM.
+                    Text("ODBC2", 7, "stDb.dbfname=Items.csv", "stDb.outfldname=QTY"), folder: folder);
 
-                Assert.Equal("SELECT [Orders.csv].[NAME] FROM [Orders.csv]", Query(run));
+                Assert.Equal("SELECT [Orders.csv].[NAME],[Items.csv].[QTY] FROM [Items.csv],[Orders.csv]", Query(run));
             }
             finally
             {
                 Environment.SetEnvironmentVariable("ODBCINI", saved);
             }
+        }
+
+        [Fact]
+        public void DataDictionaryGivesTheLengthOfItsOwnField()
+        {
+            string folder = LabelRun.NewFolder();
+            // Lines of the form FIELD,length, : a longer field sharing the name comes first.
+            File.WriteAllText(Path.Combine(folder, "names.dd"), "NAMELONG,40,\nNAME,12,\n");
+            var run = LabelRun.Convert(NativeLabel + Text("DD", 1, "prompt=Name?", "UseDD=1", "DDFile=names.dd", "DDField=NAME"), folder: folder);
+
+            Assert.Equal("12", run.Named("Import", "Name_").Element("Output").Element("MaxLength").Value);
         }
 
         [Fact]

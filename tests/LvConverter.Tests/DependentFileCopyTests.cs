@@ -51,10 +51,20 @@ namespace LvConverter.Tests
             Assert.Equal(MessageID.DependentFileExistsSame, DependentFileCopy.CopyDependentFile(file, ExternalFilesCreationMode.OverWrite).ID);
 
             Write(src, name + ".srl", "789");
-            DependentFileCopy.CopyDependentFile(file, ExternalFilesCreationMode.CopyWithNewName);
+            // The host's known renames stay known after a rename made before any lookup.
+            Converter.DependentFiles = new System.Collections.Generic.Dictionary<string, string> { { "known", "known(3)" } };
+            try
+            {
+                DependentFileCopy.CopyDependentFile(file, ExternalFilesCreationMode.CopyWithNewName);
+            }
+            finally
+            {
+                Converter.DependentFiles = null;
+            }
             Assert.Equal("456", File.ReadAllText(target));
             Assert.Equal("789", File.ReadAllText(Path.Combine(dst, name + "(0).srl")));
             Assert.Equal(name + "(0)", DependentFileCopy.GetCorrectDependentFileName(name + ".srl"));
+            Assert.Equal("known(3)", DependentFileCopy.GetCorrectDependentFileName("known.txt"));
 
             File.Delete(file.SourceFile.FullName);
             Assert.Equal(MessageID.DependentFileCopyFailed, DependentFileCopy.CopyDependentFile(file, ExternalFilesCreationMode.OverWrite).ID);
