@@ -522,7 +522,7 @@ namespace LvConverter
                 // Adding 0.5 rounds to the nearest pixel.
                 hFont = CreateFont(-(int)(fontHeight + 0.5),
                     0, 0, 0,
-                    fontIsBold ? 900 : 400,
+                    fontIsBold ? 700 : 400,
                     (fontIsItalic) ? (uint)1 : (uint)0,
                     0, 0, 0, 0, 0, 0, 0,
                     fontName);
@@ -568,7 +568,7 @@ namespace LvConverter
 
                         hFont = CreateFont(-(int)(fontHeight + 0.5),
                         0, 0, 0,
-                        fontIsBold ? 900 : 400,
+                        fontIsBold ? 700 : 400,
                         (fontIsItalic) ? (uint)1 : (uint)0,
                         0, 0, 0, 0, 0, 0, 0,
                         fontName);

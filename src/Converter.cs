@@ -119,10 +119,6 @@ namespace LvConverter
                 {
                     DoLabelFileConversion(context, lvFilePath);
                 }
-
-                // Runs whenever the conversion itself threw nothing, even after a fatal loader
-                // message, so the loaded label is always closed on that path.
-                FinalizeLabelFileConversion(context);
             }
             catch (Exception ex)
             {
@@ -130,8 +126,10 @@ namespace LvConverter
             }
             finally
             {
+                // Runs whether or not the conversion threw, so the loaded label is always closed.
                 if (context != null)
                 {
+                    FinalizeLabelFileConversion(context);
                     context.Dispose();
                 }
             }

@@ -68,6 +68,7 @@ namespace LvConverter
                     sFileName = sFileName.Replace(c.ToString(), "");
                 }
             }
+            var cleanName = sFileName;
             if (sFileName.Length > MaxDosFileNameLength)
                 sFileName = sFileName.Substring(0, MaxDosFileNameLength);
 
@@ -77,10 +78,9 @@ namespace LvConverter
             while (NeedMakeUniqueConnectionName(dbFullFilePath, Path.Combine(Context.Options.DestinationDirectories.DataPath, sFileName + ".dbf")))
             {
                 var digitLen = ii.ToString().Length;
-                // Suffixed names are rebuilt from DbfName rather than the cleaned name, and the
-                // prefix is shortened by the counter's digit count, e.g. counter 12 keeps six
-                // characters.
-                sFileName = string.Format("{0}{1}", DbfName.Substring(0, DbfName.Length + digitLen > MaxDosFileNameLength ? MaxDosFileNameLength - digitLen : DbfName.Length), ii);
+                // Suffixed names are rebuilt from the cleaned name, and the prefix is shortened by
+                // the counter's digit count, e.g. counter 12 keeps six characters.
+                sFileName = string.Format("{0}{1}", cleanName.Substring(0, cleanName.Length + digitLen > MaxDosFileNameLength ? MaxDosFileNameLength - digitLen : cleanName.Length), ii);
                 ii++;
             }
 

@@ -183,6 +183,7 @@ namespace LvConverter
                 // We better check for failed conversion
                 if (!int.TryParse(sVal, out tmpVal))
                 {
+                    tmpVal = defVal;
                     Trace.WriteLine("Device database property '" + name + "' invalid integer");
                 }
             }
@@ -207,6 +208,7 @@ namespace LvConverter
                 // We better check for failed conversion
                 if (!double.TryParse(sVal, NumberStyles.Any, CultureInfo.InvariantCulture, out tmpVal))
                 {
+                    tmpVal = defVal;
                     Trace.WriteLine("Device database property '" + name + "' invalid double");
                 }
             }
@@ -231,6 +233,7 @@ namespace LvConverter
                 // We better check for failed conversion
                 if (!bool.TryParse(sVal, out tmpVal))
                 {
+                    tmpVal = defVal;
                     Trace.WriteLine("Device database property '" + name + "' invalid boolean");
                 }
             }

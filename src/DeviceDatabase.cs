@@ -32,6 +32,7 @@ namespace LvConverter
                 SchemaValidateDatabase(xdDatabase, filePath);
                 
                 _xeDeviceDB = xdDatabase.DocumentElement;
+                _namespaceMan = null;
             }
             catch (Exception ex)
             {

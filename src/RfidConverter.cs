@@ -172,9 +172,8 @@ namespace LvConverter
             switch (_measureSystem)
             {
                 case enumMeasureSystem.enumMilliMeters:
-                    // Case-sensitive checks on lower-case markers, unlike the upper-case check in
-                    // ConvertToUld; e.g. "2" inches becomes "50.8".
-                    if (name.Contains("(inch)"))
+                    // Markers ignore case, as in ConvertToUld; e.g. "2" inches becomes "50.8".
+                    if (name.ToUpper().Contains("(INCH)"))
                     {
                         if (value is string)
                         {
@@ -189,7 +188,7 @@ namespace LvConverter
                     }
                     break;
                 case enumMeasureSystem.enumInches:
-                    if (name.Contains("(millimeter)"))
+                    if (name.ToUpper().Contains("(MILLIMETER)"))
                     {
                         if (value is string)
                         {

@@ -383,7 +383,7 @@ namespace LvConverter
                     string lvRatioValue = lvRatio.Substring(0, lvRatio.IndexOf(':')).Replace(".",
                                                                                              CultureInfo.CurrentCulture
                                                                                                         .NumberFormat
-                                                                                                        .CurrencyDecimalSeparator);
+                                                                                                        .NumberDecimalSeparator);
                     // The cast truncates rather than rounds, so "2.25" becomes 22.
                     ratio = (int) (Convert.ToDouble(lvRatioValue)*10);
                 }
