@@ -160,16 +160,16 @@ namespace LvConverter
                 while ((readLine = srFile.ReadLine()) != null && !string.IsNullOrEmpty(readLine))
                 {
                     readLine = readLine.TrimStart();
-                    // The field name and its comma, ignoring case: a field named "AB" does not
-                    // match a line for "ABC".
-                    if (readLine.StartsWith(dataDictionaryField + ",", true, CultureInfo.CurrentUICulture))
+                    // Prefix match ignoring case; the comma must follow the name directly.
+                    if (readLine.StartsWith(dataDictionaryField, true, CultureInfo.CurrentUICulture))
                     {
                         // For "$NAME,12" the comma is at index 5 and the length parsed is 12.
                         int commaIdx = readLine.IndexOf(',', dataDictionaryField.Length); // $FIELDNAME,##, 
-                        // Never true: the line starts with the field name and its comma.
-                        if (commaIdx < dataDictionaryField.Length)
+                        // No comma (-1), or a longer field's line, e.g. "ABC" for a field named
+                        // "AB": the line is another field's.
+                        if (commaIdx != dataDictionaryField.Length)
                         {
-                            return false;
+                            continue;
                         }
                         // The length runs to the next comma or the end of the line and must be an
                         // integer; anything else throws FormatException.
