@@ -5,7 +5,7 @@ using static LvConverter.Tests.LabelRun;
 
 namespace LvConverter.Tests
 {
-    /// <summary>2D codes: QR, DataMatrix, PDF417, MaxiCode, Aztec, DataBar/composite, Code 16K/49, MicroPDF (job 7).</summary>
+    /// <summary>2D codes: QR, DataMatrix, PDF417, MaxiCode, Aztec, DataBar/composite, Code 16K/49, MicroPDF.</summary>
     public class Barcode2DTests
     {
         /// <summary>A 2D symbol of the given name, type and fixed data, followed by its extra fields.</summary>

@@ -5,7 +5,7 @@ using static LvConverter.Tests.LabelRun;
 
 namespace LvConverter.Tests
 {
-    /// <summary>1D barcodes: symbology families, human readable text, HIBC and multi-AI (job 6).</summary>
+    /// <summary>1D barcodes: symbology families, human readable text, HIBC and multi-AI.</summary>
     public class BarcodeTests
     {
         /// <summary>A barcode object of the given name, type and fixed data, followed by its extra fields.</summary>

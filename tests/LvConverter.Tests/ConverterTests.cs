@@ -86,7 +86,7 @@ password=Secret
 
         /// <summary>
         /// A prompt in custom SQL becomes a form variable kept with the database's required
-        /// variables (issue 10 #13: the document had no RequiredDataBaseVar).
+        /// variables.
         /// </summary>
         [Fact]
         public void KeepsThePromptOfCustomSqlAsARequiredVariable()

@@ -7,7 +7,7 @@ using static LvConverter.Tests.LabelRun;
 
 namespace LvConverter.Tests
 {
-    /// <summary>Data sources of label objects turned into document variables (job 14).</summary>
+    /// <summary>Data sources of label objects turned into document variables.</summary>
     public class DataSourceTests
     {
         /// <summary>A native-printer label (device font, so no TrueType font step), without objects.</summary>

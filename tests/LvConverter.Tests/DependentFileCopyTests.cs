@@ -5,7 +5,7 @@ using Xunit;
 
 namespace LvConverter.Tests
 {
-    /// <summary>Copying the files a label depends on into the destination folders (job 17).</summary>
+    /// <summary>Copying the files a label depends on into the destination folders.</summary>
     public class DependentFileCopyTests
     {
         private static string Write(string folder, string name, string content)

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace LvConverter.Tests
 {
-    /// <summary>The page, the general settings and the passwords of a label (job 3).</summary>
+    /// <summary>The page, the general settings and the passwords of a label.</summary>
     public class PageTests
     {
         private static string Page(LabelRun run, string name) => run.First("Page").Element(name).Value;

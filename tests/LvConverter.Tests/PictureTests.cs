@@ -5,7 +5,7 @@ using Xunit;
 
 namespace LvConverter.Tests
 {
-    /// <summary>Job 9: pictures from the image and shape folders, copied to the destination.</summary>
+    /// <summary>Pictures from the image and shape folders, copied to the destination.</summary>
     public class PictureTests
     {
         /// <summary>A picture at (50,50)-(250,150), i.e. 5080 x 2540 in the .uld.</summary>

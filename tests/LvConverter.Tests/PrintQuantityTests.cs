@@ -4,7 +4,7 @@ using Xunit;
 
 namespace LvConverter.Tests
 {
-    /// <summary>The print quantity as the @SERIALQTY formula (job 15).</summary>
+    /// <summary>The print quantity as the @SERIALQTY formula.</summary>
     public class PrintQuantityTests
     {
         private static string Quantity(LabelRun run) =>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace LvConverter.Tests
 {
-    /// <summary>The printer of a label: Windows, extended and native printers, their settings and device fonts (job 4).</summary>
+    /// <summary>The printer of a label: Windows, extended and native printers, their settings and device fonts.</summary>
     public class PrinterTests
     {
         /// <summary>A text in the device font of font_choice (0-2: Font A, Font B, Font 0) with the given magnification.</summary>
@@ -86,7 +86,7 @@ temperature_range=10,20,10,20
             Assert.Equal("AQID", run.First("DevModeABytes").Value);
         }
 
-        /// <summary>Issue 10 #14: an extended printer without the " - (X)" marker lost its name.</summary>
+        /// <summary>An extended printer without the " - (X)" marker lost its name.</summary>
         [Fact]
         public void KeepsTheNameOfAnExtendedPrinterWithoutTheMarker()
         {
@@ -117,7 +117,7 @@ job_modifier_file=job
         }
 
         /// <summary>
-        /// Issue 10 #3: a 180-degree paragraph starts at x + box height - font height, the font
+        /// A 180-degree paragraph starts at x + box height - font height, the font
         /// height of 203 dots at 203 dpi being 100 hundredths of an inch (not 1), so it starts left of the label.
         /// </summary>
         [Fact]

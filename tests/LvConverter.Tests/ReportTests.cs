@@ -7,7 +7,7 @@ using Xunit;
 
 namespace LvConverter.Tests
 {
-    /// <summary>The conversion report: scopes, severities remapped by MessageOptions, saved files (job 16).</summary>
+    /// <summary>The conversion report: scopes, severities remapped by MessageOptions, saved files.</summary>
     public class ReportTests
     {
         /// <summary>A native-printer label with a box inside the label and one left of it.</summary>

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace LvConverter.Tests
 {
-    /// <summary>Job 8: boxes and lines.</summary>
+    /// <summary>Boxes and lines.</summary>
     public class ShapeTests
     {
         private static string Box(int x1, int y1, int x2, int y2, int vertical, int horizontal, string header = "")

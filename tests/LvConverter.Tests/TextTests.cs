@@ -5,7 +5,7 @@ using Xunit;
 namespace LvConverter.Tests
 {
     /// <summary>
-    /// Job 5: texts. TrueType fonts need WPF (PresentationCore), which Mono lacks, so the font
+    /// Texts. TrueType fonts need WPF (PresentationCore), which Mono lacks, so the font
     /// cases run on the native printer "Zebra ZT410" and the extended printer "ZEBRA ZT410 - (X)"
     /// of data/, whose printer fonts work here (through the GDI stand-in for the extended one).
     /// </summary>
