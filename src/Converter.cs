@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using SystemInt = System.Int32;
+
 using ULDLabel = Converter.LabelDocument;
 using LvLab = LvConverter.LvLabel.Label;
 using System.Windows.Interop;
@@ -148,17 +148,17 @@ namespace LvConverter
         /// </summary>
         private bool IsValidPasswordSpecified(string labelPassword)
         {
-            bool sucess = false;
+            bool success = false;
             if (!String.IsNullOrEmpty(labelPassword))
             {
                 // Check valid password
                 if (Passwords != null)
                 {
-                    foreach (string asterPass in Passwords)
+                    foreach (string password in Passwords)
                     {
-                        if (asterPass == labelPassword)
+                        if (password == labelPassword)
                         {
-                            sucess = true;
+                            success = true;
                             break;
                         }
                     }
@@ -166,10 +166,10 @@ namespace LvConverter
             }
             else
             {
-                sucess = true;
+                success = true;
             }
 
-            return sucess;
+            return success;
         }
 
         private void DoLabelFileConversion(ConversionContext context, string lvFilePath)

@@ -124,15 +124,15 @@ namespace LvConverter
                 // set the factors
                 fontTgt.Height = fontHeightPix * factY;
                 fontTgt.Width = fontWidthPix * factX;
-                fontTgt.WidthRatio = ((double)factX) / ((double)factY);
+                fontTgt.WidthRatio = ((double)factX) / factY;
 
                 // calculate the position adjustments
-                var posAdjustX0 = GetProperyByRot(data, "tgtposixadjust0", 0.0, fontSrc.Rotation);
-                var posAdjustY0 = GetProperyByRot(data, "tgtposiyadjust0", 0.0, fontSrc.Rotation);
-                var posAdjustXH = GetProperyByRot(data, "tgtposixadjusth", 0.0, fontSrc.Rotation);
-                var posAdjustYH = GetProperyByRot(data, "tgtposiyadjusth", 0.0, fontSrc.Rotation);
-                var posAdjustXW = GetProperyByRot(data, "tgtposixadjustw", 0.0, fontSrc.Rotation);
-                var posAdjustYW = GetProperyByRot(data, "tgtposiyadjustw", 0.0, fontSrc.Rotation);
+                var posAdjustX0 = GetPropertyByRotation(data, "tgtposixadjust0", 0.0, fontSrc.Rotation);
+                var posAdjustY0 = GetPropertyByRotation(data, "tgtposiyadjust0", 0.0, fontSrc.Rotation);
+                var posAdjustXH = GetPropertyByRotation(data, "tgtposixadjusth", 0.0, fontSrc.Rotation);
+                var posAdjustYH = GetPropertyByRotation(data, "tgtposiyadjusth", 0.0, fontSrc.Rotation);
+                var posAdjustXW = GetPropertyByRotation(data, "tgtposixadjustw", 0.0, fontSrc.Rotation);
+                var posAdjustYW = GetPropertyByRotation(data, "tgtposiyadjustw", 0.0, fontSrc.Rotation);
 
                 // For example, X0 = 1, XH = 0.5, XW = 0.2, factY 2 and factX 3 give 1 + 1 + 0.6 =
                 // 2.6.
@@ -214,12 +214,12 @@ namespace LvConverter
             fontTgt.WidthRatio = fontTgt.WidthRatio * fontWidthAdjust;
 
             // calculate the position adjustments
-            var posAdjustX0 = GetProperyByRot(data, "tgtposixadjust0", 0.0, fontSrc.Rotation);
-            var posAdjustY0 = GetProperyByRot(data, "tgtposiyadjust0", 0.0, fontSrc.Rotation);
-            var posAdjustXH = GetProperyByRot(data, "tgtposixadjusth", 0.0, fontSrc.Rotation);
-            var posAdjustYH = GetProperyByRot(data, "tgtposiyadjusth", 0.0, fontSrc.Rotation);
-            var posAdjustXW = GetProperyByRot(data, "tgtposixadjustw", 0.0, fontSrc.Rotation);
-            var posAdjustYW = GetProperyByRot(data, "tgtposiyadjustw", 0.0, fontSrc.Rotation);
+            var posAdjustX0 = GetPropertyByRotation(data, "tgtposixadjust0", 0.0, fontSrc.Rotation);
+            var posAdjustY0 = GetPropertyByRotation(data, "tgtposiyadjust0", 0.0, fontSrc.Rotation);
+            var posAdjustXH = GetPropertyByRotation(data, "tgtposixadjusth", 0.0, fontSrc.Rotation);
+            var posAdjustYH = GetPropertyByRotation(data, "tgtposiyadjusth", 0.0, fontSrc.Rotation);
+            var posAdjustXW = GetPropertyByRotation(data, "tgtposixadjustw", 0.0, fontSrc.Rotation);
+            var posAdjustYW = GetPropertyByRotation(data, "tgtposiyadjustw", 0.0, fontSrc.Rotation);
             
             // Position offsets are scaled by the target height in mm, and the width terms by
             // height times the width ratio.
@@ -300,7 +300,7 @@ namespace LvConverter
         /// The property holds four values, one for each rotation index 0 to 3. A rotation outside
         /// that range uses the value at index 0.
         /// </summary>
-        protected double GetProperyByRot(DeviceData data, string name, double defVal, int rotation)
+        protected double GetPropertyByRotation(DeviceData data, string name, double defVal, int rotation)
         {
             var values = data.GetProperty(name, new double[] { defVal, defVal, defVal, defVal }, true, true);
             if ((0<=rotation) && (rotation < values.Length))

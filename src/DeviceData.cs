@@ -60,7 +60,7 @@ namespace LvConverter
             {
                 // With bInherit false only this device is searched; the first ancestor that has a
                 // match wins when inheriting.
-                if (dd.XmlData.SelectSingleNode(xpath, NamsespaceManager) is XmlElement eObject)
+                if (dd.XmlData.SelectSingleNode(xpath, NamespaceManager) is XmlElement eObject)
                 {
                     data = new DeviceData(Context, eObject);
                     break;
@@ -84,7 +84,7 @@ namespace LvConverter
             string xpath = "d:" + nameCollection + "/d:" + nameObject;
             for (DeviceData dd = this; dd != null; dd = dd.GetParentData())
             {
-                XmlNodeList listNodes = dd.XmlData.SelectNodes(xpath, NamsespaceManager);
+                XmlNodeList listNodes = dd.XmlData.SelectNodes(xpath, NamespaceManager);
                 foreach (XmlNode xn in listNodes)
                 {
                     if (xn is XmlElement eObject)
@@ -305,13 +305,13 @@ namespace LvConverter
             if (!string.IsNullOrEmpty(sVal))
             {
                 string[] substr = sVal.Split(',');
-                double[] ints = new double[substr.Length];
+                double[] doubles = new double[substr.Length];
 
                 // We better check for failed conversion
                 int x = 0;
                 for (; x < substr.Length; x++)
                 {
-                    if (!double.TryParse(substr[x], NumberStyles.Any, CultureInfo.InvariantCulture, out ints[x]))
+                    if (!double.TryParse(substr[x], NumberStyles.Any, CultureInfo.InvariantCulture, out doubles[x]))
                     {
                         Trace.WriteLine("Device database property '" + name + "' invalid integer array");
                         break;
@@ -321,7 +321,7 @@ namespace LvConverter
                 // All items must parse, otherwise defVal is returned unchanged.
                 if (x == substr.Length)
                 {
-                    tmpVal = ints;
+                    tmpVal = doubles;
                 }
             }
 
@@ -375,7 +375,7 @@ namespace LvConverter
             string xpath = "d:properties/d:property[@name='" + name + "']";
             for (DeviceData dd = this; dd != null; dd = dd.GetParentData())
             {
-                eProperty = dd.XmlData.SelectSingleNode(xpath, NamsespaceManager) as XmlElement;
+                eProperty = dd.XmlData.SelectSingleNode(xpath, NamespaceManager) as XmlElement;
                 // Without inheritance the loop always stops after this device.
                 if (eProperty != null || !bInherit)
                 {
@@ -399,24 +399,24 @@ namespace LvConverter
         // 
         public string PrepareXPathFilterValue(string str)
         {
-            // Fprmat XPath filter expression - if the value contains apostrophe use 'concat' function
-            string[] otks = str.Split('\'');
+            // Format XPath filter expression - if the value contains apostrophe use 'concat' function
+            string[] parts = str.Split('\'');
             // Each apostrophe splits the value; pieces are joined with nested concat calls that
             // insert a double-quoted apostrophe, e.g. a'b becomes concat(concat('a',"'"),'b').
-            if (otks.Length > 1)
+            if (parts.Length > 1)
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
-                for (int x = 0; x < (otks.Length - 1); x++)
+                for (int x = 0; x < (parts.Length - 1); x++)
                 {
                     sb.Append("concat(concat('");
-                    sb.Append(LvConverterUtilities.XmlPathEncode(otks[x]));
+                    sb.Append(LvConverterUtilities.XmlPathEncode(parts[x]));
                     sb.Append("',\"'\"),");
                 }
                 sb.Append("'");
                 // The last piece is appended without XmlPathEncode, unlike the earlier pieces.
-                sb.Append(otks[otks.Length - 1]);
+                sb.Append(parts[parts.Length - 1]);
                 sb.Append("'");
-                for (int x = 0; x < (otks.Length - 1); x++)
+                for (int x = 0; x < (parts.Length - 1); x++)
                 {
                     sb.Append(")");
                 }
@@ -439,7 +439,7 @@ namespace LvConverter
         /// Created on first use and bound to the namespace of the document root, since the database
         /// elements carry a default namespace that XPath needs a prefix for.
         /// </summary>
-        protected XmlNamespaceManager NamsespaceManager 
+        protected XmlNamespaceManager NamespaceManager 
         {
             get
             {

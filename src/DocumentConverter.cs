@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Permissions;
 using System.Windows.Interop;
-using SystemInt = System.Int32;
 
 namespace LvConverter
 {
@@ -20,7 +19,7 @@ namespace LvConverter
         /// Keys are upper-case object names, so lookups ignore case. A duplicate name makes Add
         /// throw, and that object is then reported as failed.
         /// </summary>
-        private Dictionary<string, LvObjects.Object> _objectsCashe = new Dictionary<string, LvObjects.Object>();
+        private Dictionary<string, LvObjects.Object> _objectsByName = new Dictionary<string, LvObjects.Object>();
         private Dictionary<string, ObjectConverter> _objectConvertersByName = new Dictionary<string, ObjectConverter>();
         public Dictionary<LvObjects.Object, int> _objectIndexes = new Dictionary<LvObjects.Object, int>();
 
@@ -95,7 +94,7 @@ namespace LvConverter
         public LvObjects.Object GetLvObjectByName(string name)
         {
             LvObjects.Object obj;
-            _objectsCashe.TryGetValue(name.ToUpper(), out obj);
+            _objectsByName.TryGetValue(name.ToUpper(), out obj);
             return obj;
         }
 
@@ -209,31 +208,31 @@ namespace LvConverter
         {
             try
             {
-                LvLoader LoaderPool = Context.Loader;
-                var multiDictionary = new Dictionary<LvObjects.Object, int>();
+                LvLoader loader = Context.Loader;
+                var linkCounts = new Dictionary<LvObjects.Object, int>();
                 _objectIndexes.Clear();
                 ObjectIndex = 0; // Counter of logical objects depth from Begin of the Labels ObjectTree.                            
-                InitilizeObjectOrderOffsets();
+                InitializeObjectOrderOffsets();
 
                 // First pass walks the loader's linked object list and records each object's link
                 // count and stacking index, before anything is converted.
-                IntPtr nextElement = LoaderPool.GetNextLabelObject(IntPtr.Zero);
+                IntPtr nextElement = loader.GetNextLabelObject(IntPtr.Zero);
                 while (nextElement != IntPtr.Zero)
                 {
-                    LvObjects.Object lvObj = (LvObjects.Object)LoaderPool.GetObject(nextElement, typeof(LvObjects.Object));
-                    multiDictionary[lvObj] = LoaderPool.GetLinksCount(lvObj);
+                    LvObjects.Object lvObj = (LvObjects.Object)loader.GetObject(nextElement, typeof(LvObjects.Object));
+                    linkCounts[lvObj] = loader.GetLinksCount(lvObj);
                     _objectIndexes[lvObj] = GetObjectOrderOffset(lvObj) + ObjectIndex++;
-                    nextElement = LoaderPool.GetNextLabelObject(nextElement);
+                    nextElement = loader.GetNextLabelObject(nextElement);
                 }
 
                 // Objects with more links convert first so that objects referring to them can find
                 // their converted names. The order index saved in the first pass keeps the
                 // original stacking even though the conversion order differs.
-                foreach (LvObjects.Object obj in multiDictionary.Keys.OrderByDescending(lvObj => multiDictionary[lvObj])) //First to be converted - the largest number of links
+                foreach (LvObjects.Object obj in linkCounts.Keys.OrderByDescending(lvObj => linkCounts[lvObj])) //First to be converted - the largest number of links
                 {
                     ObjectIndex = _objectIndexes[obj]; // to convert in original order
                     // A link count above zero marks the object as having linked objects.
-                    ConvertObject(obj, (multiDictionary[obj] > 0));
+                    ConvertObject(obj, (linkCounts[obj] > 0));
                 }
                 // OLE objects are converted last, in their own enumeration.
                 ConvertOLEObjects();
@@ -324,7 +323,7 @@ namespace LvConverter
                     {
                         // Names are registered before conversion so this converter can already be
                         // found by name while it converts.
-                        _objectsCashe.Add(objectName.ToUpper(), lvObj);
+                        _objectsByName.Add(objectName.ToUpper(), lvObj);
                         _objectConvertersByName.Add(objectName.ToUpper(), objectConverter);
                     }
 
@@ -372,13 +371,13 @@ namespace LvConverter
         /// </summary>
         private void ConvertOLEObjects()
         {
-            LvLoader loaderPool = Context.Loader;
+            LvLoader loader = Context.Loader;
             IntPtr nextElement = IntPtr.Zero;
             try
             {
                 object obj;
                 int i = 0;
-                while ((obj = loaderPool.GetNextOLEObject(ref nextElement)) != null)
+                while ((obj = loader.GetNextOLEObject(ref nextElement)) != null)
                 {
                     ObjectIndex = GetObjectOrderOffset(obj) + i++; // increment serial obj counter
                     ConvertOLEObject((LvObjects.OLEObject)obj);
@@ -426,7 +425,7 @@ namespace LvConverter
         /// pictures, 2D codes and plug-ins share a band with lower offsets. Each band must exceed
         /// the object count, or indexes from adjacent bands overlap.
         /// </summary>
-        private void InitilizeObjectOrderOffsets()
+        private void InitializeObjectOrderOffsets()
         {
             if (Context.PrinterConverter.LvPrinterType == LvPrinterType.Native || Context.PrinterConverter.LvPrinterType == LvPrinterType.Extended)
             {

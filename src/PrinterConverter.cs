@@ -93,7 +93,7 @@ namespace LvConverter
 
 		#endregion
 
-		#region IPrinterConverter implementation
+		#region Printer properties
 
 		public bool IsWindowsPrinter { get { return LvPrinterType == LvPrinterType.Windows; } }
 
@@ -291,14 +291,14 @@ namespace LvConverter
 		/// </summary>
 		protected string ProcessExtendedPrinter()
 		{
-			string result = _pclCfg.printerName;
-			string template = result;
+			string printerName = _pclCfg.printerName;
+			string template = printerName;
 
 			// A name carrying the " - (X)" marker names its device without the marker; any other
 			// name is the device name itself.
-			if (result.Contains(" - (X)"))
+			if (printerName.Contains(" - (X)"))
 			{
-				template = result.Replace(" - (X)", "");
+				template = printerName.Replace(" - (X)", "");
 			}
 
 			string driver = Context.Loader.GetDravenexDriverName();
@@ -341,12 +341,12 @@ namespace LvConverter
 			string familyName = Context.Loader.GetCurrentPrinterFamilyName();
 			string deviceName = _pclCfg.printerName;
 
-            string virutalSuffix = " - (v)";
+            string virtualSuffix = " - (v)";
             // The suffix is compared in lower case, so " - (V)" is removed as well; e.g. "Model -
             // (V)" becomes "Model".
-            if (deviceName.ToLower().EndsWith(virutalSuffix))
+            if (deviceName.ToLower().EndsWith(virtualSuffix))
             {
-                deviceName = deviceName.Substring(0, deviceName.Length - (virutalSuffix.Length));
+                deviceName = deviceName.Substring(0, deviceName.Length - (virtualSuffix.Length));
             }
 
 

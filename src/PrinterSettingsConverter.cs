@@ -49,7 +49,7 @@ namespace LvConverter
 
 		#endregion
 
-		#region IPrinterConverter's implementation
+		#region Conversion
 
 		public global::Converter.PrinterSettings PrinterSettings { get { return _printerSettings; } }
 
@@ -65,11 +65,11 @@ namespace LvConverter
                 _printerSettings.Masks |= PrinterSettingsMasks.DEVMODE;
 				
 				//Check if user.ini exists
-				string USER_INI_FILENAME = System.IO.Path.Combine(ConverterConfig.ConverterDocumentsPath, "user.ini");
+				string userIniPath = System.IO.Path.Combine(ConverterConfig.ConverterDocumentsPath, "user.ini");
 				// A missing user.ini is only warned about; the conversion goes on.
-				if (!System.IO.File.Exists(USER_INI_FILENAME))
+				if (!System.IO.File.Exists(userIniPath))
 				{
-					Context.Report.AddMessage(MessageSeverity.Warning, MessageID.DriverCfgFileDoesNotExist, USER_INI_FILENAME);
+					Context.Report.AddMessage(MessageSeverity.Warning, MessageID.DriverCfgFileDoesNotExist, userIniPath);
 				}
 
 			}
@@ -119,8 +119,8 @@ namespace LvConverter
                 // and any other gets ".jms", so "job." and "job" both become ".jms" files.
                 if (String.Compare(Path.GetExtension(jobModifierFile), _jobModExtension,true) != 0)
                 {
-                    string prefix = jobModifierFile.EndsWith(".") ? _jobModExtension.Substring(1) : _jobModExtension;
-                    jobModifierFile += prefix;
+                    string suffix = jobModifierFile.EndsWith(".") ? _jobModExtension.Substring(1) : _jobModExtension;
+                    jobModifierFile += suffix;
                 }
                 // A missing file is reported as an error, and the job modifier mask stays unset.
                 if (File.Exists(jobModifierFile))
@@ -165,11 +165,11 @@ namespace LvConverter
                     Regex impRegEx = new Regex(@"(?<Speed>^[0-9]*(?:[\.|,][0-9]*)?)(?<SpeedDesc>( in. per sec.){1}?)", RegexOptions.IgnoreCase);
                     var mtch = impRegEx.Match(speeds[speedIndex]);
 
-                    double FinalSpeed;
+                    double inchesPerSecond;
                     // Inches per second become tenths of mm per second: 4 ips → 25.4 × 10 × 4 =
                     // 1016.
-                    if (mtch.Success && double.TryParse(mtch.Groups["Speed"].Value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out FinalSpeed))
-                        _printerSettings.PrintSpeed = (int)(25.4 * 10 * FinalSpeed);
+                    if (mtch.Success && double.TryParse(mtch.Groups["Speed"].Value.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out inchesPerSecond))
+                        _printerSettings.PrintSpeed = (int)(25.4 * 10 * inchesPerSecond);
                     else
                         _printerSettings.PrintSpeed100 = 100 * speedIndex / (speeds.Length - 1);
                 }
@@ -186,11 +186,11 @@ namespace LvConverter
 			{
 				string modelName = Context.Loader.GetDravenexModelName();
 				string port = _pclCfg.printerPort;
-				int speed = 0;
+				int temperature = 0;
 
-				if (Context.Loader.GetHeadTemperatureX(modelName, port, out speed))
+				if (Context.Loader.GetHeadTemperatureX(modelName, port, out temperature))
 				{
-					_printerSettings.HeadTemperature = speed;
+					_printerSettings.HeadTemperature = temperature;
 				}
 
 			}
