@@ -50,9 +50,9 @@ namespace LvConverter
             // settings still apply through the same object.
             Context.Document.General = general;
             
-            general.layersShown = (enumLayers)2;
+            general.layersShown = enumLayers.plLabel;
             general.layersPrinted = 
-                Context.Loader.AllowRunSeparator() ? (enumLayers)0x40000003 : (enumLayers)2;
+                Context.Loader.AllowRunSeparator() ? (enumLayers)0x40000003 : enumLayers.plLabel;
         }
 
         private void ConvertPasswords(General general)

@@ -127,7 +127,7 @@ namespace LvConverter
             ACMFILE,               // ACM file data source
             PICKLIST,			        // Pick List data source
             SHIFTCODE,			      // ShiftCode data source
-            OLEDB,					        // ODBC driver
+            OLEDB,					        // OLE DB data source
             FROMLSD					        // FromLSD data source
         }
 

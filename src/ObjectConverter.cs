@@ -120,7 +120,6 @@ namespace LvConverter
             // their defaults.
             if (LvObject != null)
             {
-                LvObjects.Object lvObj = this.BaseObject;
                 {
                     try
                     {

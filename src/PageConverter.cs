@@ -168,19 +168,19 @@ namespace LvConverter
                     {
                         // Each database source looks up its first data object by a numeric kind
                         // passed to the loader.
-                        LvObjects.DBData_Object? stDb = Context.Loader.GetFirstDbDataObject(7);
+                        LvObjects.DBData_Object? stDb = Context.Loader.GetFirstDbDataObject((int)LvConstants.LvObjectsDatasources.ODBCDB);
                         CreateSerialQuantityVariable(stDb, type);
                         break;
                     }
                 case LvConstants.LvObjectsDatasources.OLEDB:
                     {
-                        LvObjects.DBData_Object? stDb = Context.Loader.GetFirstDbDataObject(12);
+                        LvObjects.DBData_Object? stDb = Context.Loader.GetFirstDbDataObject((int)LvConstants.LvObjectsDatasources.OLEDB);
                         CreateSerialQuantityVariable(stDb, type);
                         break;
                     }
                 case LvConstants.LvObjectsDatasources.DATABASE:
                     {
-                        LvObjects.DBData_Object? stDb = Context.Loader.GetFirstDbDataObject(3);
+                        LvObjects.DBData_Object? stDb = Context.Loader.GetFirstDbDataObject((int)LvConstants.LvObjectsDatasources.DATABASE);
                         CreateSerialQuantityVariable(stDb, type);
                         break;
                     }
