@@ -148,18 +148,18 @@ namespace LvConverter
                     {
                         var newFileFullName = dependentFile.SourceFile.FullName;
                         var fileExt = Path.GetExtension(dependentFile.SourceFile.FullName);
-                        var newFileName = Path.GetFileNameWithoutExtension(dependentFile.SourceFile.FullName);
-                        int cInt = 0;
+                        var fileNameRoot = Path.GetFileNameWithoutExtension(dependentFile.SourceFile.FullName);
+                        int copyNumber = 0;
                         // Name probing starts at "name(0).ext" and counts up until a free name is
                         // found in the destination folder.
                         while(File.Exists(Path.Combine(destinationFile, newFileFullName)))
                         {
-                            newFileFullName = Path.Combine(Path.GetDirectoryName(destinationFile), $"{newFileName}({cInt++}){fileExt}");
+                            newFileFullName = Path.Combine(Path.GetDirectoryName(destinationFile), $"{fileNameRoot}({copyNumber++}){fileExt}");
                         }
 
                         // Records the rename keyed by the name without extension, which is the
                         // second lookup GetCorrectDependentFileName tries.
-                        FillTheNewlyCopiedFilesCollection(newFileFullName, newFileName);
+                        FillTheNewlyCopiedFilesCollection(newFileFullName, fileNameRoot);
 
                         CopyDependentFile(dependentFile.SourceFile.FullName, Path.Combine(Path.GetDirectoryName(destinationFile), Path.GetFileName(newFileFullName)));
                     }
@@ -237,15 +237,15 @@ namespace LvConverter
         {
             // Leading whitespace is dropped from the rewritten file only when the prefix is found.
             var content = File.ReadAllText(fileName).TrimStart();
-            string removechar = "MX6";
+            string prefixToRemove = "MX6";
             if (string.IsNullOrEmpty(content))
             {
                 return;
             }
             // The comparison ignores case under the current culture.
-            if(content.StartsWith(removechar, StringComparison.CurrentCultureIgnoreCase))
+            if(content.StartsWith(prefixToRemove, StringComparison.CurrentCultureIgnoreCase))
             {
-                File.WriteAllText(fileName, content.Substring(removechar.Length));
+                File.WriteAllText(fileName, content.Substring(prefixToRemove.Length));
             }
         }
     }

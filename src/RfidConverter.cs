@@ -46,19 +46,19 @@ namespace LvConverter
                         _tagProperties = new List<TagPropertyConverter>();
                         for (int i = 0; i < _rfTag.PropertyCount; i++)
                         {
-                            TagPropertyConverter tagPropSvr = new TagPropertyConverter(this._rfTag.GetProperty(i), _Context);
-                            tagPropSvr.ConvertToUld();
+                            TagPropertyConverter tagPropConverter = new TagPropertyConverter(this._rfTag.GetProperty(i), _Context);
+                            tagPropConverter.ConvertToUld();
                             // A property whose name is marked millimeter or inch switches the
                             // measure system; the last marked property wins.
-                            if (tagPropSvr.Name.ToUpper().Contains("(MILLIMETER)") && _measureSystem != enumMeasureSystem.enumMilliMeters)
+                            if (tagPropConverter.Name.ToUpper().Contains("(MILLIMETER)") && _measureSystem != enumMeasureSystem.enumMilliMeters)
                             {
                                 _measureSystem = enumMeasureSystem.enumMilliMeters;
                             }
-                            else if (tagPropSvr.Name.ToUpper().Contains("(INCH)") && _measureSystem != enumMeasureSystem.enumInches)
+                            else if (tagPropConverter.Name.ToUpper().Contains("(INCH)") && _measureSystem != enumMeasureSystem.enumInches)
                             {
                                 _measureSystem = enumMeasureSystem.enumInches;
                             }
-                            _tagProperties.Add(tagPropSvr);
+                            _tagProperties.Add(tagPropConverter);
                         }
 
                         _blocks = new List<BlockConverter>();

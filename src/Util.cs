@@ -98,21 +98,21 @@ namespace LvConverter
         /// <param name="sourceFileName">Source name of the file.</param>
         /// <param name="destDirectory">The destination directory.</param>
         /// <param name="addMessage">if set to <c>true</c> [add message].</param>
-        /// <param name="destFileExtention">The new destination file extention (replaces current extension).</param>
+        /// <param name="destFileExtension">The new destination file extension (replaces current extension).</param>
         /// <returns>File name.</returns>
         public static string CopyFileToDirectory(
             ConversionContext context,
             string sourceFileName,
             string destDirectory,
             bool addMessage,
-            string destFileExtention)
+            string destFileExtension)
         {
             string sMediaFileName = Path.GetFileName(sourceFileName);
 
             // The extension is replaced in the name before copying, so the copy gets the new
             // extension in either creation mode.
-            if (!string.IsNullOrEmpty(destFileExtention))
-                sMediaFileName = Path.ChangeExtension(sMediaFileName, destFileExtention);
+            if (!string.IsNullOrEmpty(destFileExtension))
+                sMediaFileName = Path.ChangeExtension(sMediaFileName, destFileExtension);
             string sMediaFile = Path.Combine(destDirectory, sMediaFileName);
 
             // A missing destination folder is reported and the intended path is still returned,
