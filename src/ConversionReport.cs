@@ -29,7 +29,7 @@ namespace LvConverter
 
         #endregion
 
-        #region
+        #region Constructors
 
         /// Constructor.
         public ConversionReport()
@@ -44,9 +44,9 @@ namespace LvConverter
         #region Public Properties
 
         /// <summary>
-        /// Gets or sets the number of converted reports.
+        /// Gets or sets the number of converted objects.
         /// </summary>
-        /// <value>The number of converted reports.</value>
+        /// <value>The number of converted objects.</value>
         public int ConvertedObjects
         {
             get;

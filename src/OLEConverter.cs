@@ -105,7 +105,7 @@ namespace LvConverter
 
         OLE_OBJTYPE TypeObject
         {
-            get { return (OLE_OBJTYPE)(((LvObjects.OLEObject)LvObject).typeObject); }
+            get { return (OLE_OBJTYPE)LvOLEObject.typeObject; }
         }
 
         public byte[] NativeObject

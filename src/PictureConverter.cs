@@ -70,7 +70,7 @@ namespace LvConverter
 
         #region Methods
 
-        #region Convertations
+        #region Conversions
 
         /// <summary>
         /// Converts image.
@@ -182,7 +182,7 @@ namespace LvConverter
             }
 
             // Orientations 1 and 2 swap Height and Width.
-            if (LvPicture.orientation == 1 || LvPicture.orientation == 2)
+            if (PictureRotatedVertically)
             {
                 int buffer = UldPicture.Size.Height;
                 UldPicture.Size.Height = UldPicture.Size.Width;
@@ -223,7 +223,7 @@ namespace LvConverter
         {
             get
             {
-                return (LvPicture.orientation == 1 || LvPicture.orientation == 2);
+                return (LvPicture.orientation == (int)LvConstants.EnumRotation.Row270 || LvPicture.orientation == (int)LvConstants.EnumRotation.Row90);
             }
         }
 

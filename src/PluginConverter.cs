@@ -13,10 +13,6 @@ namespace LvConverter
     /// </summary>
     public abstract class PluginConverter : ObjectWithDSConverter
     {
-        #region Fields
-
-        #endregion
-
         protected PluginConverter(ConversionContext context, Plugin_Object lvPlugin, LvObjects.Object lvObj) : base(context, lvObj) => LvObject = lvPlugin;
 
         public abstract OtherObject UldPlugin { get; set; }

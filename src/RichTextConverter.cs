@@ -3,7 +3,6 @@ using System.Linq;
 using static LvConverter.LvConstants;
 using static LvConverter.LvObjects;
 using System.IO;
-using Converter = Converter;
 
 namespace LvConverter
 {
