@@ -513,10 +513,10 @@ namespace LvConverter
                 double fontPtSize = IsCouponCode()
                     ? HumanReadableHeight
                     : LvBarcode.DL_font_ptsize;
-                double thorVertDPI = Context.PrinterConverter.HorzDPI;
+                double printerDPI = Context.PrinterConverter.HorzDPI;
                 // Converts points to device pixels at the printer resolution. For example, 10 pt
                 // at 203 DPI gives about 28.2 pixels. HorzDPI is used for both directions.
-                fontHeight = fontPtSize * thorVertDPI / 72;
+                fontHeight = fontPtSize * printerDPI / 72;
 
                 // A negative height asks GDI to match the character height, not the cell height.
                 // Adding 0.5 rounds to the nearest pixel.
@@ -532,7 +532,7 @@ namespace LvConverter
                 // The width of the ten digits "0123456789" stands in for ten characters of
                 // readable text.
                 GetTextExtentPoint32(hDC, "0123456789", 10, out fontSizeChar);
-                float curentCharWidthDeskptop = fontSizeChar.cx;
+                float measuredDigitsWidth = fontSizeChar.cx;
                 float expectedCharWidthTemplate = 0;
 
                 if (LvBCodeTypeToBCodeLibType.ContainsKey(BarcodeType))
@@ -548,15 +548,15 @@ namespace LvConverter
                 if (expectedCharWidthTemplate != 0)
                 {
                     // If current width is out of bounds of template
-                    if (curentCharWidthDeskptop > 0 &&
-                       (curentCharWidthDeskptop > expectedCharWidthTemplate * 10 ||
-                       curentCharWidthDeskptop < expectedCharWidthTemplate * 8))
+                    if (measuredDigitsWidth > 0 &&
+                       (measuredDigitsWidth > expectedCharWidthTemplate * 10 ||
+                       measuredDigitsWidth < expectedCharWidthTemplate * 8))
                     {
                         // Scales the font height so that ten digits span ten times the expected
                         // character width. For example, an expected width of 12 (multiplier 2 × 6)
                         // and a measured width of 150 scale a height of 40 to (int)(40 × 120 /
                         // 150) = 32.
-                        fontHeight = (int)(fontHeight * expectedCharWidthTemplate * 10 / curentCharWidthDeskptop);
+                        fontHeight = (int)(fontHeight * expectedCharWidthTemplate * 10 / measuredDigitsWidth);
 
                         // The old font must be selected back into the DC before the current font
                         // can be deleted. A font still selected into a DC cannot be freed.
@@ -575,14 +575,14 @@ namespace LvConverter
 
                         oldFont = SelectObject(hDC, hFont);
 
-                        // Update width of 1 character after font is corrected
+                        // Measure the ten digits again with the corrected font
                         GetTextExtentPoint32(hDC, "0123456789", 10, out fontSizeChar);
-                        curentCharWidthDeskptop = fontSizeChar.cx;
+                        measuredDigitsWidth = fontSizeChar.cx;
                     }
                 }
 
                 // Converts the final pixel height back to points with the same DPI.
-                fontSize = fontHeight * 72 / thorVertDPI;
+                fontSize = fontHeight * 72 / printerDPI;
             }
             finally
             {
@@ -638,7 +638,7 @@ namespace LvConverter
             switch (BarcodeType)
             {
                 case LVCode1D.CODE39M43:
-                    ProcesCode39M43();
+                    ProcessCode39M43();
                     break;
                 case LVCode1D.EAN_128:
                     UldBarcode.Option = 1;
@@ -653,8 +653,8 @@ namespace LvConverter
                     {
                         UldBarcode.Option = 0;
                         HumanReadableCheckDigit = false;
-                        var HIBCData = new Code39HIBC(Context, LvBarcode, BaseObject);
-                        ConvertedVariableName = HIBCData.ProcessHIBCData();
+                        var hibc = new Code39HIBC(Context, LvBarcode, BaseObject);
+                        ConvertedVariableName = hibc.ProcessHIBCData();
                         // Shows the plain form (1) only when there is no output mask (or no
                         // readable text).
                         UldBarcode.Option = string.IsNullOrEmpty(UldBarcode.HumanReadable?.OutputMask) ? 1 : 0;
@@ -663,7 +663,7 @@ namespace LvConverter
                     {
                         // code39PutStars equal to 1 selects option 3, and any other value selects
                         // option 2.
-                        UldBarcode.Option = ((Context.Loader.GetPclConfiguration().code39PutStars == 1) ? 3 : 2) & 3;
+                        UldBarcode.Option = (Context.Loader.GetPclConfiguration().code39PutStars == 1) ? 3 : 2;
                         ConvertedVariableName = UpdateExpression(ConvertedVariableName);
                     }
                     break;
@@ -673,8 +673,8 @@ namespace LvConverter
 
                     if (CheckIfHIBC())
                     {
-                        var HIBCData = new Code128HIBC(Context, LvBarcode, BaseObject);
-                        ConvertedVariableName = HIBCData.ProcessHIBCData();
+                        var hibc = new Code128HIBC(Context, LvBarcode, BaseObject);
+                        ConvertedVariableName = hibc.ProcessHIBCData();
                     }
                     else
                         ConvertedVariableName = UpdateExpression(ConvertedVariableName);
@@ -685,7 +685,7 @@ namespace LvConverter
                 case LVCode1D.CODE128A:
                 case LVCode1D.CODE128B:
                 case LVCode1D.CODE128C:
-                    ProcesCode128(BarcodeType);
+                    ProcessCode128(BarcodeType);
                     break;
                 case LVCode1D.GS1_128:
                     UldBarcode.Option = 1;
@@ -694,8 +694,8 @@ namespace LvConverter
                     if (CheckIfHIBC())
                     {
                         HumanReadableCheckDigit = false;
-                        var HIBCData = new CodeGS1_128HIBC(Context, LvBarcode, BaseObject);
-                        ConvertedVariableName = HIBCData.ProcessHIBCData();
+                        var hibc = new CodeGS1_128HIBC(Context, LvBarcode, BaseObject);
+                        ConvertedVariableName = hibc.ProcessHIBCData();
                         if (HasHumanReadable)
                             UldBarcode.HumanReadable.OutputMask = "(**)".PadRight(30, '*');
                     }
@@ -706,8 +706,8 @@ namespace LvConverter
                     if (CheckIfHIBC())
                     {
                         HumanReadableCheckDigit = false;
-                        var HIBCData = new CodeInt2Of5HIBC(Context, LvBarcode, BaseObject);
-                        ConvertedVariableName = HIBCData.ProcessHIBCData();
+                        var hibc = new CodeInt2Of5HIBC(Context, LvBarcode, BaseObject);
+                        ConvertedVariableName = hibc.ProcessHIBCData();
                     }
                     break;
                 case LVCode1D.UCC_EAN_128:
@@ -717,7 +717,7 @@ namespace LvConverter
                     ProcessUCCEAN8Barcode();
                     break;
                 case LVCode1D.EAN_UCC13:
-                    ProcessECCEAN13();
+                    ProcessEANUCC13();
                     break;
                 case LVCode1D.EAN8:
                     if (HasHumanReadable)
@@ -730,8 +730,8 @@ namespace LvConverter
                 case LVCode1D.UPCA:
                     if (CheckIfHIBC())
                     {
-                        var HIBCData = new CodeUPCAHIBC(Context, LvBarcode, BaseObject);
-                        ConvertedVariableName = HIBCData.ProcessHIBCData();
+                        var hibc = new CodeUPCAHIBC(Context, LvBarcode, BaseObject);
+                        ConvertedVariableName = hibc.ProcessHIBCData();
                     }
                     else // not HIBC:
                         ProcessUpcA();
@@ -771,7 +771,7 @@ namespace LvConverter
                     HumanReadableCheckDigit = false;
                     break;
                 case LVCode1D.UCC12:
-                    ProcesUcc12();
+                    ProcessUcc12();
                     break;
                 case LVCode1D.UPC_EXTENDED_COUPON_CODE:
                 case LVCode1D.EAN_EXTENDED_COUPON_CODE:
@@ -795,7 +795,7 @@ namespace LvConverter
 
                     // ISBT128 subtypes above 25 are shifted by 2 to reach the target option
                     // numbers. For example, subtype 26 becomes 28.
-                    UldBarcode.Option = (int)(LvBarcode.subtype > 25 ? LvBarcode.subtype + 2 : LvBarcode.subtype);
+                    UldBarcode.Option = LvBarcode.subtype > 25 ? LvBarcode.subtype + 2 : LvBarcode.subtype;
                     break;
                 case LVCode1D.INTELLIGENT_MAIL:
                     if (Context.Options.AdvancedOptions.WarningOnDesignDifferences)
@@ -820,10 +820,10 @@ namespace LvConverter
                 }
                 else
                 {
-                    var impart = vars.Imports[variableName];
-                    if(impart != null)
+                    var import = vars.Imports[variableName];
+                    if(import != null)
                     {
-                        return impart.Output;
+                        return import.Output;
                     }
                 }
             }
@@ -909,9 +909,9 @@ namespace LvConverter
             return res;
         }
 
-        private void ProcesCode39M43()
+        private void ProcessCode39M43()
         {
-            var lvTextData = string.IsNullOrEmpty(ConvertedData)
+            var dataOperand = string.IsNullOrEmpty(ConvertedData)
                 ? string.Format("output({0})", ConvertedVariableNameQuoted)
                 : string.Format("\"{0}\"", ConvertedData);
 
@@ -919,10 +919,10 @@ namespace LvConverter
 
             // The modulo-43 check is added by a formula, so fixed data is cleared and the barcode
             // reads only the variable.
-            ConvertedVariableName = convertedVar.CreateLinked(string.Format("addmodulo43({0})", lvTextData));
+            ConvertedVariableName = convertedVar.CreateLinked(string.Format("addmodulo43({0})", dataOperand));
             ConvertedData = string.Empty;
 
-            UldBarcode.Option = ((Context.Loader.GetPclConfiguration().code39PutStars == 1) ? 3 : 2) & 3;
+            UldBarcode.Option = (Context.Loader.GetPclConfiguration().code39PutStars == 1) ? 3 : 2;
         }
 
         private void ProcessUCC128()
@@ -967,7 +967,7 @@ namespace LvConverter
         /// <summary>
         /// Fixed data is trimmed by one character at each end.
         /// </summary>
-        private void ProcessECCEAN13()
+        private void ProcessEANUCC13()
         {
             if (IsDataSourceFixed) 
                 ConvertedData = LvTextData.Substring(0, LvTextData.Length - 1).Substring(1);
@@ -995,7 +995,7 @@ namespace LvConverter
                     BarcodeType == LVCode1D.EAN_EXTENDED_COUPON_CODE);
         }
 
-        private void ProcesUcc12()
+        private void ProcessUcc12()
         {
             UldBarcode.Option = 0;
 
@@ -1088,7 +1088,7 @@ namespace LvConverter
                 ConvertedData = LvTextData.Substring(0, LvTextData.Length - 1).Substring(6);
         }
 
-        private void ProcesCode128(LVCode1D type)
+        private void ProcessCode128(LVCode1D type)
         {
             HumanReadableCheckDigit = false;
 
@@ -1184,7 +1184,7 @@ namespace LvConverter
         {
             UldBarcode.Option = 1;
 
-            var multiAi = new MultiAIBarcodeProcessor(Context, (Barcode_Object)LvObject);
+            var multiAi = new MultiAIBarcodeProcessor(Context, LvBarcode);
             ConvertedVariableName = multiAi.CreateMultiAiDataWithFormula();
 
             HumanReadableCheckDigit = false;
@@ -1203,8 +1203,8 @@ namespace LvConverter
 
             if (CheckIfHIBC())
             {
-                var HIBCData = new CodeUCC_EAN_128HIBC(Context, LvBarcode, BaseObject);
-                ConvertedVariableName = HIBCData.ProcessHIBCData();
+                var hibc = new CodeUCC_EAN_128HIBC(Context, LvBarcode, BaseObject);
+                ConvertedVariableName = hibc.ProcessHIBCData();
                 if (HasHumanReadable)
                 {
                     HumanReadableCheckDigit = false;
@@ -1406,19 +1406,19 @@ namespace LvConverter
                         {                   
                             // Each character is compared with the table characters. A match
                             // is written as {NAME}, for example {FNC1}.
-                            bool s = false;
+                            bool matched = false;
                             {
                                 foreach (var nonprcode in nonPrinterNames)
                                 {
                                     if (ch == nonprcode.PrintCode)
                                     {
                                         sb.Append(string.Format("{{{0}}}", nonprcode.PrintName));
-                                        s = true;
+                                        matched = true;
                                         break;
                                     }
                                 } 
                             }
-                            if (!s)
+                            if (!matched)
                                 sb.Append(ch.ToString());
                         }
                         data = sb.ToString();

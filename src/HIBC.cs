@@ -43,7 +43,7 @@ namespace LvConverter
             // dateFormatIndex must be set before ProcessData runs; SecondaryFunction also depends
             // on it, choosing addmodulo43 when the index is above 1.
             dateFormatIndex = Context.Loader.GetHIBCDateFormatIndex();
-            // Calls the virtual promt2, which reads Context. This works only because _Context is
+            // ProcessData reads DatePrompt, which reads Context. This works only because _Context is
             // assigned above.
             ProcessData(BarcodeData);
 
@@ -135,12 +135,11 @@ namespace LvConverter
                     Lot = CreateOLEDB(barcode.dbf_HIBC_Lot, barcode.stDb);
                     Quantity = CreateOLEDB(barcode.dbf_HIBC_Qty, barcode.stDb);
                     break;
-                // Prompt order differs from the other sources: promt1 feeds Quantity and promt2
-                // feeds Date. For primary types, promt2 is an ID prompt rather than a date.
+                // For primary types, DatePrompt is an ID prompt rather than a date.
                 case LvConstants.LvObjectsDatasources.WHENPRINTED:
-                    Quantity = CreateWhenprinted(promt1);
-                    Date = CreateWhenprinted(promt2);
-                    Lot = CreateWhenprinted(promt3);
+                    Quantity = CreateWhenprinted(QuantityPrompt);
+                    Date = CreateWhenprinted(DatePrompt);
+                    Lot = CreateWhenprinted(LotPrompt);
                     break;
                 case LvConstants.LvObjectsDatasources.DATESTAMP:
                     break;
@@ -159,10 +158,10 @@ namespace LvConverter
             Lot = string.IsNullOrEmpty(_lot) ? EmptyQuotes + EmptyQuotes : Lot;
         }
 
-        protected string CreateWhenprinted(string promt)
+        protected string CreateWhenprinted(string prompt)
         {
             FormVariable form = new FormVariable(Context, ObjectName);
-            return form.CreateFormVariableForWhenprinted(promt);
+            return form.CreateFormVariableForWhenprinted(prompt);
         }
 
         protected string CreateDatabase(string keyField, LvObjects.DBData_Object stDb)
@@ -244,7 +243,7 @@ namespace LvConverter
 
         #region Working Members
 
-        protected string promt1
+        protected string QuantityPrompt
         {
             get
             {
@@ -255,7 +254,7 @@ namespace LvConverter
             }
         }
 
-        protected string promt2
+        protected string DatePrompt
         {
             get
             {
@@ -265,7 +264,7 @@ namespace LvConverter
                     return "Manufactuer ID";
                 else
                 {
-                    // Every read of promt2 for a secondary type adds another warning to the
+                    // Every read of DatePrompt for a secondary type adds another warning to the
                     // report.
                     string format = Context.Loader.GetHIBCDateFormat();
                     Context.Report.AddMessage(MessageSeverity.Warning, MessageID.HIBCDateFormatWarning, format);
@@ -274,7 +273,7 @@ namespace LvConverter
             }
         }
 
-        protected string promt3
+        protected string LotPrompt
         {
             get
             {

@@ -18,10 +18,10 @@ namespace LvConverter
         private readonly ConversionContext _context;
         private readonly LvObjects.Barcode_Object _barcode;
 
-        public MultiAIBarcodeProcessor(ConversionContext context, LvObjects.Barcode_Object obj)
+        public MultiAIBarcodeProcessor(ConversionContext context, LvObjects.Barcode_Object barcode)
         {
             _context = context;
-            _barcode = obj;
+            _barcode = barcode;
         }
 
         private string ObjectName
