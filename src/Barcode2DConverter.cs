@@ -154,7 +154,7 @@ namespace LvConverter
                 // looked up, and a type missing from the table is reported as unsupported.
                 if (CheckIfComposite())
                 {
-                    UldTwoDimSymb.SymbologyCode = 125;
+                    UldTwoDimSymb.SymbologyCode = (int)SymbologyCodes.COMPOSITE;
                 }
                 else
                 {
@@ -393,13 +393,13 @@ namespace LvConverter
         {
             Code2DPropertiesUpdate("SpaceCorrectionWidth", 0);
             Code2DPropertiesUpdate("SpaceCorrectionHeight", 0);
-            Code2DPropertiesUpdate("TruncatedMode", (int)LvTwoDimSymb.truncated);
+            Code2DPropertiesUpdate("TruncatedMode", LvTwoDimSymb.truncated);
             int columns = LvTwoDimSymb.cols;
             int rows = LvTwoDimSymb.rows;
-            bool hasDetailInfo = Context.Loader.GetPDF417DetalInfo(BaseObject, out var sec);
+            bool hasDetailInfo = Context.Loader.GetPDF417DetalInfo(BaseObject, out var pdfDetail);
             if (LvTwoDimSymb.ECC_level <= 1 && hasDetailInfo)
             {
-                UldTwoDimSymb.Code2D.ECC = sec.nEccLevel.ToString();
+                UldTwoDimSymb.Code2D.ECC = pdfDetail.nEccLevel.ToString();
             }
             else
             {
@@ -407,10 +407,10 @@ namespace LvConverter
                 // no detail info is available.
                 UldTwoDimSymb.Code2D.ECC = ((LvTwoDimSymb.ECC_level > 1) ? (LvTwoDimSymb.ECC_level - 1).ToString() : "0");
             }
-            if (hasDetailInfo && sec.nStyle == 10)
+            if (hasDetailInfo && pdfDetail.nStyle == 10)
             {
-                columns = sec.nCols;
-                rows = sec.nRows;
+                columns = pdfDetail.nCols;
+                rows = pdfDetail.nRows;
                 UldTwoDimSymb.IsDevice = false;
             }
             Code2DPropertiesUpdate("ConstructionMode", (columns == 0 && rows == 0) ? "0" : "1");
@@ -424,7 +424,7 @@ namespace LvConverter
             {
                 // Two columns are added to the legacy count unless the detailed style-10 info
                 // supplied the column count, which is used as is.
-                UldTwoDimSymb.Code2D.ColumnsCount = columns + ((hasDetailInfo && sec.nStyle == 10) ? 0 : 2);
+                UldTwoDimSymb.Code2D.ColumnsCount = columns + ((hasDetailInfo && pdfDetail.nStyle == 10) ? 0 : 2);
                 Code2DPropertiesUpdate("Columns", UldTwoDimSymb.Code2D.ColumnsCount);
             }
             if (rows != 0)
@@ -440,8 +440,7 @@ namespace LvConverter
             }
             else
             {
-                int aspect_ratio = LvTwoDimSymb.aspect_ratio;
-                propValue = aspect_ratio;
+                propValue = LvTwoDimSymb.aspect_ratio;
             }
             Code2DPropertiesUpdate(propName, propValue);
         }
@@ -454,10 +453,10 @@ namespace LvConverter
             UldTwoDimSymb.Code2D.ModuleYDot = moduleWidth * LvTwoDimSymb.microPDF.aspect_ratio;
             Code2DPropertiesUpdate("SpaceCorrectionHeight", "0");
             Code2DPropertiesUpdate("ConstructionMode", "1");
-            UldTwoDimSymb.Code2D.ColumnsCount = SymbologyCodeConverter.MicroPDFModeConverter[(int)LvTwoDimSymb.microPDF.mode].ColumnNumber;
-            UldTwoDimSymb.Code2D.RowsCount = SymbologyCodeConverter.MicroPDFModeConverter[(int)LvTwoDimSymb.microPDF.mode].RowNumber;
-            Code2DPropertiesUpdate("Code128Emulation", (int)LvTwoDimSymb.microPDF.code128);
-            Code2DPropertiesUpdate("NoMacroCharSubstitution", (int)LvTwoDimSymb.microPDF.noMicroCharSubst);
+            UldTwoDimSymb.Code2D.ColumnsCount = SymbologyCodeConverter.MicroPDFModeConverter[LvTwoDimSymb.microPDF.mode].ColumnNumber;
+            UldTwoDimSymb.Code2D.RowsCount = SymbologyCodeConverter.MicroPDFModeConverter[LvTwoDimSymb.microPDF.mode].RowNumber;
+            Code2DPropertiesUpdate("Code128Emulation", LvTwoDimSymb.microPDF.code128);
+            Code2DPropertiesUpdate("NoMacroCharSubstitution", LvTwoDimSymb.microPDF.noMicroCharSubst);
             if (LvTwoDimSymb.microPDF.noMicroCharSubst != 0 || LvTwoDimSymb.microPDF.code128 != 0)
             {
                 UldTwoDimSymb.IsDevice = false;
@@ -502,7 +501,7 @@ namespace LvConverter
             {
                 Context.Report.AddMessage(MessageSeverity.Warning, MessageID.ParameterNotSupported, "Border Width");
             }
-            Code2DPropertiesUpdate("DataFormat", (int)LvTwoDimSymb.datamatrix.charset);
+            Code2DPropertiesUpdate("DataFormat", LvTwoDimSymb.datamatrix.charset);
         }
 
         private bool IsPortraitOrientation(int orientation)
@@ -524,19 +523,19 @@ namespace LvConverter
             double dpi = IsPortraitOrientation(BarcodeOrientation) ? Context.PrinterConverter.VertDPI : Context.PrinterConverter.HorzDPI;
             // Density is read in thousandths of an inch and rounded to whole dots, never less than
             // 1. Example: 10 at 203 dpi gives (2030 + 500) / 1000 = 2 dots.
-            return System.Math.Max(((int)((double)density * dpi) + 500) / 1000, 1);
+            return System.Math.Max(((int)(density * dpi) + 500) / 1000, 1);
         }
 
         private int NarrowBarHeight(int height)
         {
             double dpi = IsPortraitOrientation(BarcodeOrientation) ? Context.PrinterConverter.HorzDPI : Context.PrinterConverter.VertDPI;
-            return System.Math.Max(((int)((double)height * dpi) + 500) / 1000, 1);
+            return System.Math.Max(((int)(height * dpi) + 500) / 1000, 1);
         }
 
         private void InitQRCodeProperties()
         {
             UldTwoDimSymb.Code2D.ModuleXDot = NarrowBarWidth(LvTwoDimSymbDensity);
-            Code2DPropertiesUpdate("ConstructionMode", (int)LvTwoDimSymb.mode);
+            Code2DPropertiesUpdate("ConstructionMode", LvTwoDimSymb.mode);
             Code2DPropertiesUpdate("Model", LvTwoDimSymb.qrCode.model - 1);
             Code2DPropertiesUpdate("StartMode", "0");
         }
@@ -612,10 +611,10 @@ namespace LvConverter
             }
             Code2DPropertiesUpdate("SpaceCorrectionWidth", "0");
             Code2DPropertiesUpdate("SpaceCorrectionHeight", "0");
-            Code2DPropertiesUpdate("ConstructionMode", (int)LvTwoDimSymb.mode);
+            Code2DPropertiesUpdate("ConstructionMode", LvTwoDimSymb.mode);
             try
             {
-                Code2DPropertiesUpdate("Model", SymbologyCodeConverter.RSS14Type[(int)LvTwoDimSymb.rss14.type]);
+                Code2DPropertiesUpdate("Model", SymbologyCodeConverter.RSS14Type[LvTwoDimSymb.rss14.type]);
             }
             catch (KeyNotFoundException)
             {
@@ -623,7 +622,7 @@ namespace LvConverter
             }
             Code2DPropertiesUpdate("SeparatorRowHeight", "4");
             UldTwoDimSymb.Code2D.ColumnsCount = LvTwoDimSymb.rss14.segments;
-            BCodeLibType bCodeLibType = LvBCodeTypeToBCodeLibSybType(SymbologyType);
+            BCodeLibType bCodeLibType = LvBCodeTypeToBCodeLibSubType(SymbologyType);
             if (bCodeLibType == BCodeLibType.BC_GS1DATABAR || bCodeLibType == BCodeLibType.BC_GS1DATABARTRN)
             {
                 switch (BarcodeOrientation)
@@ -685,7 +684,7 @@ namespace LvConverter
             }
             Code2DPropertiesUpdate("SpaceCorrectionWidth", "0");
             Code2DPropertiesUpdate("SpaceCorrectionHeight", "0");
-            Code2DPropertiesUpdate("ConstructionMode", (int)LvTwoDimSymb.mode);
+            Code2DPropertiesUpdate("ConstructionMode", LvTwoDimSymb.mode);
             Code2DPropertiesUpdate("Model", GS1Composite ? SymbologyCodeConverter.GetGS1CompositePartType[CompositeBarType] : SymbologyCodeConverter.GetCompositePartType[CompositeBarType]);
             UldTwoDimSymb.Code2D.ColumnsCount = CompositeBarSegments;
             Code2DPropertiesUpdate("SeparatorRowHeight", "4");
@@ -703,10 +702,10 @@ namespace LvConverter
         {
             UldTwoDimSymb.Code2D.ModuleXDot = NarrowBarWidth(LvTwoDimSymbDensity);
             UldTwoDimSymb.Data = CreateCompositeData();
-            Code2DPropertiesUpdate("ReaderInitialisationSymbol", (int)LvTwoDimSymb.aztecMesa.readerInitSymb);
-            Code2DPropertiesUpdate("BarrierSymbol", (int)LvTwoDimSymb.aztecMesa.barrierBar);
-            Code2DPropertiesUpdate("SymbologyHost", SymbologyCodeConverter.AztecMessaHostType[(int)LvTwoDimSymb.aztecMesa.linearHost]);
-            Code2DPropertiesUpdate("SymetryConfiguration", (int)LvTwoDimSymb.aztecMesa.symmetry);
+            Code2DPropertiesUpdate("ReaderInitialisationSymbol", LvTwoDimSymb.aztecMesa.readerInitSymb);
+            Code2DPropertiesUpdate("BarrierSymbol", LvTwoDimSymb.aztecMesa.barrierBar);
+            Code2DPropertiesUpdate("SymbologyHost", SymbologyCodeConverter.AztecMessaHostType[LvTwoDimSymb.aztecMesa.linearHost]);
+            Code2DPropertiesUpdate("SymetryConfiguration", LvTwoDimSymb.aztecMesa.symmetry);
             Code2DPropertiesUpdate("Symbols", "1");
         }
 
@@ -789,7 +788,7 @@ namespace LvConverter
             string compositeData = CompositeData;
             // Composite data is "linear|composite"; an empty composite part is replaced by "0" so
             // the separator is never followed by nothing.
-            return LinearData + $"|{(string.IsNullOrEmpty(compositeData) ? '0'.ToString() : compositeData)}";
+            return LinearData + $"|{(string.IsNullOrEmpty(compositeData) ? CompositeDataPattern.ToString() : compositeData)}";
         }
 
         protected override void InitSettings()
@@ -848,7 +847,7 @@ namespace LvConverter
             humanReadable.OutputMask = OutputTemplate;
         }
 
-        private BCodeLibType LvBCodeTypeToBCodeLibSybType(LVCode2D symbologyType)
+        private BCodeLibType LvBCodeTypeToBCodeLibSubType(LVCode2D symbologyType)
         {
             switch (symbologyType)
             {
@@ -989,13 +988,13 @@ namespace LvConverter
                     // A negative height counts in points, so it is converted to device pixels at
                     // the printer DPI, e.g. -10 pt at 300 dpi gives -42. Positive heights are
                     // already pixels and pass through unchanged.
-                    height = Geometry.RoundDiv((int)((double)font.Height * dpi), 72u);
+                    height = Geometry.RoundDiv((int)(font.Height * dpi), 72u);
                 }
                 else
                 {
                     height = font.Height;
                 }
-                fontHandle = CreateFont((int)height, font.Width, font.Escapement, font.Orientation, font.Weight, (uint)(font.Italic ? 1u : 0u), 0u, 0u, 0u, (uint)font.OutPrecision, (uint)font.ClipPrecision, (uint)font.Quality, (uint)font.PitchAndFamily, font.FaceName);
+                fontHandle = CreateFont((int)height, font.Width, font.Escapement, font.Orientation, font.Weight, (font.Italic ? 1u : 0u), 0u, 0u, 0u, (uint)font.OutPrecision, (uint)font.ClipPrecision, (uint)font.Quality, (uint)font.PitchAndFamily, font.FaceName);
                 hdc = GetDC(System.IntPtr.Zero);
                 previousFont = SelectObject(hdc, fontHandle);
                 SIZE lpSize = default(SIZE);
@@ -1005,7 +1004,7 @@ namespace LvConverter
                 if (LvBCodeTypeToBCodeLibType.ContainsKey(SymbologyType))
                 {
                     BCodeLibType barCodeType = LvBCodeTypeToBCodeLibType[SymbologyType];
-                    BCodeLibType barCodeSubType = LvBCodeTypeToBCodeLibSybType(SymbologyType);
+                    BCodeLibType barCodeSubType = LvBCodeTypeToBCodeLibSubType(SymbologyType);
                     if (NotchPositionTheText(barCodeType, barCodeSubType) && UldTwoDimSymb.Code2D.ModuleXDot.HasValue)
                     {
                         // Only UPC/EAN linear parts with the text below get a notch, measured as
@@ -1019,7 +1018,7 @@ namespace LvConverter
                 // 8 to 10 notch widths. The height is then scaled so the ten digits span exactly
                 // ten notch widths. Example: notch 12 px, text 150 px, height 30 gives 30 * 120 /
                 // 150 = 24.
-                if (notchWidth != 0.0 && ((double)lpSize.cx > notchWidth * 10.0 || (double)lpSize.cx < notchWidth * 8.0))
+                if (notchWidth != 0.0 && (lpSize.cx > notchWidth * 10.0 || lpSize.cx < notchWidth * 8.0))
                 {
                     height = (int)(height * notchWidth * 10.0 / textWidth);
                     // The old font has to be deselected before DeleteObject, because GDI does not
@@ -1028,7 +1027,7 @@ namespace LvConverter
                     SelectObject(hdc, previousFont);
                     DeleteObject(fontHandle);
                     fontHandle = System.IntPtr.Zero;
-                    fontHandle = CreateFont((int)height, font.Width, font.Escapement, font.Orientation, font.Weight, (uint)(font.Italic ? 1u : 0u), 0u, 0u, 0u, (uint)font.OutPrecision, (uint)font.ClipPrecision, (uint)font.Quality, (uint)font.PitchAndFamily, font.FaceName);
+                    fontHandle = CreateFont((int)height, font.Width, font.Escapement, font.Orientation, font.Weight, (font.Italic ? 1u : 0u), 0u, 0u, 0u, (uint)font.OutPrecision, (uint)font.ClipPrecision, (uint)font.Quality, (uint)font.PitchAndFamily, font.FaceName);
                     previousFont = SelectObject(hdc, fontHandle);
                     GetTextExtentPoint32(hdc, "0123456789", 10, out lpSize);
                     textWidth = lpSize.cx;
@@ -1069,12 +1068,12 @@ namespace LvConverter
             if (font.Height < 0)
             {
                 nint screenDC = GetDC(System.IntPtr.Zero);
-                int deviceCaps = GetDeviceCaps(screenDC, LOGPIXELSY);
+                int screenDpiY = GetDeviceCaps(screenDC, LOGPIXELSY);
                 ReleaseDC(System.IntPtr.Zero, screenDC);
                 // Negative LOGFONT heights are scaled by the screen's vertical pixels per inch
                 // (LOGPIXELSY = 90), e.g. -16 at 96 dpi gives -12. The value stays negative, so
                 // GetCorrectedHumanReadableSize still treats it as a point size.
-                font.Height = font.Height * 72 / deviceCaps;
+                font.Height = font.Height * 72 / screenDpiY;
             }
             font.Width = 0;
             font.WidthRatio = 100;
@@ -1104,7 +1103,7 @@ namespace LvConverter
 
         private int MaxDataSizeForDataFromFile => 10000;
 
-        private string CreateFormulaForDatafromFile(string dataValue)
+        private string CreateFormulaForDataFromFile(string dataValue)
         {
             FormulaVariable formulaVariable = new FormulaVariable(Context, ObjectName, bConcatNameWithType: true);
             // The output length is raised to at least MaxDataLength, so a long default value is
@@ -1175,7 +1174,7 @@ namespace LvConverter
                     case LVCode2D.GS1_DATABAR:
                         // For the DataBar family every odd type number is the composite variant of
                         // the even type before it (1, 3, ... 11), which matches the pairing in
-                        // LvBCodeTypeToBCodeLibSybType.
+                        // LvBCodeTypeToBCodeLibSubType.
                         return CompositeBarType % 2 != 0;
                     case LVCode2D.UPCEANCOMPOSITE:
                     case LVCode2D.GS1_COMPOSITE:
@@ -1226,7 +1225,7 @@ namespace LvConverter
             }
             // Symbology code 124 is the only one whose data lengths follow the human-readable
             // mask; composites are stored as 125 and never reach this branch.
-            if (124 == UldTwoDimSymb.SymbologyCode && !string.IsNullOrEmpty(OutputTemplate))
+            if (UldTwoDimSymb.SymbologyCode == (int)SymbologyCodes.RSS && !string.IsNullOrEmpty(OutputTemplate))
             {
                 int maskDigits = OutputTemplate.Count((char ch) => ch == '*');
                 minLength = System.Math.Min(minLength, maskDigits);
@@ -1318,23 +1317,23 @@ namespace LvConverter
         {
             if (IsDataSourceFromFile)
             {
-                string text = FileNameConversion.ConvertTextFileName(Context, LvTextData);
-                if (string.IsNullOrEmpty(text))
+                string fileName = FileNameConversion.ConvertTextFileName(Context, LvTextData);
+                if (string.IsNullOrEmpty(fileName))
                 {
                     Context.Report.AddMessage(MessageSeverity.Error, MessageID.FileNameConversionFailed, LvTextData);
                 }
                 FreeVariable freeVariable = new FreeVariable(Context, ObjectName);
                 freeVariable.VariableSettings.Output.MaxLength = System.Math.Max(freeVariable.VariableSettings.Output.MaxLength, MaxDataLength);
-                ConvertedVariableName = freeVariable.CreateFromFile(text);
+                ConvertedVariableName = freeVariable.CreateFromFile(fileName);
             }
-            else if (UldTwoDimSymb.SymbologyCode != 53 && UldTwoDimSymb.SymbologyCode != 125 && UldTwoDimSymb.SymbologyCode != 129)
+            else if (UldTwoDimSymb.SymbologyCode != (int)SymbologyCodes.MaxiCode && UldTwoDimSymb.SymbologyCode != (int)SymbologyCodes.COMPOSITE && UldTwoDimSymb.SymbologyCode != (int)SymbologyCodes.AztecMesa)
             {
                 if (HasLinkedObjects)
                 {
-                    FreeVariable freeVariable2 = new FreeVariable(Context, ObjectName);
-                    freeVariable2.VariableSettings.Output.MaxLength = System.Math.Max(freeVariable2.VariableSettings.Output.MaxLength, MaxDataLength);
-                    ProcessVarSettings(freeVariable2.VariableSettings, LvTextData);
-                    ConvertedVariableName = freeVariable2.CreateFreeLocal(LvTextData);
+                    FreeVariable freeVariable = new FreeVariable(Context, ObjectName);
+                    freeVariable.VariableSettings.Output.MaxLength = System.Math.Max(freeVariable.VariableSettings.Output.MaxLength, MaxDataLength);
+                    ProcessVarSettings(freeVariable.VariableSettings, LvTextData);
+                    ConvertedVariableName = freeVariable.CreateFreeLocal(LvTextData);
                 }
                 else
                 {
@@ -1347,7 +1346,7 @@ namespace LvConverter
                 if (Is2DBarcodeSupportDefaultDataFromFile)
                 {
                     UldTwoDimSymb.Data = string.Empty;
-                    ConvertedVariableName = CreateFormulaForDatafromFile((!string.IsNullOrEmpty(ConvertedVariableName)) ? ConvertedVariableNameQuoted : $"\"{LvTextData}\"");
+                    ConvertedVariableName = CreateFormulaForDataFromFile((!string.IsNullOrEmpty(ConvertedVariableName)) ? ConvertedVariableNameQuoted : $"\"{LvTextData}\"");
                 }
             }
         }
@@ -1357,7 +1356,7 @@ namespace LvConverter
             base.ProcessDatabaseDataSource(dataBaseVariable);
             if (Is2DBarcodeSupportDefaultDataFromFile)
             {
-                ConvertedVariableName = CreateFormulaForDatafromFile(ConvertedVariableNameQuoted);
+                ConvertedVariableName = CreateFormulaForDataFromFile(ConvertedVariableNameQuoted);
             }
         }
 
@@ -1366,7 +1365,7 @@ namespace LvConverter
             base.ProcessWhenPrintedDataSource();
             if (Is2DBarcodeSupportDefaultDataFromFile)
             {
-                ConvertedVariableName = CreateFormulaForDatafromFile(ConvertedVariableNameQuoted);
+                ConvertedVariableName = CreateFormulaForDataFromFile(ConvertedVariableNameQuoted);
             }
         }
 
@@ -1484,7 +1483,7 @@ namespace LvConverter
             }
         }
 
-        private string CompositeBarCodeAdjustHrOuputMask(string outputMask)
+        private string CompositeBarCodeAdjustHrOutputMask(string outputMask)
         {
             // A mask that does not begin with '(' gets "(01)" prefixed and is returned unchanged
             // otherwise; only masks that start with '(' have their first two '*' placeholders
@@ -1515,7 +1514,7 @@ namespace LvConverter
                 // numbers. Part type 6 is also accepted.
                 if ((uint)(partType - 1) <= 3u || partType == 6)
                 {
-                    return CompositeBarCodeAdjustHrOuputMask(outputMask);
+                    return CompositeBarCodeAdjustHrOutputMask(outputMask);
                 }
             }
             return outputMask;

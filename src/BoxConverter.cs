@@ -104,7 +104,7 @@ namespace LvConverter
         }
                    
          /// <summary>
-        /// Initializes the basic settig od the ULD object.
+        /// Initializes the basic settings of the ULD object.
         /// </summary>
         protected override void InitSettings()
         {

@@ -14,10 +14,10 @@ namespace LvConverter
         private readonly ConversionContext _context;
         private readonly LvObjects.TwoDimSymb_Object _symbol;
 
-        public MaxicodeProcessor(ConversionContext context, LvObjects.TwoDimSymb_Object obj)
+        public MaxicodeProcessor(ConversionContext context, LvObjects.TwoDimSymb_Object symbol)
         {
             _context = context;
-            _symbol = obj;
+            _symbol = symbol;
         }
 
         private string ObjectName
