@@ -23,7 +23,7 @@ namespace LvConverter
             return DataContainsOneSymbol(data, '.');
         }
 
-        private static bool DataContainsOnePoint(string data)
+        private static bool DataContainsOneComma(string data)
         {
             return DataContainsOneSymbol(data, ',');
         }
@@ -48,7 +48,7 @@ namespace LvConverter
 
             // A single dot or comma counts as a decimal separator; two or more are left in place
             // and make the digit check fail.
-            if (DataContainsOneDot(tempStr) || DataContainsOnePoint(tempStr))
+            if (DataContainsOneDot(tempStr) || DataContainsOneComma(tempStr))
             {
                 tempStr = tempStr.Replace(".", "");
                 tempStr = tempStr.Replace(",", "");
@@ -192,10 +192,10 @@ namespace LvConverter
 
             // The increment written in the base's digits, e.g. hexadecimal 16 gives "10" and
             // alphabetic (26) 28 gives "BC".
-            var first = string.Empty;
+            var digits = string.Empty;
             do
             {
-                first = targetStr[increment % targetStr.Length] + first;
+                digits = targetStr[increment % targetStr.Length] + digits;
                 increment /= targetStr.Length;
             } while (increment > 0);
 
@@ -203,10 +203,10 @@ namespace LvConverter
             // The sign is taken from the original text because Math.Abs dropped it.
             if (!incrementValue.StartsWith("-"))
             {
-                return first;
+                return digits;
             }
 
-            return "-" + first;
+            return "-" + digits;
         }
 
         private static Dictionary<CSCounterType, string> sequenceDict = new Dictionary<CSCounterType, string>()

@@ -38,10 +38,10 @@ namespace LvConverter
                 var buff2 = new byte[64 * 64];
                 while (streamOriginalFile.Read(buff1, 0, 64 * 64) > 0)
                 {
-                    var rez = streamUniqueFile.Read(buff2, 0, 64 * 64);
+                    var bytesRead = streamUniqueFile.Read(buff2, 0, 64 * 64);
                     // Compares eight bytes at a time, so a 4096-byte block takes 512 comparisons;
                     // a final partial block rounds up, e.g. 13 bytes read gives 2 comparisons.
-                    var count = (int) Math.Ceiling(rez / 8.0);
+                    var count = (int) Math.Ceiling(bytesRead / 8.0);
                     for (var i = 0; i < count; i++)
                     {
                         if (BitConverter.ToInt64(buff1, i * 8) != BitConverter.ToInt64(buff2, i * 8))
@@ -72,16 +72,16 @@ namespace LvConverter
             if (sFileName.Length > MaxDosFileNameLength)
                 sFileName = sFileName.Substring(0, MaxDosFileNameLength);
 
-            var ii = 1;
+            var suffixNumber = 1;
 
             // The truncated name is tried first, before any counter is appended.
             while (NeedMakeUniqueConnectionName(dbFullFilePath, Path.Combine(Context.Options.DestinationDirectories.DataPath, sFileName + ".dbf")))
             {
-                var digitLen = ii.ToString().Length;
+                var digitLen = suffixNumber.ToString().Length;
                 // Suffixed names are rebuilt from the cleaned name, and the prefix is shortened by
                 // the counter's digit count, e.g. counter 12 keeps six characters.
-                sFileName = string.Format("{0}{1}", cleanName.Substring(0, cleanName.Length + digitLen > MaxDosFileNameLength ? MaxDosFileNameLength - digitLen : cleanName.Length), ii);
-                ii++;
+                sFileName = string.Format("{0}{1}", cleanName.Substring(0, cleanName.Length + digitLen > MaxDosFileNameLength ? MaxDosFileNameLength - digitLen : cleanName.Length), suffixNumber);
+                suffixNumber++;
             }
 
             return sFileName;

@@ -33,19 +33,19 @@ namespace LvConverter
             }
 
             const string DEFAULTLVVALUE = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            StringBuilder strName = new StringBuilder(value.Length);
+            StringBuilder repeatedAlphabet = new StringBuilder(value.Length);
             for (int i = 0; i < value.Length / DEFAULTLVVALUE.Length; i++)
             {
-                strName.Append(DEFAULTLVVALUE);
+                repeatedAlphabet.Append(DEFAULTLVVALUE);
             }
 
             int rest = value.Length % DEFAULTLVVALUE.Length;
             if (rest > 0)
             {
-                strName.Append(DEFAULTLVVALUE.Substring(0, rest));
+                repeatedAlphabet.Append(DEFAULTLVVALUE.Substring(0, rest));
             }
 
-            return string.Compare(strName.ToString(), value) == 0;
+            return string.Compare(repeatedAlphabet.ToString(), value) == 0;
         }
 
         public virtual string Prompt { get; set; }
@@ -207,19 +207,19 @@ namespace LvConverter
 
             if (IsLinked)
             {
-                TableLookup tableLookupTbnf = new TableLookup();
+                TableLookup tableLookup = new TableLookup();
 
-                tableLookupTbnf.DatabaseSource = ConnectionName;
-                tableLookupTbnf.TableName = TableName;
+                tableLookup.DatabaseSource = ConnectionName;
+                tableLookup.TableName = TableName;
        
                 // The lookup shares, not copies, the counter and output objects of this variable.
-                tableLookupTbnf.CounterSettings = VariableSettings.CounterSettings;
-                tableLookupTbnf.Output = VariableSettings.Output;
-                tableLookupTbnf.IsCounter = VariableSettings.IsCounter;
+                tableLookup.CounterSettings = VariableSettings.CounterSettings;
+                tableLookup.Output = VariableSettings.Output;
+                tableLookup.IsCounter = VariableSettings.IsCounter;
 
-                tableLookupTbnf.Name = "KeyField_" + OutputField;
-                tableLookupTbnf.OutputField = OutputField;
-                tableLookupTbnf.DatabaseType = this is OLEDBVariable ? TableLookup.EnumDatabaseType.enumDB_OLEDB : TableLookup.EnumDatabaseType.enumDB_ODBC;
+                tableLookup.Name = "KeyField_" + OutputField;
+                tableLookup.OutputField = OutputField;
+                tableLookup.DatabaseType = this is OLEDBVariable ? TableLookup.EnumDatabaseType.enumDB_OLEDB : TableLookup.EnumDatabaseType.enumDB_ODBC;
 
 
                 string searchVariableName;
@@ -227,7 +227,7 @@ namespace LvConverter
                 // be parsed; the error is only reported.
                 if (CreateVariableForKeyField(FieldValue, out searchVariableName))
                 {
-                    tableLookupTbnf.SearchFields = new List<SearchField>() {
+                    tableLookup.SearchFields = new List<SearchField>() {
                         new SearchField() { TableField = KeyFieldName, VariableName = searchVariableName }
                     };
                 }
@@ -236,9 +236,9 @@ namespace LvConverter
                     Context.Report.AddMessage(MessageSeverity.Error, MessageID.DbFieldInvalidExpression, FieldValue);
                 }
 
-                Context.Document.Variables.TableLookups.Add(tableLookupTbnf);
+                Context.Document.Variables.TableLookups.Add(tableLookup);
 
-                Name = tableLookupTbnf.Name;
+                Name = tableLookup.Name;
             }
 
             if (needVsForOutput)
@@ -515,15 +515,15 @@ namespace LvConverter
             }
 
             // Check if is a valid expression
-            ParseLinkedExpression parse = new ParseLinkedExpression(Context);
-            if (!parse.Parse(value))
+            ParseLinkedExpression parser = new ParseLinkedExpression(Context);
+            if (!parser.Parse(value))
             {
                 return false;
             }
 
             // Create formula variable
             FormulaVariable formulaVar = new FormulaVariable(Context, ObjectName + "KeyField", true);
-            fieldName = formulaVar.CreateLinked(parse.Expression);
+            fieldName = formulaVar.CreateLinked(parser.Expression);
             return true;
         }
 

@@ -26,10 +26,10 @@ namespace LvConverter
         {
             // FiscalStartDate is created once per document; later fiscal variables reuse the
             // existing import.
-            if (Context.Document.Variables.Imports["FiscalStartDate"] == null)
+            if (Context.Document.Variables.Imports[LvConstants.FISCALSTARTDATE] == null)
             {
                 FreeVariable fiscalStartDate = new FreeVariable(Context, ObjectName);
-                fiscalStartDate.CreateFreeLocal(Context.Loader.GetFiscalStartDate(), "FiscalStartDate");
+                fiscalStartDate.CreateFreeLocal(Context.Loader.GetFiscalStartDate(), LvConstants.FISCALSTARTDATE);
             }
 
             // Offset and unit must be converted before CheckConversion and before the offset
@@ -49,17 +49,17 @@ namespace LvConverter
                 // it is negated, so an offset of 3 becomes -(3).
                 if (string.IsNullOrEmpty(_date.OffsetVariableName) && Math.Abs(_date.OffsetValue) == 0)
                 {
-                    lnkToUse = signature.ReplaceName.Replace("FiscalStartDate",
+                    lnkToUse = signature.ReplaceName.Replace(LvConstants.FISCALSTARTDATE,
                         string.Format("BestBefore({0}, \"yyyy.mm.dd\", {1}, \"{2}\", 0, \"yyyy.mm.dd\")",
-                                      "FiscalStartDate",
+                                      LvConstants.FISCALSTARTDATE,
                                       string.IsNullOrEmpty(_date.OffsetVariableName) ? _date.OffsetValue.ToString() : _date.OffsetVariableName,
                                       OffsetUnitForBestBefore((enumLvDateOffsetUnit)DateOffsets[VariableOffsetUnit])));
                 }
                 else
                 {
-                    lnkToUse = signature.ReplaceName.Replace("FiscalStartDate",
+                    lnkToUse = signature.ReplaceName.Replace(LvConstants.FISCALSTARTDATE,
                         string.Format("BestBefore({0}, \"yyyy.mm.dd\", -({1}), \"{2}\", 0, \"yyyy.mm.dd\")",
-                                      "FiscalStartDate",
+                                      LvConstants.FISCALSTARTDATE,
                                       string.IsNullOrEmpty(_date.OffsetVariableName) ? _date.OffsetValue.ToString() : _date.OffsetVariableName,
                                       OffsetUnitForBestBefore((enumLvDateOffsetUnit)DateOffsets[VariableOffsetUnit])));
                 }
@@ -98,9 +98,8 @@ namespace LvConverter
         {
             get
             {
-                // Throws KeyNotFoundException or IndexOutOfRangeException if VariableOffsetUnit
-                // has no entry in DateOffsets.
-                return DateOffsets[VariableOffsetUnit] == 1;
+                // Throws IndexOutOfRangeException if VariableOffsetUnit has no entry in DateOffsets.
+                return DateOffsets[VariableOffsetUnit] == (int)enumLvDateOffsetUnit.Weeks;
             }
         }
 

@@ -224,31 +224,31 @@ namespace LvConverter
 
         protected override string CreateVariableName(ObjectWithDSConverter obj)
         {
-            string strTemp = string.Empty;
+            string variableName = string.Empty;
             if (obj != null)
             {
                 // With the option set, the object name is used as is and is not made valid or
                 // unique.
                 if (Context.Options.AdvancedOptions.FormVarialbeNameSimilarToObject)
                 {
-                    strTemp = obj.ObjectName;
+                    variableName = obj.ObjectName;
                 }
                 else if (obj.Prompt.Trim().Length > 0)
                 {
-                    strTemp = MakeVariableNameValid(obj.Prompt);
-                    strTemp = MakeVariableNameUnique(Context, strTemp);
+                    variableName = MakeVariableNameValid(obj.Prompt);
+                    variableName = MakeVariableNameUnique(Context, variableName);
                 }
                 else
                 {
-                    strTemp = base.CreateVariableName(obj);
+                    variableName = base.CreateVariableName(obj);
                 }
             }
             else
             {
-                strTemp = base.CreateVariableName(obj);
+                variableName = base.CreateVariableName(obj);
             }
 
-            return strTemp;
+            return variableName;
         }
 
         //-------------------------------------------------

@@ -16,8 +16,8 @@ namespace LvConverter
                 case LvConstants.LvObjectsDatasources.WHENPRINTED:
                     return new FormVariable(context, objectName).CreateFormVariableForWhenprinted(prompt, data);
                 case LvConstants.LvObjectsDatasources.LINKED:
-                    ParseLinkedExpression parsedData = new ParseLinkedExpression(context);
-                    return !string.IsNullOrEmpty(data) && parsedData.Parse(data) ? "(" + parsedData.Expression + ")" : "\"\"";
+                    ParseLinkedExpression parser = new ParseLinkedExpression(context);
+                    return !string.IsNullOrEmpty(data) && parser.Parse(data) ? "(" + parser.Expression + ")" : "\"\"";
                 case LvConstants.LvObjectsDatasources.DATABASE:
                 case LvConstants.LvObjectsDatasources.ODBCDB:
                 case LvConstants.LvObjectsDatasources.OLEDB:

@@ -112,8 +112,7 @@ namespace LvConverter
                 cmwFiles = new List<string>();
             }
             string cmwSrcFullPath = Path.Combine(Context.Options.SourceDirectories.ComwatchFilePath, string.Format("{0}.cmw", commWatchName));
-            string destName = commWatchName;
-            string destCmwFilePath = Path.Combine(Context.Options.DestinationDirectories.DevicesPath, string.Format("{0}.cmw", destName));
+            string destCmwFilePath = Path.Combine(Context.Options.DestinationDirectories.DevicesPath, string.Format("{0}.cmw", commWatchName));
             // The destination name is checked, but the source is only verified after copying, so a
             // missing source makes File.Copy throw first.
             if (!File.Exists(destCmwFilePath))

@@ -37,7 +37,7 @@ namespace LvConverter
 
         private string DsnName
         {
-            get { return DsnNameFromConnectonString(Context.Loader.GetLabel().ODBCstr);}
+            get { return DsnNameFromConnectionString(Context.Loader.GetLabel().ODBCstr);}
         }
         protected override string ConnectionName { get { return DsnName; } }
 
@@ -105,9 +105,9 @@ namespace LvConverter
             get { return ConnectionTechnology.Odbc; }
         }
 
-        private static string DsnNameFromConnectonString(string сonnectionString)
+        private static string DsnNameFromConnectionString(string connectionString)
         {
-            var csb = new OdbcConnectionStringBuilder(сonnectionString);
+            var csb = new OdbcConnectionStringBuilder(connectionString);
             // The builder indexer throws when the key is missing, so a label string without DSN
             // fails here.
             var dsn = csb["DSN"];
@@ -121,7 +121,7 @@ namespace LvConverter
                 if (string.IsNullOrEmpty(_connectionString))
                 {
                     var odbcConnectionStr = Context.Loader.GetLabel().ODBCstr;
-                    var dsnName = DsnNameFromConnectonString(odbcConnectionStr);
+                    var dsnName = DsnNameFromConnectionString(odbcConnectionStr);
                     var databaseConnectionOdbc = FindDatabaseConnectionOdbc(dsnName);
 
                     var csbCurrentString = new OdbcConnectionStringBuilder(odbcConnectionStr);

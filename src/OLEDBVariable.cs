@@ -56,9 +56,9 @@ namespace LvConverter
                     Context.Report.AddMessage(MessageSeverity.Error, MessageID.DbConnectionStringIsEmpty, DbDataObject.ConnectionString);
                 }
 
-                var connectionString =  new OleDbConnectionStringBuilder();
+                var connectionStringBuilder =  new OleDbConnectionStringBuilder();
                 // Joins the builder's output with the stored string using a semicolon.
-                return string.Format("{0};{1}", connectionString.ConnectionString, connectionStringFromFile);
+                return string.Format("{0};{1}", connectionStringBuilder.ConnectionString, connectionStringFromFile);
             }
         }
         protected override string ConnectionName

@@ -11,6 +11,12 @@ using static LvConverter.LvObjects;
 
 namespace LvConverter
 {
+    /// <summary>
+    /// Base class for label objects whose content comes from a data source.
+    /// ProcessDataSource picks the conversion by TypeDataSource, and each branch sets
+    /// ConvertedData for literal text or ConvertedVariableName for a generated
+    /// variable.
+    /// </summary>
     public abstract class ObjectWithDSConverter : ObjectConverter
     {
         protected ObjectWithDSConverter(ConversionContext context, LvObjects.Object lvObj) : base(context, lvObj)
@@ -91,10 +97,6 @@ namespace LvConverter
                         ProcessShiftCodeDataSource();
                         break;
                     }
-                // Base class for label objects whose content comes from a data source.
-                // ProcessDataSource picks the conversion by TypeDataSource, and each branch sets
-                // ConvertedData for literal text or ConvertedVariableName for a generated
-                // variable.
                 case LvConstants.LvObjectsDatasources.ACMFILE:
                     {
                         ProcessACMFileDataSource();
@@ -448,9 +450,8 @@ namespace LvConverter
             }
 
             var convertedVar = new FormulaVariable(Context, ObjectName, true);
-            // For object type 6, the formula's output length is raised to at least MaxDataLength.
-            // The code does not explain what type 6 is.
-            if (BaseObject.object_type == 6)
+            // A 2D symbol's formula output length is raised to at least MaxDataLength.
+            if ((LvLoader.ObjectType)BaseObject.object_type == LvLoader.ObjectType.TWO_DIM_SYMB)
             {
                 convertedVar.VariableSettings.Output.MaxLength = Math.Max(
                     convertedVar.VariableSettings.Output.MaxLength, MaxDataLength);
@@ -602,8 +603,7 @@ namespace LvConverter
                 using (var srTemp = new StreamReader(ShiftCodeFileName))
                 {
                     string szStr;
-                    string szCurrentSection;
-                    szCurrentSection = string.Empty;
+                    string szCurrentSection = string.Empty;
 
                     while ((szStr = srTemp.ReadLine()) != null)
                     {
@@ -786,8 +786,7 @@ namespace LvConverter
             }
 
             increment.Base = (int)baseCSType;
-            var convIncr = CounterUtils.ConvertLvIncrementToCs(incrValue, baseCSType);
-            increment.Increment = convIncr;
+            increment.Increment = CounterUtils.ConvertLvIncrementToCs(incrValue, baseCSType);
 
             var valueLength = !IsDataSourceWhenPrinted ? GetIncrementDataLength(incrData, baseCSType) : 0;
             var maxDataLength = GetMaxDataLength(isSoftwareInc, valueLength);
@@ -1241,35 +1240,34 @@ namespace LvConverter
             sData = string.Empty;
 
             var startPos = 0;
-            var szTrimmedStr = szOrgStr;
 
-            int szTrimmedStrLen;
+            int colonPos;
 
-            if ((szTrimmedStrLen = szOrgStr.IndexOf(':', startPos)) == -1)
+            if ((colonPos = szOrgStr.IndexOf(':', startPos)) == -1)
                 return false;
 
-            if (!int.TryParse(szOrgStr.Substring(0, szTrimmedStrLen).Trim(), out startHour))
+            if (!int.TryParse(szOrgStr.Substring(0, colonPos).Trim(), out startHour))
                 return false;
 
-            int szTrimmedStrLen1;
-            if ((szTrimmedStrLen1 = szTrimmedStr.IndexOf('-', szTrimmedStrLen)) == -1)
+            int separatorPos;
+            if ((separatorPos = szOrgStr.IndexOf('-', colonPos)) == -1)
                 return false;
-            if (!int.TryParse(szTrimmedStr.Substring(szTrimmedStrLen + 1, szTrimmedStrLen1 - (szTrimmedStrLen + 1)).Trim(),
+            if (!int.TryParse(szOrgStr.Substring(colonPos + 1, separatorPos - (colonPos + 1)).Trim(),
                 out startMin))
                 return false;
-            startPos = szTrimmedStrLen1;
+            startPos = separatorPos;
 
-            if ((szTrimmedStrLen1 = szTrimmedStr.IndexOf(':', startPos)) == -1)
+            if ((separatorPos = szOrgStr.IndexOf(':', startPos)) == -1)
                 return false;
-            if (!int.TryParse(szTrimmedStr.Substring(startPos + 1, szTrimmedStrLen1 - (startPos + 1)).Trim(), out stopHour))
+            if (!int.TryParse(szOrgStr.Substring(startPos + 1, separatorPos - (startPos + 1)).Trim(), out stopHour))
                 return false;
-            startPos = szTrimmedStrLen1;
+            startPos = separatorPos;
 
-            if ((szTrimmedStrLen1 = szTrimmedStr.IndexOf('-', startPos)) == -1)
+            if ((separatorPos = szOrgStr.IndexOf('-', startPos)) == -1)
                 return false;
-            if (!int.TryParse(szTrimmedStr.Substring(startPos + 1, szTrimmedStrLen1 - (startPos + 1)).Trim(), out stopMin))
+            if (!int.TryParse(szOrgStr.Substring(startPos + 1, separatorPos - (startPos + 1)).Trim(), out stopMin))
                 return false;
-            sData = szTrimmedStr.Substring(szTrimmedStrLen1 + 1).TrimStart();
+            sData = szOrgStr.Substring(separatorPos + 1).TrimStart();
             return true;
         }
 
@@ -1278,18 +1276,18 @@ namespace LvConverter
         /// higher enum value means a wider base. A missing file reports an error and returns
         /// alphanumeric. Items that are empty or can't be parsed are skipped.
         /// </summary>
-        private static LvConstants.CSCounterType CSCounterTypeForShiftCode(ObjectWithDSConverter shifCodeObject,
+        private static LvConstants.CSCounterType CSCounterTypeForShiftCode(ObjectWithDSConverter shiftCodeObject,
             char incrementMethod)
         {
-            if (!shifCodeObject.IsDataSourceShiftCode)
+            if (!shiftCodeObject.IsDataSourceShiftCode)
                 return LvConstants.CSCounterType.BaseAlphaNumeric;
 
-            var shiftCodeFileName = shifCodeObject.ShiftCodeFileName;
+            var shiftCodeFileName = shiftCodeObject.ShiftCodeFileName;
 
             var csBase = LvConstants.CSCounterType.BaseDecimal;
             if (!File.Exists(shiftCodeFileName))
             {
-                shifCodeObject.Context.Report.AddMessage(MessageSeverity.Error, MessageID.DataSourceFileNotFound,
+                shiftCodeObject.Context.Report.AddMessage(MessageSeverity.Error, MessageID.DataSourceFileNotFound,
                     Path.GetFileName(shiftCodeFileName));
                 csBase = LvConstants.CSCounterType.BaseAlphaNumeric;
             }

@@ -112,7 +112,7 @@ namespace LvConverter
                 Context.Report.AddMessage(MessageSeverity.Error, MessageID.DateOffsetUnitNotSupported,
                     VariableOffsetUnit);
                 // Unsupported units fall back to 0, which is minutes in the target numbering.
-                _date.OffsetUnit = 0;
+                _date.OffsetUnit = (int)enumCsTimeOffsetUnit.Minutes;
             }
         }
 
