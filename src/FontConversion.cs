@@ -200,10 +200,10 @@ namespace LvConverter
 			{
 				IntPtr hdc = gr.GetHdc();
 				IntPtr hFont = font.ToHfont();
-				IntPtr h = SelectObject( hdc, hFont );
+				IntPtr previousObject = SelectObject( hdc, hFont );
 				TEXTMETRIC metric;
 				FontConversion.GetTextMetrics( hdc, out metric );
-				SelectObject( hdc, h );
+				SelectObject( hdc, previousObject );
 				gr.ReleaseHdc( hdc );
 				DeleteObject( hFont );
 				return metric;
@@ -225,17 +225,14 @@ namespace LvConverter
 				var newPoint = pos0;
 				if ( context.PrinterConverter != null )
 				{
-					double ptSize = 300;
-					int fontPtSize = lvFontPtSize;
-					var lvFontMetric = GetLvFontTextMetric( fontName, fontPtSize, FontStyle.Regular );
-					int csDescent = 0;
-
-					csDescent = GetCsDescent( context, lvFontPtSize, csFontName );
+					double assumedDpi = 300;
+					var lvFontMetric = GetLvFontTextMetric( fontName, lvFontPtSize, FontStyle.Regular );
+					int csDescent = GetCsDescent( context, lvFontPtSize, csFontName );
 
 					// tmDescent is in pixels at an assumed 300 dpi, converted to mm; e.g. 30 px
 					// gives 2.54 mm, which becomes 254 centimicrons before csDescent is
 					// subtracted.
-					var lvFontDescent = lvFontMetric.tmDescent/ptSize*25.4;
+					var lvFontDescent = lvFontMetric.tmDescent/assumedDpi*25.4;
 					var centimicrons = ( int ) ( 100 * lvFontDescent + 0.5 ) - csDescent;
 
 					switch ( angle )
@@ -415,7 +412,6 @@ namespace LvConverter
 			using (System.Drawing.Font font = new System.Drawing.Font(fontName, fontSize, GraphicsUnit.Pixel))
 			using (Control ctrl = new Control())
 			{
-				float fontSizes = font.Size;
 				Graphics gfx = ctrl.CreateGraphics();
 				float widthInPixel = gfx.MeasureString(character.ToString(), font).Width;
 				gfx.Dispose();
@@ -625,7 +621,7 @@ namespace LvConverter
 				// Check if the original font is available in Windows Font directory or not
 				if ( ! System.Windows.Media.Fonts.SystemFontFamilies.Contains( new System.Windows.Media.FontFamily(fontNameToVerify)) )
 				{
-					// Will return False if the fonts with specified could not be found.
+					// Returns true when the font was not found and fontNameToVerify was changed to a substitute.
 					if ( Context.Loader.VerifyTrueTypeFontExistenceAndChangeIfNeeded( ref fontNameToVerify ) )
 					{
 						riFontName = fontNameToVerify;
@@ -642,33 +638,33 @@ namespace LvConverter
 			{
 				// A non-zero corrected point size takes precedence for both the height and the
 				// measurement.
-				var dlFontPtSizeEmend = DlFontPtSizeCorrected != 0 ? DlFontPtSizeCorrected : DlFontPtSize;
-				f.Height = ( int ) ( dlFontPtSizeEmend + 0.5 );
+				var dlFontPtSizeUsed = DlFontPtSizeCorrected != 0 ? DlFontPtSizeCorrected : DlFontPtSize;
+				f.Height = ( int ) ( dlFontPtSizeUsed + 0.5 );
 
 				try
 				{
 					FontStyle fontStyle = GetFontStyle( riFontName, DlFontStyle );
 					double averageCharWidth;
-					using ( System.Drawing.Font font = new System.Drawing.Font( riFontName, dlFontPtSizeEmend, fontStyle, GraphicsUnit.Point ) )
+					using ( System.Drawing.Font font = new System.Drawing.Font( riFontName, dlFontPtSizeUsed, fontStyle, GraphicsUnit.Point ) )
 					using ( System.Drawing.Bitmap bmp = new System.Drawing.Bitmap( 300, 300 ) )
 					using ( System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage( bmp ) )
 						averageCharWidth = GetAverageCharacterWidth( Text, gr, font );
 					double dpi = Context.Loader.GetPrinterHDPI( Context.Loader.GetPclConfiguration().printer_type );
 					// Converts the average glyph width to printer dots; e.g. 36 at 300 dpi gives
 					// 36*300/72 = 150.
-					double font_width_inch = averageCharWidth * dpi / 72.0;
+					double fontWidthDots = averageCharWidth * dpi / 72.0;
 
 					double widthToScale = TTFWidthPercent * FontWidth / 100;
 
 					if ( DlFontPtSizeCorrected != 0 )
 					{
-						f.Width = LvFontWidthToCs( ( int ) ( font_width_inch + 0.5 ) );
+						f.Width = LvFontWidthToCs( ( int ) ( fontWidthDots + 0.5 ) );
 					}
 					else if ( Context.PrinterConverter.IsWindowsPrinter )
 					{
 						// The ratio is the requested width over the measured width, as a
 						// percentage; 75/150 gives 50, which the next check resets to 100.
-						widthRatioCalculatedValue = ( int ) ( 100 * ( widthToScale / font_width_inch + 0.005 ) );
+						widthRatioCalculatedValue = ( int ) ( 100 * ( widthToScale / fontWidthDots + 0.005 ) );
 						if (widthRatioCalculatedValue <= 50) // not quite consonant with Ixriza Designer, 
 						{                                                                               // but gives much better results for gblaba_ri_1 (ID-002587)
 							widthRatioCalculatedValue = 100;

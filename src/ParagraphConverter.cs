@@ -66,12 +66,12 @@ namespace LvConverter
                 // count and the line capacity wins.
                 if (IsStrLengthDefined || LeedingZerosCount != 0)
                 {
-                    return Math.Max((int)LeedingZerosCount, ParagraphCharsFromLV);
+                    return Math.Max(LeedingZerosCount, ParagraphCharsFromLV);
                 }
                 else
                 {
                     // If Strlen is undefined, the default string length is used.
-                    return Math.Max(ParagraphDefCharsCount, (int)LvParagraph.max_strlen);
+                    return Math.Max(ParagraphDefCharsCount, LvParagraph.max_strlen);
                 }
             }
         }
@@ -183,11 +183,11 @@ namespace LvConverter
         protected string GetNormalizedParagraphString(string parString)
         {
             // count enough strings to parse.
-            int tabSeparatorCount = 1 + parString.Count(c => c == '\t');
+            int pieceCount = 1 + parString.Count(c => c == '\t');
 
             // Tabs separate lines. The limit equals the tab count plus one, so no pieces are
             // merged.
-            string[] strs = parString.Split(new[] { '\t' }, tabSeparatorCount);
+            string[] strs = parString.Split(new[] { '\t' }, pieceCount);
             GetSampleStringIfNeeded(strs);
 
             string normalParStr = string.Empty;
@@ -262,8 +262,8 @@ namespace LvConverter
             {
                 // Strips only the one trailing escaped separator. The stretch branch always leaves
                 // one if the last piece was skipped.
-                int last_n_I = finalParStr.LastIndexOf("\\r\\n");
-                res = finalParStr.Remove(last_n_I);
+                int separatorIndex = finalParStr.LastIndexOf("\\r\\n");
+                res = finalParStr.Remove(separatorIndex);
             }
 
             return res;
@@ -276,13 +276,13 @@ namespace LvConverter
         /// </summary>
         public override void ProcessFixedDataSource()
         {
-            string parStr = string.Empty;
+            string filePath = string.Empty;
 
             // A relative name is resolved against the configured text file directory.
             if (!File.Exists(LvTextData))
-                parStr += Context.Options.SourceDirectories.TextFilePath;
+                filePath += Context.Options.SourceDirectories.TextFilePath;
 
-            parStr = Path.Combine(parStr, LvTextData);
+            filePath = Path.Combine(filePath, LvTextData);
 
             FreeVariable fv = new FreeVariable(Context, ObjectName);
             // Stretch uses the default capacity. Otherwise the larger of the measured count and
@@ -296,7 +296,7 @@ namespace LvConverter
                 Context.Report.AddMessage(MessageSeverity.Warning, MessageID.ParagraphWarning);
             }
 
-            ConvertedVariableName = fv.CreateFromFile(parStr);
+            ConvertedVariableName = fv.CreateFromFile(filePath);
         }
         #endregion
 
@@ -516,11 +516,11 @@ namespace LvConverter
             if (Context.Options.AdvancedOptions.ParaghraphHighWysiwyg && TypeDataSource == LvObjectsDatasources.FIXEDDATASOURCE &&
                  parFileExist)
             {
-                FreeVariable varM = new FreeVariable(Context, UldParagraph.Name);
-                varM.VariableSettings.Output.MaxLength = ParagraphCharsCount;
+                FreeVariable localVariable = new FreeVariable(Context, UldParagraph.Name);
+                localVariable.VariableSettings.Output.MaxLength = ParagraphCharsCount;
 
                 UldParagraph.Strings.Add(new global::Converter.String() { BackColor = ShapeSettings.BackColor, ForeColor = ShapeSettings.ForeColor,
-                                                                  Data = string.Empty, VariableName = varM.CreateFreeLocal(GetNormalizedParagraphString(parToParse)) });
+                                                                  Data = string.Empty, VariableName = localVariable.CreateFreeLocal(GetNormalizedParagraphString(parToParse)) });
 
                 UldParagraph.IsWordWrap = false;
                 NeedDatasourceProcessing = false;
@@ -646,10 +646,10 @@ namespace LvConverter
 
                 short pointSize = UseFontHeightMember ? (short) _dlFontPtSize : LvParagraph.DL_font_ptsize;
 
-                TEXTMETRIC textMericFromDL = FontConversion.GetLvFontTextMetric(LvParagraph.DL_FontName, pointSize, fontStyle);
+                TEXTMETRIC textMetricFromDL = FontConversion.GetLvFontTextMetric(LvParagraph.DL_FontName, pointSize, fontStyle);
                 
-                int iInternalLeading = (int)textMericFromDL.tmInternalLeading;
-                int iAbsoluteLineheight = (int)(textMericFromDL.tmAscent + textMericFromDL.tmDescent);// this is total lineheight
+                int iInternalLeading = textMetricFromDL.tmInternalLeading;
+                int iAbsoluteLineheight = textMetricFromDL.tmAscent + textMetricFromDL.tmDescent;// this is total lineheight
 
                 // For TrueType fonts the ratio is internal leading over ascent plus descent, plus
                 // 0.05. For example, leading 3 over a height of 30 gives 0.15.

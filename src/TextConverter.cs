@@ -19,10 +19,6 @@ namespace LvConverter
     /// </summary>
     public class TextConverter : ObjectWithDSConverter
     {
-        #region Fields
-
-        #endregion
-
         public TextConverter(ConversionContext context, Text_Object lvText, LvObjects.Object lvObj) : base(context, lvObj)
         {
             LvObject = lvText;
@@ -88,9 +84,9 @@ namespace LvConverter
             }
             // The width ratio has to be known before the font is converted, because FontConversion
             // takes it as TTFWidthPercent.
-            int findDesignWidthPercent = CalculateUpdWidthRatioForText();
+            int designWidthPercent = CalculateUpdWidthRatioForText();
 
-            FontConversion temp = new FontConversion(Context)
+            FontConversion fontConversion = new FontConversion(Context)
             {
                 DlFontName = LvText.DL_FontName,
                 FontHeight = LvText.font_height,
@@ -101,16 +97,16 @@ namespace LvConverter
                 YFactor = LvText.yfactor,
                 Rotation = UldText.ShapeSettings.Rotation,
                 DlFontPtSize = LvText.DL_font_ptsize,
-                TTFWidthPercent = findDesignWidthPercent,
+                TTFWidthPercent = designWidthPercent,
                 DlFontPtSizeCorrected = DlFontPtSizeCorrected,
                 Text = LvTextData
             };
-            temp.ConvertFont(ref UldText.Strings[0].Font);
+            fontConversion.ConvertFont(ref UldText.Strings[0].Font);
             // The printer-font position correction replaces Location outright, so it runs before
             // the font's position offsets are added.
             CorrectXCoordinateIfNeeded();
-            UldText.Location.X += temp.PosiXAdjust;
-            UldText.Location.Y += temp.PosiYAdjust;
+            UldText.Location.X += fontConversion.PosiXAdjust;
+            UldText.Location.Y += fontConversion.PosiYAdjust;
             if (Context.Loader.IsTrueTypeFont(LvText.font_choice) &&
                     !string.IsNullOrEmpty(LvText.DL_FontName) && LvText.ttfWidthPercent != 100 && Context.Options.AdvancedOptions.WarningOnDesignDifferences)
             {
@@ -131,8 +127,8 @@ namespace LvConverter
             // Justification outside 0 to 3 falls back to alignment 0.
             UldText.Alignment = (Text.EnumAlignment)(LvText.justification < 0 || LvText.justification > 3 ? 0 : LvText.justification);
             // Position is recalculated from justification and orientation only when the data
-            // source is not 0.
-            if (TypeDataSource != 0)
+            // source is not fixed.
+            if (TypeDataSource != LvObjectsDatasources.FIXEDDATASOURCE)
             {
                 CalculateLocation(LvText.justification, LvText.orientation);
             }
@@ -145,7 +141,7 @@ namespace LvConverter
         /// </summary>
         private int CalculateUpdWidthRatioForText()
         {
-            int returnvalue = LvText.ttfWidthPercent;
+            int widthPercent = LvText.ttfWidthPercent;
             if (Context.PrinterConverter.LvPrinterType == LvPrinterType.Native && Context.Loader.IsTrueTypeFont(LvText.font_choice))
             {
                 Text_Object tempText = Text_Object.CopyObject(LvText);
@@ -153,16 +149,16 @@ namespace LvConverter
                 System.Windows.Size widthBitMap = Context.Loader.GetTextBitmapSize(tempText);
                 System.Windows.Size orgWidthBitMap = Context.Loader.GetTextBitmapSize(LvText);
                 // Integer truncation: 99.6 becomes 99. A zero reference width is not guarded here.
-                returnvalue = (int)((100 * orgWidthBitMap.Width) / widthBitMap.Width);
+                widthPercent = (int)((100 * orgWidthBitMap.Width) / widthBitMap.Width);
                 // A stored 100% always stays exactly 100, ignoring any rounding in the measured
                 // ratio.
                 if (LvText.ttfWidthPercent == 100)
                 {
-                    returnvalue = 100;
+                    widthPercent = 100;
                 }
             }
 
-            return returnvalue;
+            return widthPercent;
         }
 
         /// <summary>
